@@ -1,0 +1,46 @@
+using System.Collections.Generic;
+using System.Management;
+
+/// <summary>
+/// Holds the instances of one management class in the given scope, loaded on first request and kept
+/// until LoadInstances runs again.
+/// </summary>
+internal sealed class InstanceRepository : RepositoryBase<ManagedInstance>
+{
+	public InstanceRepository(ManagementScope scope)
+	{
+		this.dib = scope;
+		this.dic = new ManagementPath(StringTable.dia(-934067926));
+	}
+
+	public ManagedInstance[] GetAllInstances()
+	{
+		if (this.instances == null)
+		{
+			this.LoadInstances();
+		}
+		return this.instances.ToArray();
+	}
+
+	public ManagedInstance GetFirstInstance()
+	{
+		// Throws when the class has no instances, since the array is then empty.
+		return this.GetAllInstances()[0];
+	}
+
+	/// <summary>
+	/// Replaces the cached list, so callers of GetAllInstances see fresh data only after this is
+	/// called.
+	/// </summary>
+	public void LoadInstances()
+	{
+		this.instances = new List<ManagedInstance>();
+		foreach (ManagementObject managementObject in new ManagementClass(this.dib, this.dic, null).GetInstances())
+		{
+			ManagedInstance item = new ManagedInstance(managementObject);
+			this.instances.Add(item);
+		}
+	}
+
+	private List<ManagedInstance> instances;
+}

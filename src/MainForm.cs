@@ -1,0 +1,621 @@
+using System;
+using System.ComponentModel;
+using System.Windows.Forms;
+
+internal sealed partial class MainForm : Form
+{
+    /// <summary>Edit connection properties and optionally reconnect</summary>
+    private void EditProperties()
+    {
+        PropertiesDialog dialog = new PropertiesDialog();
+        dialog.Owner = this;
+        dialog.cmb(appState.arn().ajj().dih());
+
+        // The three states of cqf decide the dialog contents. true shows cqg, with the address
+        // built from cpv and cqg in lower case. false shows cqh with cpv as is. null shows only
+        // cpv and calls cmj.
+        if (appState.arm().cgm().cqf().HasValue)
+        {
+            if (appState.arm().cgm().cqf().Value)
+            {
+                dialog.cmf(LocalizedResources.StringResource076() + StringTable.dia(-934054628));
+                dialog.cmh(appState.arm().cgm().cqg());
+                dialog.cmd(string.Format(StringTable.dia(-934054492), appState.arm().cgm().cpv(), appState.arm().cgm().cqg()).ToLower());
+            }
+            else
+            {
+                dialog.cmf(LocalizedResources.StringResource384() + StringTable.dia(-934054628));
+                dialog.cmh(appState.arm().cgm().cqh());
+                dialog.cmd(appState.arm().cgm().cpv());
+            }
+        }
+        else
+        {
+            dialog.cmd(appState.arm().cgm().cpv());
+            dialog.cmj();
+        }
+
+        try
+        {
+            dialog.ShowDialog(this);
+
+            // A reconnect happens only when the dialog returned OK, arj() is true and the user
+            // answers Yes. Otherwise the edited values are left without reconnecting.
+            if (dialog.DialogResult == DialogResult.OK && appState.arj() && MessageBox.Show(this, LocalizedResources.StringResource304(), LocalizedResources.StringResource010(), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+            {
+                // The Reconnect setting is stored before ark(false) and rr() run.
+                appState.arn().ajj().djw(SettingKey.Reconnect, true);
+                appState.ark(false);
+                rr();
+            }
+        }
+        catch (Exception ex)
+        {
+            ShowError(ex);
+        }
+        finally
+        {
+            // The dialog is disposed even when ShowDialog or the reconnect throws.
+            dialog.Dispose();
+        }
+    }
+
+
+    /// <summary>Run the action that belongs to the selected tab</summary>
+    private void RunTabAction()
+    {
+        // Nothing runs until appState exists and ari() reports true.
+        if (appState == null) return;
+        if (!appState.ari()) return;
+
+        string name = tabs.SelectedTab.Name;
+        if (name == null) return;
+
+        if (name == StringTable.dia(-934055865)) ReloadAll(true);
+        else if (name == StringTable.dia(-934054460)) xi(false);
+        else if (name == StringTable.dia(-934054443)) yo();
+        else if (name == StringTable.dia(-934054429)) tk();
+        else if (name == StringTable.dia(-934054531)) rf();
+        else if (name == StringTable.dia(-934054401)) uq();
+    }
+
+
+    /// <summary>Update menu and export state</summary>
+    private void UpdateMenuState()
+    {
+        // The buttons are only toggled while the library tab is selected; on other tabs they keep
+        // their last state.
+        if (tabs.SelectedTab == libraryTab)
+            toolsMenu.Enabled = exportButton.Enabled = allWorkersDone;
+    }
+
+
+    /// <summary>Update remove button state</summary>
+    private void UpdateRemoveButton()
+    {
+        removeButton.Enabled = itemList.SelectedItems.Count > 0;
+    }
+
+
+    /// <summary>Reload all data in background workers</summary>
+    private void ReloadAll(bool refresh)
+    {
+        // disable non-thread-safe timer updater
+        allWorkersDone = false;
+        UpdateMenuState();
+
+        // cancel old job
+        foreach (var item in workers)
+        {
+            // CancelAsync only sets CancellationPending. A DoWork that is still inside a fetch
+            // keeps running until its next check.
+            item.Value.CancelAsync();
+            item.Value.Dispose();
+        }
+
+        // The dictionary is emptied so the new workers can be added under the same keys without a
+        // duplicate-key exception.
+        workers.Clear();
+
+        // initialize items of controls
+        itemList.Items.Clear();
+        // The headers must exist before any worker completes, because the Show methods look them
+        // up by name.
+        PopulateTabs();
+
+        // collect summary info
+
+        BackgroundWorker summaryWorker = new BackgroundWorker();
+        summaryWorker.WorkerSupportsCancellation = true;
+        summaryWorker.DoWork += new DoWorkEventHandler((sender, args) =>
+        {
+            // When refresh is false, nothing is fetched and the run is not cancelled. ShowSummary
+            // then rebuilds the section from the data already held.
+            if (!(bool)args.Argument) return;
+            BackgroundWorker worker = sender as BackgroundWorker;
+            // Cancellation is checked only between fetch steps. A fetch that is already running is
+            // never interrupted; its result is just not shown.
+            if (worker.CancellationPending == true) { args.Cancel = true; return; }
+
+            appState.arm().cgn();
+            if (worker.CancellationPending == true) { args.Cancel = true; return; }
+
+            appState.arn().aji();
+            if (worker.CancellationPending == true) { args.Cancel = true; }
+        });
+
+        summaryWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler((sender, args) =>
+        {
+            if (args.Cancelled == false)
+                ShowSummary();
+
+            // The worker removes its own entry by key. allWorkersDone becomes true only when every
+            // worker has removed itself this way.
+            if (workers.ContainsKey(StringTable.dia(-934054900)))
+            {
+                workers[StringTable.dia(-934054900)].Dispose();
+                workers.Remove(StringTable.dia(-934054900));
+            }
+
+            // Export and the tools menu stay disabled until the last registered worker has
+            // completed, whether or not it was cancelled.
+            allWorkersDone = workers.Count == 0;
+            UpdateMenuState();
+        });
+
+        workers.Add(StringTable.dia(-934054900), summaryWorker);
+        summaryWorker.RunWorkerAsync(refresh);
+
+        // collect disk info
+
+        BackgroundWorker diskWorker = new BackgroundWorker();
+        diskWorker.WorkerSupportsCancellation = true;
+        diskWorker.DoWork += new DoWorkEventHandler((sender, args) =>
+        {
+            BackgroundWorker worker = sender as BackgroundWorker;
+            if (worker.CancellationPending == true) { args.Cancel = true; return; }
+
+            appState.aru().akb();
+            if (worker.CancellationPending == true) { args.Cancel = true; }
+        });
+
+        diskWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler((sender, args) =>
+        {
+            if (args.Cancelled == false)
+                ShowTags();
+
+            if (workers.ContainsKey(StringTable.dia(-934054884)))
+            {
+                workers[StringTable.dia(-934054884)].Dispose();
+                workers.Remove(StringTable.dia(-934054884));
+            }
+
+            allWorkersDone = workers.Count == 0;
+            UpdateMenuState();
+        });
+
+        workers.Add(StringTable.dia(-934054884), diskWorker);
+        diskWorker.RunWorkerAsync();
+
+        // collect remaining info
+        BackgroundWorker dataWorker = new BackgroundWorker();
+        dataWorker.WorkerSupportsCancellation = true;
+        dataWorker.DoWork += new DoWorkEventHandler(LoadDataWorker);
+        dataWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(OnWorkerCompleted);
+        workers.Add(StringTable.dia(-934054871), dataWorker);
+        dataWorker.RunWorkerAsync();
+    }
+
+
+    /// <summary>Create the group header items</summary>
+    private void PopulateTabs()
+    {
+        ListViewItem item;
+
+        itemList.BeginUpdate();
+        itemList.Items.Clear();
+
+        // Image index 21 marks a header whose data has not arrived yet. Each Show method replaces
+        // it with its own icon.
+        item = new EntryItem(LocalizedResources.StringResource169() + StringTable.dia(-934054842), null, 21);
+        item.Name = StringTable.dia(-934054836);
+        itemList.Items.Add(item);
+        // Empty entries act as spacers between groups. The last group gets none.
+        itemList.Items.Add(new EntryItem(null, null, 0));
+
+        item = new EntryItem(LocalizedResources.StringResource196() + StringTable.dia(-934054842), null, 21);
+        item.Name = StringTable.dia(-934054822);
+        itemList.Items.Add(item);
+        itemList.Items.Add(new EntryItem(null, null, 0));
+
+        item = new EntryItem(LocalizedResources.StringResource181() + StringTable.dia(-934054842), null, 21);
+        item.Name = StringTable.dia(-934054806);
+        itemList.Items.Add(item);
+        itemList.Items.Add(new EntryItem(null, null, 0));
+
+        item = new EntryItem(LocalizedResources.StringResource198() + StringTable.dia(-934054842), null, 21);
+        item.Name = StringTable.dia(-934054791);
+        itemList.Items.Add(item);
+        itemList.EndUpdate();
+    }
+
+
+    /// <summary>Show summary items in ListView and status bar</summary>
+    private void ShowSummary()
+    {
+        // This returns only when both sources are null. The code below reads both of them without
+        // further null checks.
+        if (appState.arm().cgm() == null && appState.arn().ajj() == null) return;
+
+        EntryItem header = (EntryItem)itemList.Items[StringTable.dia(-934054836)];
+        header.ImageIndex = 0;
+        // This strips the last three characters that PopulateTabs appended to the header text, so
+        // that suffix must stay exactly three characters long. Running this twice without
+        // PopulateTabs in between would cut into the label itself.
+        header.Text = header.Text.Remove(header.Text.Length - 3);
+        // Entries are inserted directly below the header, and index++ keeps them in the order
+        // written here.
+        var index = header.Index + 1;
+
+        if (!string.IsNullOrEmpty(appState.arm().cgm().cpv()))
+        {
+            string name = appState.arm().cgm().cpv();
+            if (!string.IsNullOrEmpty(appState.arn().ajj().dih()))
+                name += string.Format(StringTable.dia(-934054761), appState.arn().ajj().dih());
+
+            // cqf is a three-state flag. true and false pick different labels and values, and null
+            // adds nothing.
+            if (appState.arm().cgm().cqf().HasValue)
+            {
+                if (appState.arm().cgm().cqf().Value)
+                    name += string.Format(StringTable.dia(-934054760), LocalizedResources.StringResource076(), appState.arm().cgm().cqg());
+                else
+                    name += string.Format(StringTable.dia(-934054760), LocalizedResources.StringResource384(), appState.arm().cgm().cqh());
+            }
+
+            if (appState.arn().ajj().djb().HasValue)
+                name += string.Format(StringTable.dia(-934054760), LocalizedResources.StringResource179(), appState.arn().ajj().djb().ToString());
+
+            itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource171(), name, 2));
+        }
+
+        if (!string.IsNullOrEmpty(appState.arm().cgm().cqd()))
+            itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource170(), appState.arm().cgm().cqd(), 2));
+
+        string system = null;
+        if (!string.IsNullOrEmpty(appState.arn().ajj().dig()))
+        {
+            system = appState.arn().ajj().dig();
+            if (!string.IsNullOrEmpty(appState.arn().ajj().dij()))
+                system += string.Format(StringTable.dia(-934054743), LocalizedResources.StringResource180(), appState.arn().ajj().dij());
+            if (!string.IsNullOrEmpty(appState.arn().ajj().diu()))
+                system += string.Format(StringTable.dia(-934054727), appState.arn().ajj().diu());
+            if (appState.arn().ajj().dim() != null)
+                system += string.Format(StringTable.dia(-934054761), appState.arn().ajj().dim().ThreeLetterWindowsLanguageName);
+
+            itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource178(), system, 3));
+        }
+
+        if (appState.arn().ajj().dja().HasValue)
+        {
+            string version = string.Format(StringTable.dia(-934054707), LocalizedResources.StringResource173(), appState.arn().ajj().dja().ToString());
+            if (!string.IsNullOrEmpty(appState.arn().ajj().djo()))
+                version += string.Format(StringTable.dia(-934054760), LocalizedResources.StringResource174(), appState.arn().ajj().djo());
+
+            itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource172(), version, 3));
+        }
+
+        if (!string.IsNullOrEmpty(appState.arn().ajj().diz()))
+        {
+            string build = string.Format(StringTable.dia(-934054707), LocalizedResources.StringResource177(), appState.arn().ajj().diz());
+            itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource175(), build, 3));
+        }
+
+        string summary = string.Format(StringTable.dia(-934054692), appState.are().ToUpperInvariant(), appState.arn().ajj().dih(), system);
+        // The text is cached under the same key as the tab name that triggers ReloadAll in
+        // RunTabAction.
+        summaryLabel.Text = summaryCache[StringTable.dia(-934055865)] = summary.Replace(StringTable.dia(-934054666), string.Empty);
+        pathLabel.Text = appState.arf();
+    }
+
+
+    /// <summary>Show overview items in ListView</summary>
+    private void ShowOverview()
+    {
+        EntryItem header = (EntryItem)itemList.Items[StringTable.dia(-934054806)];
+        header.ImageIndex = 4;
+        header.Text = header.Text.Remove(header.Text.Length - 3);
+        var index = header.Index + 1;
+
+        if (appState.arr().id() != null)
+        {
+            string text = string.Format(StringTable.dia(-934054660), appState.arr().id().bdf().Trim(), appState.arr().id().bdh().Trim());
+            text = text.Trim();
+            itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource184(), text, 24));
+        }
+
+        if (appState.arp().bwn() != null)
+        {
+            var value = string.Empty;
+            var count = appState.arp().bwn().Length;
+            // The count prefix appears only when there is more than one element. Only the first
+            // element's text is shown.
+            if (count > 1) value += string.Format(StringTable.dia(-934053106), count);
+            value += appState.arp().bwn()[0].axg();
+            itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource186(), value, 5));
+        }
+
+        if (appState.arm().cgm().cqc().HasValue)
+        {
+            // Bytes are divided by 1048576 (2^20); for example, 4294967296 becomes 4096.
+            var value = string.Format(StringTable.dia(-934053102), appState.arm().cgm().cqc() / 1048576.0, LocalizedResources.StringResource061());
+            itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource183(), value, 6));
+        }
+
+        if (appState.arq().bha() != null)
+        {
+            var value = string.Format(StringTable.dia(-934053085), appState.arq().bha().crt());
+            if (appState.arq().bha().crx().HasValue)
+                value += string.Format(StringTable.dia(-934053079), appState.arq().bha().crx() / 1048576.0, LocalizedResources.StringResource061());
+
+            itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource188(), value, 7));
+        }
+
+        if (appState.ars().cvv() != null)
+        {
+            var value = string.Format(StringTable.dia(-934053085), appState.ars().cvv().ajt());
+            itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource187(), value, 8));
+        }
+
+        if (appState.arw().bhc() != null)
+        {
+            foreach (TrackInfo track in appState.arw().bhc())
+            {
+                if (track.bzf().bxb().HasValue)
+                {
+                    // Only adapters with bxb true and a non-null bzl are listed; ShowStreams
+                    // applies the same filter.
+                    if (track.bzf().bxb().Value && track.bzl() != null)
+                        itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource185(), track.bzg(), 10));
+                }
+            }
+        }
+
+        if (appState.art().bfv() != null)
+        {
+            foreach (ReleaseInfo release in appState.art().bfv())
+            {
+                string size;
+                if (release.ban().HasValue)
+                    size = string.Format(StringTable.dia(-934053056), release.ban() / 1000000000.0, LocalizedResources.StringResource059());
+                else
+                    size = string.Empty;
+
+                string text = string.Format(StringTable.dia(-934055412), size, release.bac());
+
+                var group = string.Empty;
+                foreach (TagGroup tagGroup in release.baa())
+                    foreach (TextPart part in tagGroup.afu())
+                    {
+                        // Parts from all tag groups are joined into one string with the separator
+                        // placed only between them.
+                        if (group != string.Empty) group += StringTable.dia(-934053025);
+                        group += part.cax();
+                    }
+
+                // The second format is used only when at least one part was found.
+                var format = group == string.Empty ? StringTable.dia(-934053085) : StringTable.dia(-934053020);
+
+                int status;
+                // Status 9 needs bak to contain both strings. A null bak or a partial match gives
+                // 23.
+                if (release.bak() == null)
+                    status = 23;
+                else
+                    status = release.bak().Contains(StringTable.dia(-934053004)) && release.bak().Contains(StringTable.dia(-934053000)) ? 9 : 23;
+
+                itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource182(), string.Format(format, text, group), status));
+            }
+        }
+    }
+
+
+    /// <summary>Show disk items in ListView</summary>
+    private void ShowTags()
+    {
+        if (appState.aru().aka() == null) return;
+
+        EntryItem header = (EntryItem)itemList.Items[StringTable.dia(-934054822)];
+        header.ImageIndex = 12;
+        header.Text = header.Text.Remove(header.Text.Length - 3);
+        var index = header.Index + 1;
+
+        foreach (TextPart disk in appState.aru().aka())
+        {
+            // 19 is the icon for kinds not matched below.
+            int imageIndex = 19;
+            string name = disk.cax();
+            if (!string.IsNullOrEmpty(disk.cbb()))
+                name += string.Format(StringTable.dia(-934054761), disk.cbb());
+
+            string kind;
+            switch (disk.cbd())
+            {
+                case ItemKind.LocalDisk:
+                    kind = LocalizedResources.StringResource191();
+                    imageIndex = 13;
+                    break;
+
+                case ItemKind.CompactDisc:
+                    kind = LocalizedResources.StringResource189();
+                    imageIndex = 15;
+                    break;
+
+                case ItemKind.Network:
+                    kind = LocalizedResources.StringResource192();
+                    imageIndex = 18;
+                    break;
+
+                case ItemKind.NoRootDirectory:
+                    kind = LocalizedResources.StringResource193();
+                    imageIndex = 13;
+                    break;
+
+                case ItemKind.RamDisk:
+                    kind = LocalizedResources.StringResource194();
+                    imageIndex = 13;
+                    break;
+
+                case ItemKind.Removable:
+                    // A removable drive counts as a floppy only when cbe reports Floppy; anything
+                    // else gets the generic removable label.
+                    if (disk.cbe() == ItemMode.Floppy)
+                    {
+                        kind = LocalizedResources.StringResource190();
+                        imageIndex = 17;
+                    }
+                    else
+                    {
+                        kind = LocalizedResources.StringResource195();
+                        imageIndex = 16;
+                    }
+                    break;
+
+                default:
+                    kind = LocalizedResources.StringResource197();
+                    break;
+            }
+
+            // For network drives, cba replaces the kind text. The result can be null and is
+            // replaced with an empty string below.
+            string description = disk.cbd() != ItemKind.Network ? kind : disk.cba();
+
+            // show free and total size of local disks
+            if (disk.cbd() == ItemKind.LocalDisk)
+            {
+                if (disk.cbi().HasValue)
+                    if (disk.cbj().HasValue)
+                        description += string.Format(StringTable.dia(-934052974), disk.cbj() / 1073741824.0, LocalizedResources.StringResource059(), LocalizedResources.StringResource064(), disk.cbi() / 1073741824.0, LocalizedResources.StringResource059(), LocalizedResources.StringResource058());
+            }
+            description = description ?? string.Empty;
+
+            itemList.Items.Insert(index++, new EntryItem(name, description, imageIndex));
+        }
+    }
+
+
+    /// <summary>Show network adapter items in ListView</summary>
+    private void ShowStreams()
+    {
+        if (appState.arw().bhc() == null) return;
+
+        EntryItem header = (EntryItem)itemList.Items[StringTable.dia(-934054791)];
+        header.ImageIndex = 20;
+        // This strips the three-character suffix added in PopulateTabs. It must run only once per
+        // PopulateTabs.
+        header.Text = header.Text.Remove(header.Text.Length - 3);
+        bool found = false;
+
+        foreach (TrackInfo track in appState.arw().bhc())
+        {
+            if (track.bzf().bxb().HasValue)
+            {
+                if (track.bzf().bxb().Value && track.bzl() != null)
+                {
+                    // The index is reset to just below the header for each adapter. Each later
+                    // adapter's block is therefore inserted above the earlier ones, so adapters
+                    // appear in reverse enumeration order.
+                    int index = header.Index + 1;
+                    itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource203(), track.bzg(), 1));
+
+                    string state = string.Empty;
+                    if (track.bzf().bxc().HasValue)
+                        state = track.bzf().bxc().Value ? LocalizedResources.StringResource199() : LocalizedResources.StringResource200();
+
+                    string address = track.bzf().bwx()[0] ?? string.Empty;
+                    string mask = track.bzf().bwy()[0] ?? string.Empty;
+                    string text = string.Format(StringTable.dia(-934052931), address, state, LocalizedResources.StringResource207(), mask);
+                    itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource204(), text, 1));
+
+                    string value = track.bzl() ?? string.Empty;
+                    itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource205(), value, 1));
+
+                    if (track.bzf().bwz() != null)
+                    {
+                        string gateway = track.bzf().bwz()[0] ?? string.Empty;
+                        itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource202(), gateway, 1));
+                    }
+
+                    string servers = string.Empty;
+                    if (track.bzf().bxa() != null)
+                    {
+                        foreach (string server in track.bzf().bxa())
+                        {
+                            // The separator is added only after an entry has already been written.
+                            // Null servers contribute an empty string but still trigger a
+                            // separator.
+                            if (!string.IsNullOrEmpty(servers))
+                                servers += StringTable.dia(-934053025);
+                            servers = string.Concat(servers, server ?? string.Empty);
+                        }
+                    }
+
+                    if (!string.IsNullOrEmpty(servers))
+                        itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource201(), servers, 1));
+
+                    string domain = track.bzf().bxm() ?? string.Empty;
+                    // bxn is appended to bxm, with the separator only when both are non-empty.
+                    if (!string.IsNullOrEmpty(track.bzf().bxn()))
+                    {
+                        if (!string.IsNullOrEmpty(domain))
+                            domain += StringTable.dia(-934053025);
+                        domain += track.bzf().bxn();
+                    }
+
+                    if (!string.IsNullOrEmpty(domain))
+                        itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource208(), domain, 1));
+
+                    // A spacer follows each adapter block.
+                    itemList.Items.Insert(index++, new EntryItem(null, null, 0));
+                    found = true;
+                }
+            }
+        }
+
+        // When no adapter passed the filter, the header gets a sub-item text instead of child
+        // entries.
+        if (!found)
+            header.SubItems.Add(LocalizedResources.StringResource206());
+    }
+
+
+    /// <summary>Load remaining data in background</summary>
+    private void LoadDataWorker(object sender, DoWorkEventArgs e)
+    {
+        BackgroundWorker worker = sender as BackgroundWorker;
+        if (worker.CancellationPending == true) { e.Cancel = true; return; }
+
+        // The fetches run in this fixed order, with a cancellation check after each one.
+        // Cancelling skips every later fetch.
+        appState.arp().bwo();
+        if (worker.CancellationPending == true) { e.Cancel = true; return; }
+
+        appState.arq().bgz();
+        if (worker.CancellationPending == true) { e.Cancel = true; return; }
+
+        appState.arr().ic();
+        if (worker.CancellationPending == true) { e.Cancel = true; return; }
+
+        appState.ars().cvu();
+        if (worker.CancellationPending == true) { e.Cancel = true; return; }
+
+        appState.art().bfw();
+        if (worker.CancellationPending == true) { e.Cancel = true; return; }
+
+        appState.arv().ih();
+        if (worker.CancellationPending == true) { e.Cancel = true; return; }
+
+        appState.arw().bhd();
+        if (worker.CancellationPending == true) { e.Cancel = true; }
+    }
+}

@@ -1,0 +1,55 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Management;
+
+internal sealed class WmiItemCache : RepositoryBase<TrackInfo>
+{
+    private List<TrackInfo> items;
+
+	public WmiItemCache(ManagementScope e)
+	{
+		dib = e;
+        this.dic = new ManagementPath(StringTable.dia(-934069490));
+	}
+    public TrackInfo[] GetItems()
+    {
+        // Instances are read once, and later calls reuse the list until LoadItems runs again.
+        if (items == null)
+        {
+            LoadItems();
+        }
+        TrackInfo[] result;
+        // A copy is returned so callers cannot change the cached list.
+        result = items.ToArray();
+        return result;
+    }
+    public void LoadItems()
+    {
+        items = new List<TrackInfo>();
+        ManagementClass managementClass;
+        managementClass = new ManagementClass(dib, dic, null);
+        ManagementObjectCollection instances;
+        instances = managementClass.GetInstances();
+        foreach (ManagementObject current in instances)
+        {
+            TrackInfo item;
+            item = new TrackInfo(current);
+            items.Add(item);
+        }
+    }
+    public TrackInfo FindByName(string e)
+    {
+        TrackInfo[] array = GetItems();
+        for (int i = 0; i < array.Length; i++)
+        {
+            TrackInfo item = array[i];
+            // The null check guards indexing; the first match is returned, and null means none
+            // matched.
+            if (item.bzf().bwx() != null && item.bzf().bwx()[0] == e)
+            {
+                return item;
+            }
+        }
+        return null;
+    }
+}

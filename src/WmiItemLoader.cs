@@ -1,0 +1,50 @@
+using System.Collections.Generic;
+using System.Management;
+
+internal sealed class WmiItemLoader : RepositoryBase<WmiItem>
+{
+	private List<WmiItem> items;
+
+	public WmiItemLoader(ManagementScope scope)
+	{
+		dib = scope;
+		dic = new ManagementPath(StringTable.dia(-934071116));
+	}
+
+	public WmiItem[] GetItems()
+	{
+		if (items != null)
+		{
+			return items.ToArray();
+		}
+		LoadItems();
+		// LoadItems always assigns a new list, so this call never returns null and the null check
+		// in GetFirstItem never fails.
+		return items.ToArray();
+	}
+
+	public void LoadItems()
+	{
+		// Calling this again throws away the cache and queries the machine again.
+		items = new List<WmiItem>();
+		ManagementScope scope = dib;
+		ManagementClass managementClass = new ManagementClass(scope, dic, null);
+		ManagementObjectCollection managementObjectCollection = managementClass.GetInstances();
+		foreach (ManagementObject item in managementObjectCollection)
+		{
+			WmiItem item2 = new WmiItem(item);
+			items.Add(item2);
+		}
+	}
+
+	public WmiItem GetFirstItem()
+	{
+		// Each GetItems call copies the cached list into a new array, so this builds up to three
+		// arrays.
+		if (GetItems() != null && GetItems().Length > 0)
+		{
+			return GetItems()[0];
+		}
+		return null;
+	}
+}
