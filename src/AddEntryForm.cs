@@ -237,7 +237,7 @@ internal sealed class AddEntryForm : System.Windows.Forms.Form
 			{
 				string text = string.Empty;
 				string text2 = DirectoryEntryWrapper.GetDomainFromPath(lookupItem.GetPath());
-				bool flag5 = appState.GetComputerName().ToLower() != text2.ToLower();
+				bool flag5 = appState.GetMachineName().ToLower() != text2.ToLower();
 				if (flag5)
 				{
 					text = string.Format(StringTable.Get(-934054919), text2);
@@ -300,7 +300,7 @@ internal sealed class AddEntryForm : System.Windows.Forms.Form
 			if (!flag2)
 			{
 				string text4 = string.Empty;
-				bool flag3 = appState.GetComputerName().ToLower() != entry.GetDomain().ToLower();
+				bool flag3 = appState.GetMachineName().ToLower() != entry.GetDomain().ToLower();
 				if (flag3)
 				{
 					text4 = string.Format(StringTable.Get(-934054919), entry.GetDomain());
@@ -340,7 +340,7 @@ internal sealed class AddEntryForm : System.Windows.Forms.Form
 		picker.SetScopeTypes(PickerOptions.TargetComputer | PickerOptions.UplevelJoinedDomain | PickerOptions.DownlevelJoinedDomain | PickerOptions.EnterpriseDomain | PickerOptions.GlobalCatalog | PickerOptions.ExternalUplevelDomain | PickerOptions.ExternalDownlevelDomain);
 		picker.SetStartingScopeTypes(PickerOptions.TargetComputer | PickerOptions.UplevelJoinedDomain);
 		picker.SetMultiSelect(true);
-		picker.SetTargetComputer(appState.GetComputerName());
+		picker.SetTargetComputer(appState.GetMachineName());
 		try
 		{
 			bool flag = picker.ShowDialog(this) == System.Windows.Forms.DialogResult.OK;

@@ -22,6 +22,11 @@ internal sealed class CredentialsForm : Form
     private Button cancelButton;
     private Button okButton;
     private Label separatorLabel;
+    private string originalCaption;
+    private string originalUserName;
+    private string originalHostName;
+    private bool domainAccount;
+    private bool domainSelected;
 
     public CredentialsForm()
     {
@@ -108,6 +113,41 @@ internal sealed class CredentialsForm : Form
         logOnlyCheckBox.Checked = logOnly;
     }
 
+    public void SetCaption(string caption)
+    {
+        Text = caption;
+    }
+
+    public void SetOriginalCaption(string caption)
+    {
+        originalCaption = caption;
+    }
+
+    public void SetOriginalUserName(string name)
+    {
+        originalUserName = name;
+    }
+
+    public string GetOriginalHostName()
+    {
+        return originalHostName;
+    }
+
+    public void SetOriginalHostName(string name)
+    {
+        originalHostName = name;
+    }
+
+    public void SetDomainAccount(bool value)
+    {
+        domainAccount = value;
+    }
+
+    public void SetDomainSelected(bool value)
+    {
+        domainSelected = value;
+    }
+
     /// <summary>
     /// Wired to every text box and check box except user and domain, so editing those two never
     /// re-evaluates the OK button.
@@ -143,7 +183,7 @@ internal sealed class CredentialsForm : Form
 
             // All eight values go to the store in one call; if it throws, DialogResult stays unset
             // and the dialog remains open.
-            store.asc().abf(GetHostText(), GetPasswordText(), GetUserText(), GetDomainText(), GetUseCurrentUser(), GetSavePassword(), GetAutoConnect(), GetLogOnly());
+            store.GetDirectory().abf(GetHostText(), GetPasswordText(), GetUserText(), GetDomainText(), GetUseCurrentUser(), GetSavePassword(), GetAutoConnect(), GetLogOnly());
 
             DialogResult = DialogResult.OK;
         }

@@ -9,8 +9,8 @@ internal sealed class InstanceRepository : RepositoryBase<ManagedInstance>
 {
 	public InstanceRepository(ManagementScope scope)
 	{
-		this.dib = scope;
-		this.dic = new ManagementPath(StringTable.dia(-934067926));
+		this.Scope = scope;
+		this.ClassPath = new ManagementPath(StringTable.dia(-934067926));
 	}
 
 	public ManagedInstance[] GetAllInstances()
@@ -35,7 +35,7 @@ internal sealed class InstanceRepository : RepositoryBase<ManagedInstance>
 	public void LoadInstances()
 	{
 		this.instances = new List<ManagedInstance>();
-		foreach (ManagementObject managementObject in new ManagementClass(this.dib, this.dic, null).GetInstances())
+		foreach (ManagementObject managementObject in new ManagementClass(this.Scope, this.ClassPath, null).GetInstances())
 		{
 			ManagedInstance item = new ManagedInstance(managementObject);
 			this.instances.Add(item);

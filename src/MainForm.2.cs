@@ -44,7 +44,7 @@ internal sealed partial class MainForm : Form
     private void ProcessPendingEvents(object sender, EventArgs e)
     {
         System.Windows.Forms.Application.DoEvents();
-        refStatus();
+        RefreshStatus();
     }
 
     public static string GetCurrentFilter()
@@ -447,7 +447,7 @@ internal sealed partial class MainForm : Form
                     btnRestart, btnLogoff, btnSleep,
                     btnLock, btnUnlock, btnPing
                 });
-                LoadProcessList();
+                RefreshProcessList();
                 ShowEmptyHint(lstProcess.Items.Count == 0);
                 break;
 

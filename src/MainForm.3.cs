@@ -8,7 +8,6 @@ using System.Management;
 using System.Runtime.Serialization.Formatters.Soap;
 using System.Windows.Forms;
 
-using ActiveDs;
 using RemoteMaster;
 
 internal sealed partial class MainForm: Form {
@@ -24,14 +23,14 @@ internal sealed partial class MainForm: Form {
             // Entries of any other kind still count toward the total but not toward any category.
             switch (row.cjr().awu()) {
 
-                case StatusKind.ItemError: { errors++; break; }
-                case StatusKind.ItemWarning: { warnings++; break; }
-                case StatusKind.ItemInformation: { infos++; break; }
+                case StatusKind.Error: { errors++; break; }
+                case StatusKind.Warning: { warnings++; break; }
+                case StatusKind.Information: { infos++; break; }
             }
         }
 
-        // The text is also stored in qv, so it can be shown again when this tab regains focus.
-        kp.Text = qv["ErrorStatus"] = String.Format(LocalizedResources.StringResource237(), this.lx.Items.Count, errors, warnings, infos);
+        // The text is also stored in summaryCache, so it can be shown again when this tab regains focus.
+        summaryLabel.Text = summaryCache["ErrorStatus"] = String.Format(LocalizedResources.StringResource237(), this.lx.Items.Count, errors, warnings, infos);
     }
 
     private void LoadHosts () {
@@ -42,11 +41,11 @@ internal sealed partial class MainForm: Form {
             lz.Items.Clear();
             ra.Clear();
 
-            foreach (ComboItem item in qk.asb().clg()) {
+            foreach (ComboItem item in appState.asb().clg()) {
 
                 // Hosts are keyed by bbg(). A duplicate key throws and leaves the list partly
                 // filled.
-                ra.Add(item.bbg(), new HostState(qk.asb().cli(item.bbg())));
+                ra.Add(item.bbg(), new HostState(appState.asb().cli(item.bbg())));
                 lz.Items.Add(item);
             }
 
@@ -85,7 +84,7 @@ internal sealed partial class MainForm: Form {
             state.Index = 0;
 
             // Only users without UpdateSystemLog access get bbc(500) applied before the read.
-            if ( !qk.arn().ajj().dka(AccessControl.AccessLevel.UpdateSystemLog)) { host.bbc(500); }
+            if ( !appState.GetAdministration().GetFirstItem().RequiresAccess(AccessControl.AccessLevel.UpdateSystemLog)) { host.bbc(500); }
             ItemModel[] records = host.bbe();
 
             // This early return still runs finally, so the cursor is restored.
@@ -294,18 +293,18 @@ internal sealed partial class MainForm: Form {
                 case ColumnKind2.Message: { column.Name = "Col-SystemLog-Message"; column.Text = LocalizedResources.StringResource033(); column.Width = 360; break; }
             }
 
-            this.ke.Columns.Add(column);
+            this.lstProcess.Columns.Add(column);
         }
     }
 
     private void RefreshProcessList () {
 
-        this.ke.Items.Clear();
+        this.lstProcess.Items.Clear();
 
-        ThumbnailControl overlay = new ThumbnailControl(this.ke, ThumbnailControl.OutputKind.ItemInformation, LocalizedResources.StringResource231());
+        ThumbnailControl overlay = new ThumbnailControl(this.lstProcess, ThumbnailControl.OutputKind.ItemInformation, LocalizedResources.StringResource231());
 
-        CenterControl(overlay, this.ke);
-        qu.Add("ProcessRefresh", overlay);
+        CenterControl(overlay, this.lstProcess);
+        thumbnailCache.Add("ProcessRefresh", overlay);
         overlay.azx();
 
         // While a refresh is running, a second request is dropped instead of being queued.
@@ -314,19 +313,19 @@ internal sealed partial class MainForm: Form {
 
     private void UpdateProcessButtons () {
 
-        oq.Enabled = os.Enabled = this.ke.SelectedItems.Count != 0;
+        oq.Enabled = os.Enabled = this.lstProcess.SelectedItems.Count != 0;
     }
 
     private void ShowProcesses (ScanResult result, bool fullRefresh) {
 
         if (result == null) { return; }
-        if (fullRefresh) { this.ke.BeginUpdate(); this.ke.Items.Clear(); }
+        if (fullRefresh) { this.lstProcess.BeginUpdate(); this.lstProcess.Items.Clear(); }
 
         // Highlighting works as mark-and-sweep. Rows left unmarked by the previous pass, which
         // were shown red as ended, are dropped now. Every remaining flag is then cleared, so each
         // process in this result can mark its row again.
-        foreach (ProcessListItem item in ke.Items) { if ( !item.IsHighlighted()) ke.Items.Remove(item); }
-        foreach (ProcessListItem item in ke.Items) { item.SetHighlighted(false); }
+        foreach (ProcessListItem item in lstProcess.Items) { if ( !item.IsHighlighted()) lstProcess.Items.Remove(item); }
+        foreach (ProcessListItem item in lstProcess.Items) { item.SetHighlighted(false); }
 
         for (int index = 0; index < result.aqb().Length; index++) {
 
@@ -352,18 +351,18 @@ internal sealed partial class MainForm: Form {
                 // On a full refresh every row is new, so only incremental refreshes paint
                 // additions lime.
                 if ( !fullRefresh) { added.BackColor = Color.Lime; }
-                ke.Items.Add(added);
+                lstProcess.Items.Add(added);
             }
         }
 
         // Rows still unmarked after the result is applied belong to ended processes. They show red
         // for one cycle and are removed on the next call.
-        foreach (ProcessListItem item in ke.Items) { if ( !item.IsHighlighted()) item.BackColor = Color.Red; }
+        foreach (ProcessListItem item in lstProcess.Items) { if ( !item.IsHighlighted()) item.BackColor = Color.Red; }
 
-        if (fullRefresh) { ke.EndUpdate(); }
+        if (fullRefresh) { lstProcess.EndUpdate(); }
 
         UpdateProcessButtons();
-        if (kb.SelectedTab == kc) kp.Text = qv["ProcessDataStatus"] = String.Format(LocalizedResources.StringResource239(), ke.Items.Count);
+        if (tabs.SelectedTab == tabStatus) summaryLabel.Text = summaryCache["ProcessDataStatus"] = String.Format(LocalizedResources.StringResource239(), lstProcess.Items.Count);
     }
 
     /// <summary>
@@ -404,7 +403,7 @@ internal sealed partial class MainForm: Form {
 
         // This is a linear scan, so matching a whole result costs the number of rows times the
         // number of processes.
-        foreach (ProcessListItem item in ke.Items) { if (item.GetRecord().asq() == processId) { return item; } }
+        foreach (ProcessListItem item in lstProcess.Items) { if (item.GetRecord().asq() == processId) { return item; } }
         return null;
     }
 
@@ -415,18 +414,18 @@ internal sealed partial class MainForm: Form {
     private void OnProcessWorkerDoWork (object sender, DoWorkEventArgs e) {
 
         e.Result = e.Argument;
-        qk.aro().aqc();
-        qx = qk.aro();
+        appState.aro().aqc();
+        qx = appState.aro();
     }
 
     private void OnProcessMenuOpening (object sender, CancelEventArgs e) {
 
-        kg.Enabled = kw.Enabled = this.ke.SelectedItems.Count != 0;
+        kg.Enabled = kw.Enabled = this.lstProcess.SelectedItems.Count != 0;
 
-        if (ke.SelectedItems.Count != 0) {
+        if (lstProcess.SelectedItems.Count != 0) {
 
             ContextMenuStrip menu = (ContextMenuStrip) sender;
-            ProcessListItem item = (ProcessListItem) ke.SelectedItems[0];
+            ProcessListItem item = (ProcessListItem) lstProcess.SelectedItems[0];
 
             // For process id 0 the menu is cancelled, not opened.
             if (item.GetRecord().asq() == 0) { e.Cancel = true; }
@@ -442,26 +441,26 @@ internal sealed partial class MainForm: Form {
 
     private void OnChangePriorityClick (object sender, EventArgs e) {
 
-        if (this.ke.SelectedItems.Count == 0) { return; }
+        if (this.lstProcess.SelectedItems.Count == 0) { return; }
 
-        if (qk.arn().ajj().dka(AccessControl.AccessLevel.ChangeProcess)) {
+        if (appState.GetAdministration().GetFirstItem().RequiresAccess(AccessControl.AccessLevel.ChangeProcess)) {
 
             ToolStripMenuItem menuItem = (ToolStripMenuItem) sender;
-            ProcessListItem item = (ProcessListItem) ke.SelectedItems[0];
+            ProcessListItem item = (ProcessListItem) lstProcess.SelectedItems[0];
             // After Replace, the remainder must exactly match a PriorityClass member name.
             // Enum.Parse runs outside the try, so a mismatch is thrown from this handler.
             PriorityClass priority = (PriorityClass) Enum.Parse(typeof(PriorityClass), menuItem.Name.Substring(4).Replace("-Miw-AllProcessList-MenuStrip-ChangePriority-Pri-", String.Empty));
 
             try { item.GetRecord().atz(priority); } catch (Exception ex) { ShowError(ex); }
 
-        } else { MessageBox.Show(this, String.Format(LocalizedResources.StringResource230(), qk.arn().ajj().djs()), LocalizedResources.StringResource009(), MessageBoxButtons.OK, MessageBoxIcon.Information); }
+        } else { MessageBox.Show(this, String.Format(LocalizedResources.StringResource230(), appState.GetAdministration().GetFirstItem().GetProductName()), LocalizedResources.StringResource009(), MessageBoxButtons.OK, MessageBoxIcon.Information); }
     }
 
     private void OnEndProcessClick (object sender, EventArgs e) {
 
-        if (this.ke.SelectedItems.Count == 0) { return; }
+        if (this.lstProcess.SelectedItems.Count == 0) { return; }
 
-        ProcessListItem item = (ProcessListItem) ke.SelectedItems[0];
+        ProcessListItem item = (ProcessListItem) lstProcess.SelectedItems[0];
 
         try {
 
@@ -487,24 +486,24 @@ internal sealed partial class MainForm: Form {
 
     private sealed class ErrorInfo {
 
-        public string Key;
-        public bool Notify;
+        public string Message;
+        public bool AccessDenied;
         public MainForm Owner;
 
-        public void ApplyValue () { Owner.ShowMessage( Key, Notify ); }
+        public void Show () { Owner.ShowMessage( Message, AccessDenied ); }
     }
 
     private sealed class ReconnectInfo {
 
-        public string Detail;
+        public string MachineName;
         public MainForm Owner;
 
-        public void ShowError () {
+        public void Show () {
 
             // qx is cleared before the message blocks, so nothing uses the old data while the
             // dialog is open.
             Owner.qx = null;
-            MessageBox.Show(Owner, String.Format(LocalizedResources.StringResource225(), Detail), LocalizedResources.StringResource013(), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+            MessageBox.Show(Owner, String.Format(LocalizedResources.StringResource225(), MachineName), LocalizedResources.StringResource013(), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
         }
     }
 

@@ -9,30 +9,30 @@ internal sealed partial class MainForm : Form
     {
         PropertiesDialog dialog = new PropertiesDialog();
         dialog.Owner = this;
-        dialog.cmb(appState.arn().ajj().dih());
+        dialog.SetInputText(appState.GetAdministration().GetFirstItem().GetLogonName());
 
-        // The three states of cqf decide the dialog contents. true shows cqg, with the address
-        // built from cpv and cqg in lower case. false shows cqh with cpv as is. null shows only
-        // cpv and calls cmj.
-        if (appState.arm().cgm().cqf().HasValue)
+        // The three states of GetIsDomain decide the dialog contents. true shows cqg, with the address
+        // built from GetFqdn and GetLogin in lower case. false shows GetHostName with GetFqdn as is. null shows only
+        // GetFqdn and calls ResetDisplay.
+        if (appState.GetServiceAccounts().GetFirstInstance().GetIsDomain().HasValue)
         {
-            if (appState.arm().cgm().cqf().Value)
+            if (appState.GetServiceAccounts().GetFirstInstance().GetIsDomain().Value)
             {
-                dialog.cmf(LocalizedResources.StringResource076() + StringTable.dia(-934054628));
-                dialog.cmh(appState.arm().cgm().cqg());
-                dialog.cmd(string.Format(StringTable.dia(-934054492), appState.arm().cgm().cpv(), appState.arm().cgm().cqg()).ToLower());
+                dialog.SetSourceText(LocalizedResources.StringResource076() + StringTable.dia(-934054628));
+                dialog.SetTargetText(appState.GetServiceAccounts().GetFirstInstance().GetLogin());
+                dialog.SetNameValue(string.Format(StringTable.dia(-934054492), appState.GetServiceAccounts().GetFirstInstance().GetFqdn(), appState.GetServiceAccounts().GetFirstInstance().GetLogin()).ToLower());
             }
             else
             {
-                dialog.cmf(LocalizedResources.StringResource384() + StringTable.dia(-934054628));
-                dialog.cmh(appState.arm().cgm().cqh());
-                dialog.cmd(appState.arm().cgm().cpv());
+                dialog.SetSourceText(LocalizedResources.StringResource384() + StringTable.dia(-934054628));
+                dialog.SetTargetText(appState.GetServiceAccounts().GetFirstInstance().GetHostName());
+                dialog.SetNameValue(appState.GetServiceAccounts().GetFirstInstance().GetFqdn());
             }
         }
         else
         {
-            dialog.cmd(appState.arm().cgm().cpv());
-            dialog.cmj();
+            dialog.SetNameValue(appState.GetServiceAccounts().GetFirstInstance().GetFqdn());
+            dialog.ResetDisplay();
         }
 
         try
@@ -44,7 +44,7 @@ internal sealed partial class MainForm : Form
             if (dialog.DialogResult == DialogResult.OK && appState.arj() && MessageBox.Show(this, LocalizedResources.StringResource304(), LocalizedResources.StringResource010(), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
             {
                 // The Reconnect setting is stored before ark(false) and rr() run.
-                appState.arn().ajj().djw(SettingKey.Reconnect, true);
+                appState.GetAdministration().GetFirstItem().djw(SettingKey.Reconnect, true);
                 appState.ark(false);
                 rr();
             }
@@ -137,10 +137,10 @@ internal sealed partial class MainForm : Form
             // never interrupted; its result is just not shown.
             if (worker.CancellationPending == true) { args.Cancel = true; return; }
 
-            appState.arm().cgn();
+            appState.GetServiceAccounts().LoadInstances();
             if (worker.CancellationPending == true) { args.Cancel = true; return; }
 
-            appState.arn().aji();
+            appState.GetAdministration().LoadItems();
             if (worker.CancellationPending == true) { args.Cancel = true; }
         });
 
@@ -245,7 +245,7 @@ internal sealed partial class MainForm : Form
     {
         // This returns only when both sources are null. The code below reads both of them without
         // further null checks.
-        if (appState.arm().cgm() == null && appState.arn().ajj() == null) return;
+        if (appState.GetServiceAccounts().GetFirstInstance() == null && appState.GetAdministration().GetFirstItem() == null) return;
 
         EntryItem header = (EntryItem)itemList.Items[StringTable.dia(-934054836)];
         header.ImageIndex = 0;
@@ -257,61 +257,61 @@ internal sealed partial class MainForm : Form
         // written here.
         var index = header.Index + 1;
 
-        if (!string.IsNullOrEmpty(appState.arm().cgm().cpv()))
+        if (!string.IsNullOrEmpty(appState.GetServiceAccounts().GetFirstInstance().GetFqdn()))
         {
-            string name = appState.arm().cgm().cpv();
-            if (!string.IsNullOrEmpty(appState.arn().ajj().dih()))
-                name += string.Format(StringTable.dia(-934054761), appState.arn().ajj().dih());
+            string name = appState.GetServiceAccounts().GetFirstInstance().GetFqdn();
+            if (!string.IsNullOrEmpty(appState.GetAdministration().GetFirstItem().GetLogonName()))
+                name += string.Format(StringTable.dia(-934054761), appState.GetAdministration().GetFirstItem().GetLogonName());
 
-            // cqf is a three-state flag. true and false pick different labels and values, and null
+            // GetIsDomain is a three-state flag. true and false pick different labels and values, and null
             // adds nothing.
-            if (appState.arm().cgm().cqf().HasValue)
+            if (appState.GetServiceAccounts().GetFirstInstance().GetIsDomain().HasValue)
             {
-                if (appState.arm().cgm().cqf().Value)
-                    name += string.Format(StringTable.dia(-934054760), LocalizedResources.StringResource076(), appState.arm().cgm().cqg());
+                if (appState.GetServiceAccounts().GetFirstInstance().GetIsDomain().Value)
+                    name += string.Format(StringTable.dia(-934054760), LocalizedResources.StringResource076(), appState.GetServiceAccounts().GetFirstInstance().GetLogin());
                 else
-                    name += string.Format(StringTable.dia(-934054760), LocalizedResources.StringResource384(), appState.arm().cgm().cqh());
+                    name += string.Format(StringTable.dia(-934054760), LocalizedResources.StringResource384(), appState.GetServiceAccounts().GetFirstInstance().GetHostName());
             }
 
-            if (appState.arn().ajj().djb().HasValue)
-                name += string.Format(StringTable.dia(-934054760), LocalizedResources.StringResource179(), appState.arn().ajj().djb().ToString());
+            if (appState.GetAdministration().GetFirstItem().djb().HasValue)
+                name += string.Format(StringTable.dia(-934054760), LocalizedResources.StringResource179(), appState.GetAdministration().GetFirstItem().djb().ToString());
 
             itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource171(), name, 2));
         }
 
-        if (!string.IsNullOrEmpty(appState.arm().cgm().cqd()))
-            itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource170(), appState.arm().cgm().cqd(), 2));
+        if (!string.IsNullOrEmpty(appState.GetServiceAccounts().GetFirstInstance().cqd()))
+            itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource170(), appState.GetServiceAccounts().GetFirstInstance().cqd(), 2));
 
         string system = null;
-        if (!string.IsNullOrEmpty(appState.arn().ajj().dig()))
+        if (!string.IsNullOrEmpty(appState.GetAdministration().GetFirstItem().dig()))
         {
-            system = appState.arn().ajj().dig();
-            if (!string.IsNullOrEmpty(appState.arn().ajj().dij()))
-                system += string.Format(StringTable.dia(-934054743), LocalizedResources.StringResource180(), appState.arn().ajj().dij());
-            if (!string.IsNullOrEmpty(appState.arn().ajj().diu()))
-                system += string.Format(StringTable.dia(-934054727), appState.arn().ajj().diu());
-            if (appState.arn().ajj().dim() != null)
-                system += string.Format(StringTable.dia(-934054761), appState.arn().ajj().dim().ThreeLetterWindowsLanguageName);
+            system = appState.GetAdministration().GetFirstItem().dig();
+            if (!string.IsNullOrEmpty(appState.GetAdministration().GetFirstItem().dij()))
+                system += string.Format(StringTable.dia(-934054743), LocalizedResources.StringResource180(), appState.GetAdministration().GetFirstItem().dij());
+            if (!string.IsNullOrEmpty(appState.GetAdministration().GetFirstItem().diu()))
+                system += string.Format(StringTable.dia(-934054727), appState.GetAdministration().GetFirstItem().diu());
+            if (appState.GetAdministration().GetFirstItem().dim() != null)
+                system += string.Format(StringTable.dia(-934054761), appState.GetAdministration().GetFirstItem().dim().ThreeLetterWindowsLanguageName);
 
             itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource178(), system, 3));
         }
 
-        if (appState.arn().ajj().dja().HasValue)
+        if (appState.GetAdministration().GetFirstItem().dja().HasValue)
         {
-            string version = string.Format(StringTable.dia(-934054707), LocalizedResources.StringResource173(), appState.arn().ajj().dja().ToString());
-            if (!string.IsNullOrEmpty(appState.arn().ajj().djo()))
-                version += string.Format(StringTable.dia(-934054760), LocalizedResources.StringResource174(), appState.arn().ajj().djo());
+            string version = string.Format(StringTable.dia(-934054707), LocalizedResources.StringResource173(), appState.GetAdministration().GetFirstItem().dja().ToString());
+            if (!string.IsNullOrEmpty(appState.GetAdministration().GetFirstItem().djo()))
+                version += string.Format(StringTable.dia(-934054760), LocalizedResources.StringResource174(), appState.GetAdministration().GetFirstItem().djo());
 
             itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource172(), version, 3));
         }
 
-        if (!string.IsNullOrEmpty(appState.arn().ajj().diz()))
+        if (!string.IsNullOrEmpty(appState.GetAdministration().GetFirstItem().diz()))
         {
-            string build = string.Format(StringTable.dia(-934054707), LocalizedResources.StringResource177(), appState.arn().ajj().diz());
+            string build = string.Format(StringTable.dia(-934054707), LocalizedResources.StringResource177(), appState.GetAdministration().GetFirstItem().diz());
             itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource175(), build, 3));
         }
 
-        string summary = string.Format(StringTable.dia(-934054692), appState.are().ToUpperInvariant(), appState.arn().ajj().dih(), system);
+        string summary = string.Format(StringTable.dia(-934054692), appState.GetMachineName().ToUpperInvariant(), appState.GetAdministration().GetFirstItem().GetLogonName(), system);
         // The text is cached under the same key as the tab name that triggers ReloadAll in
         // RunTabAction.
         summaryLabel.Text = summaryCache[StringTable.dia(-934055865)] = summary.Replace(StringTable.dia(-934054666), string.Empty);
@@ -334,21 +334,21 @@ internal sealed partial class MainForm : Form
             itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource184(), text, 24));
         }
 
-        if (appState.arp().bwn() != null)
+        if (appState.arp().GetAllInstances() != null)
         {
             var value = string.Empty;
-            var count = appState.arp().bwn().Length;
+            var count = appState.arp().GetAllInstances().Length;
             // The count prefix appears only when there is more than one element. Only the first
             // element's text is shown.
             if (count > 1) value += string.Format(StringTable.dia(-934053106), count);
-            value += appState.arp().bwn()[0].axg();
+            value += appState.arp().GetAllInstances()[0].axg();
             itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource186(), value, 5));
         }
 
-        if (appState.arm().cgm().cqc().HasValue)
+        if (appState.GetServiceAccounts().GetFirstInstance().cqc().HasValue)
         {
             // Bytes are divided by 1048576 (2^20); for example, 4294967296 becomes 4096.
-            var value = string.Format(StringTable.dia(-934053102), appState.arm().cgm().cqc() / 1048576.0, LocalizedResources.StringResource061());
+            var value = string.Format(StringTable.dia(-934053102), appState.GetServiceAccounts().GetFirstInstance().cqc() / 1048576.0, LocalizedResources.StringResource061());
             itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource183(), value, 6));
         }
 
@@ -367,9 +367,9 @@ internal sealed partial class MainForm : Form
             itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource187(), value, 8));
         }
 
-        if (appState.arw().bhc() != null)
+        if (appState.arw().GetItems() != null)
         {
-            foreach (TrackInfo track in appState.arw().bhc())
+            foreach (TrackInfo track in appState.arw().GetItems())
             {
                 if (track.bzf().bxb().HasValue)
                 {
@@ -395,7 +395,7 @@ internal sealed partial class MainForm : Form
 
                 var group = string.Empty;
                 foreach (TagGroup tagGroup in release.baa())
-                    foreach (TextPart part in tagGroup.afu())
+                    foreach (TextPart part in tagGroup.GetRelatedEntries())
                     {
                         // Parts from all tag groups are joined into one string with the separator
                         // placed only between them.
@@ -507,7 +507,7 @@ internal sealed partial class MainForm : Form
     /// <summary>Show network adapter items in ListView</summary>
     private void ShowStreams()
     {
-        if (appState.arw().bhc() == null) return;
+        if (appState.arw().GetItems() == null) return;
 
         EntryItem header = (EntryItem)itemList.Items[StringTable.dia(-934054791)];
         header.ImageIndex = 20;
@@ -516,7 +516,7 @@ internal sealed partial class MainForm : Form
         header.Text = header.Text.Remove(header.Text.Length - 3);
         bool found = false;
 
-        foreach (TrackInfo track in appState.arw().bhc())
+        foreach (TrackInfo track in appState.arw().GetItems())
         {
             if (track.bzf().bxb().HasValue)
             {
@@ -597,7 +597,7 @@ internal sealed partial class MainForm : Form
 
         // The fetches run in this fixed order, with a cancellation check after each one.
         // Cancelling skips every later fetch.
-        appState.arp().bwo();
+        appState.arp().LoadInstances();
         if (worker.CancellationPending == true) { e.Cancel = true; return; }
 
         appState.arq().bgz();
@@ -615,7 +615,7 @@ internal sealed partial class MainForm : Form
         appState.arv().ih();
         if (worker.CancellationPending == true) { e.Cancel = true; return; }
 
-        appState.arw().bhd();
+        appState.arw().LoadItems();
         if (worker.CancellationPending == true) { e.Cancel = true; }
     }
 }

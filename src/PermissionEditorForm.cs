@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Management;
 using System.Windows.Forms;
+using RemoteMaster;
 
 /// <summary>
 /// Dialog for creating a share or, when read-only is set, editing an existing one; the access list
@@ -158,12 +159,12 @@ internal sealed class PermissionEditorForm : Form
   {
     this.aclSource = value;
     AppState store = ((MainForm)this.Owner).GetStore();
-    foreach (AccessRule current in this.aclSource.cbr())
+    foreach (AccessRule current in this.aclSource.GetDacl())
     {
-      AccountInfo account = AccountLookup.abq(current.bei().beo, store.are());
+      AccountInfo account = AccountLookup.FindAccount(current.GetTrustee().Sid, store.GetMachineName());
       // An unresolved account leaves the text empty instead of failing, so the entry is still
       // listed.
-      string text = (account != null) ? account.ajf.ToString() : string.Empty;
+      string text = (account != null) ? account.DomainName.ToString() : string.Empty;
       this.entries.Add(new AccessEntry(current, text));
     }
     this.entries.Sort();
@@ -194,7 +195,7 @@ internal sealed class PermissionEditorForm : Form
     // with.
     if (this.objectInfo.adu() != null)
     {
-      this.SetAclSource(this.objectInfo.adu().adr());
+      this.SetAclSource(this.objectInfo.adu().GetObjectBatch());
       return;
     }
     this.AddDefaultEntry();
@@ -281,7 +282,7 @@ internal sealed class PermissionEditorForm : Form
     foreach (ListViewItem listViewItem in this.entriesListView.Items)
     {
       AccessEntry entry = listViewItem.Tag as AccessEntry;
-      if (entry.cgf == 0)
+      if (entry.Mask == 0)
       {
         listViewItem.Remove();
         this.entries.Remove(entry);
@@ -305,15 +306,15 @@ internal sealed class PermissionEditorForm : Form
     {
       ManagementClass managementClass = new ManagementClass(StringTable.dia(-934063299));
       ManagementObject managementObject = managementClass.CreateInstance();
-      managementObject[StringTable.dia(-934063287)] = current.cfz;
-      managementObject[StringTable.dia(-934063270)] = current.cga;
-      managementObject[StringTable.dia(-934063263)] = current.cgb;
-      managementObject[StringTable.dia(-934063241)] = current.cgc;
-      managementObject[StringTable.dia(-934063225)] = current.cgd;
+      managementObject[StringTable.dia(-934063287)] = current.Domain;
+      managementObject[StringTable.dia(-934063270)] = current.Name;
+      managementObject[StringTable.dia(-934063263)] = current.Sid;
+      managementObject[StringTable.dia(-934063241)] = current.SidLength;
+      managementObject[StringTable.dia(-934063225)] = current.SidString;
       ManagementClass managementClass2 = new ManagementClass(StringTable.dia(-934063209));
       ManagementObject managementObject2 = managementClass2.CreateInstance();
-      managementObject2[StringTable.dia(-934063193)] = current.cgf;
-      managementObject2[StringTable.dia(-934063180)] = current.cge;
+      managementObject2[StringTable.dia(-934063193)] = current.Mask;
+      managementObject2[StringTable.dia(-934063180)] = current.AceType;
       managementObject2[StringTable.dia(-934063162)] = managementObject;
       // The per-entry flags value is always written as 0 here.
       managementObject2[StringTable.dia(-934063160)] = 0;
@@ -323,8 +324,8 @@ internal sealed class PermissionEditorForm : Form
     ManagementObject managementObject3 = managementClass3.CreateInstance();
     managementObject3[StringTable.dia(-934063564)] = list.ToArray();
     ManagedObjectHolder holder = new ManagedObjectHolder(managementObject3);
-    mainForm.GetStore().ary().ayi(this.GetOwner(), this.GetName(), DeviceClass.DiskDrive, num, this.GetLocation(), holder);
-    mainForm.GetStore().ary().ayg();
+    mainForm.GetStore().GetShares().ayi(this.GetOwner(), this.GetName(), DeviceClass.DiskDrive, num, this.GetLocation(), holder);
+    mainForm.GetStore().GetShares().ayg();
     mainForm.ri(this.GetName());
   }
 
@@ -375,25 +376,25 @@ internal sealed class PermissionEditorForm : Form
       {
         ManagementClass managementClass = new ManagementClass(StringTable.dia(-934063299));
         ManagementObject managementObject = managementClass.CreateInstance();
-        managementObject[StringTable.dia(-934063287)] = current.cfz;
-        managementObject[StringTable.dia(-934063270)] = current.cga;
-        managementObject[StringTable.dia(-934063263)] = current.cgb;
-        managementObject[StringTable.dia(-934063241)] = current.cgc;
-        managementObject[StringTable.dia(-934063225)] = current.cgd;
+        managementObject[StringTable.dia(-934063287)] = current.Domain;
+        managementObject[StringTable.dia(-934063270)] = current.Name;
+        managementObject[StringTable.dia(-934063263)] = current.Sid;
+        managementObject[StringTable.dia(-934063241)] = current.SidLength;
+        managementObject[StringTable.dia(-934063225)] = current.SidString;
         ManagementClass managementClass2 = new ManagementClass(StringTable.dia(-934063209));
         ManagementObject managementObject2 = managementClass2.CreateInstance();
-        managementObject2[StringTable.dia(-934063193)] = current.cgf;
-        managementObject2[StringTable.dia(-934063180)] = current.cge;
+        managementObject2[StringTable.dia(-934063193)] = current.Mask;
+        managementObject2[StringTable.dia(-934063180)] = current.AceType;
         managementObject2[StringTable.dia(-934063162)] = managementObject;
         managementObject2[StringTable.dia(-934063160)] = 0;
         list.Add(managementObject2);
       }
       ManagementClass managementClass3 = new ManagementClass(StringTable.dia(-934063141));
       ManagementObject managementObject3 = managementClass3.CreateInstance();
-      managementObject3[StringTable.dia(-934063110)] = this.objectInfo.adu().adq()[StringTable.dia(-934063110)];
-      managementObject3[StringTable.dia(-934063607)] = this.objectInfo.adu().adq()[StringTable.dia(-934063607)];
-      managementObject3[StringTable.dia(-934063587)] = this.objectInfo.adu().adq()[StringTable.dia(-934063587)];
-      managementObject3[StringTable.dia(-934063583)] = this.objectInfo.adu().adq()[StringTable.dia(-934063583)];
+      managementObject3[StringTable.dia(-934063110)] = this.objectInfo.adu().GetManagementObject()[StringTable.dia(-934063110)];
+      managementObject3[StringTable.dia(-934063607)] = this.objectInfo.adu().GetManagementObject()[StringTable.dia(-934063607)];
+      managementObject3[StringTable.dia(-934063587)] = this.objectInfo.adu().GetManagementObject()[StringTable.dia(-934063587)];
+      managementObject3[StringTable.dia(-934063583)] = this.objectInfo.adu().GetManagementObject()[StringTable.dia(-934063583)];
       managementObject3[StringTable.dia(-934063564)] = list.ToArray();
       holder = new ManagedObjectHolder(managementObject3);
     }
@@ -405,7 +406,7 @@ internal sealed class PermissionEditorForm : Form
       this.permissionsForm.Dispose();
       this.permissionsForm = null;
     }
-    mainForm.GetStore().ary().ayg();
+    mainForm.GetStore().GetShares().ayg();
     mainForm.rh();
   }
 
@@ -419,10 +420,10 @@ internal sealed class PermissionEditorForm : Form
   {
     AppState store = ((MainForm)this.Owner).GetStore();
     ListViewItem listViewItem = new ListViewItem();
-    if (!string.IsNullOrEmpty(entry.cfz) && string.Compare(entry.cfz, store.are(), true) != 0)
+    if (!string.IsNullOrEmpty(entry.Domain) && string.Compare(entry.Domain, store.GetMachineName(), true) != 0)
     {
-      listViewItem.Text = string.Format(StringTable.dia(-934063557), entry.cfz, entry.cga);
-      if (entry.cga.EndsWith(StringTable.dia(-934055357)))
+      listViewItem.Text = string.Format(StringTable.dia(-934063557), entry.Domain, entry.Name);
+      if (entry.Name.EndsWith(StringTable.dia(-934055357)))
       {
         listViewItem.ImageIndex = 5;
       }
@@ -440,8 +441,8 @@ internal sealed class PermissionEditorForm : Form
     }
     else
     {
-      listViewItem.Text = entry.cga;
-      if (entry.cga.EndsWith(StringTable.dia(-934055357)))
+      listViewItem.Text = entry.Name;
+      if (entry.Name.EndsWith(StringTable.dia(-934055357)))
       {
         listViewItem.ImageIndex = 5;
       }
@@ -458,7 +459,7 @@ internal sealed class PermissionEditorForm : Form
       }
     }
     listViewItem.Tag = entry;
-    int num = this.FindEntryIndex(entry.cgd);
+    int num = this.FindEntryIndex(entry.SidString);
     if (num != -1)
     {
       this.entriesListView.Items[num].Selected = true;
@@ -547,7 +548,7 @@ internal sealed class PermissionEditorForm : Form
     {
       this.Cursor = Cursors.WaitCursor;
       this.UpdateShare();
-      mainForm.GetStore().ary().ayg();
+      mainForm.GetStore().GetShares().ayg();
       mainForm.rh();
       this.applyButton.Enabled = false;
     }
@@ -713,55 +714,55 @@ internal sealed class PermissionEditorForm : Form
       bool flag = false;
       if (this.allowFullCheckBox.Checked)
       {
-        entry.cge = AccessRule.AceAccessType.AccessAllowed;
-        entry.cgf = AccessRule.AccessMask.GENERIC_FULL;
+        entry.AceType = AccessRule.AceAccessType.AccessAllowed;
+        entry.Mask = AccessRule.AccessMask.GENERIC_FULL;
         flag = true;
       }
       else
       {
         if (this.allowChangeCheckBox.Checked)
         {
-          entry.cge = AccessRule.AceAccessType.AccessAllowed;
-          entry.cgf = AccessRule.AccessMask.GENERIC_MODIFY;
+          entry.AceType = AccessRule.AceAccessType.AccessAllowed;
+          entry.Mask = AccessRule.AccessMask.GENERIC_MODIFY;
           flag = true;
         }
         else
         {
           if (this.allowReadCheckBox.Checked)
           {
-            entry.cge = AccessRule.AceAccessType.AccessAllowed;
-            entry.cgf = AccessRule.AccessMask.GENERIC_READ;
+            entry.AceType = AccessRule.AceAccessType.AccessAllowed;
+            entry.Mask = AccessRule.AccessMask.GENERIC_READ;
             flag = true;
           }
         }
       }
       if (this.denyFullCheckBox.Checked)
       {
-        entry.cge = AccessRule.AceAccessType.AccessDenied;
-        entry.cgf = AccessRule.AccessMask.GENERIC_FULL;
+        entry.AceType = AccessRule.AceAccessType.AccessDenied;
+        entry.Mask = AccessRule.AccessMask.GENERIC_FULL;
         flag = true;
       }
       else
       {
         if (this.denyChangeCheckBox.Checked)
         {
-          entry.cge = AccessRule.AceAccessType.AccessDenied;
-          entry.cgf = AccessRule.AccessMask.GENERIC_MODIFY;
+          entry.AceType = AccessRule.AceAccessType.AccessDenied;
+          entry.Mask = AccessRule.AccessMask.GENERIC_MODIFY;
           flag = true;
         }
         else
         {
           if (this.denyReadCheckBox.Checked)
           {
-            entry.cge = AccessRule.AceAccessType.AccessDenied;
-            entry.cgf = AccessRule.AccessMask.GENERIC_READ;
+            entry.AceType = AccessRule.AceAccessType.AccessDenied;
+            entry.Mask = AccessRule.AccessMask.GENERIC_READ;
             flag = true;
           }
         }
       }
       if (!flag)
       {
-        entry.cgf = 0;
+        entry.Mask = 0;
       }
     }
   }
@@ -794,7 +795,7 @@ internal sealed class PermissionEditorForm : Form
   {
     foreach (ListViewItem listViewItem in this.entriesListView.Items)
     {
-      if ((listViewItem.Tag as AccessEntry).cgd == key)
+      if ((listViewItem.Tag as AccessEntry).SidString == key)
       {
         return listViewItem.Index;
       }
@@ -953,45 +954,45 @@ internal sealed class PermissionEditorForm : Form
       {
         this.permissionsPanel.Enabled = true;
         AccessEntry entry = this.entriesListView.SelectedItems[0].Tag as AccessEntry;
-        switch (entry.cgf)
+        switch (entry.Mask)
         {
         case AccessRule.AccessMask.GENERIC_MODIFY:
-          if (entry.cge == AccessRule.AceAccessType.AccessAllowed)
+          if (entry.AceType == AccessRule.AceAccessType.AccessAllowed)
           {
             this.allowChangeCheckBox.Checked = true;
           }
-          else if (entry.cge == AccessRule.AceAccessType.AccessDenied)
+          else if (entry.AceType == AccessRule.AceAccessType.AccessDenied)
           {
             this.denyChangeCheckBox.Checked = true;
           }
           break;
         case AccessRule.AccessMask.GENERIC_READ:
-          if (entry.cge == AccessRule.AceAccessType.AccessAllowed)
+          if (entry.AceType == AccessRule.AceAccessType.AccessAllowed)
           {
             this.allowReadCheckBox.Checked = true;
           }
-          else if (entry.cge == AccessRule.AceAccessType.AccessDenied)
+          else if (entry.AceType == AccessRule.AceAccessType.AccessDenied)
           {
             this.denyReadCheckBox.Checked = true;
           }
           break;
         case AccessRule.AccessMask.GENERIC_FULL:
-          if (entry.cge == AccessRule.AceAccessType.AccessAllowed)
+          if (entry.AceType == AccessRule.AceAccessType.AccessAllowed)
           {
             this.allowFullCheckBox.Checked = true;
           }
-          else if (entry.cge == AccessRule.AceAccessType.AccessDenied)
+          else if (entry.AceType == AccessRule.AceAccessType.AccessDenied)
           {
             this.denyFullCheckBox.Checked = true;
           }
           break;
         default:
-          if (entry.cge == AccessRule.AceAccessType.AccessAllowed)
+          if (entry.AceType == AccessRule.AceAccessType.AccessAllowed)
           {
             this.ClearDenyChecks();
             this.SetAllowIndeterminate();
           }
-          else if (entry.cge == AccessRule.AceAccessType.AccessDenied)
+          else if (entry.AceType == AccessRule.AceAccessType.AccessDenied)
           {
             this.ClearAllowChecks();
             this.SetDenyIndeterminate();
@@ -1070,34 +1071,34 @@ internal sealed class PermissionEditorForm : Form
       MainForm mainForm = (MainForm)this.Owner;
       AppState store = mainForm.GetStore();
       ObjectPickerDialog picker = new ObjectPickerDialog();
-      picker.acr((PickerFlag)39);
-      picker.act((PickerFlag)51);
-      picker.acx((PickerFlag)51);
-      picker.acp((PickerOptions)127);
+      picker.SetUplevelFilter((PickerFlag)39);
+      picker.SetNativeModeFilter((PickerFlag)51);
+      picker.SetDownlevelFilter((PickerFlag)51);
+      picker.SetScopeTypes((PickerOptions)127);
       bool flag = false;
-      if (store.arm().cgl()[0].cqf().HasValue)
+      if (store.GetServiceAccounts().GetAllInstances()[0].GetIsDomain().HasValue)
       {
-        flag = store.arm().cgl()[0].cqf().Value;
+        flag = store.GetServiceAccounts().GetAllInstances()[0].GetIsDomain().Value;
       }
-      picker.acv((PickerOptions)(flag ? 2 : 1));
-      picker.acz(true);
-      picker.adg(store.are().ToUpper());
+      picker.SetStartingScopeTypes((PickerOptions)(flag ? 2 : 1));
+      picker.SetMultiSelect(true);
+      picker.SetTargetComputer(store.GetMachineName().ToUpper());
       try
       {
         if (picker.ShowDialog(this) == DialogResult.OK)
         {
-          LookupItem[] array = picker.adb();
+          LookupItem[] array = picker.GetSelection();
           if (array != null)
           {
             LookupItem[] array2 = array;
             for (int i = 0; i < array2.Length; i++)
             {
               LookupItem item = array2[i];
-              string text = store.asc().abn(item.apy(), item.apw());
-              string text2 = DirectoryEntryWrapper.bdz(text);
+              string text = store.GetDirectory().ResolvePath(item.GetName(), item.GetPath());
+              string text2 = DirectoryEntryWrapper.GetDomainFromPath(text);
               string text3 = DirectoryEntryWrapper.bea(text);
               string key = string.IsNullOrEmpty(text2) ? text3 : (text2 + StringTable.dia(-934055384) + text3);
-              AccountInfo account = store.asc().abs(key);
+              AccountInfo account = store.GetDirectory().abs(key);
               AccessEntry entry = null;
               if (account == null)
               {
@@ -1105,16 +1106,16 @@ internal sealed class PermissionEditorForm : Form
                 if (!string.IsNullOrEmpty(text4))
                 {
                   byte[] sid = AccountLookup.abp(text4);
-                  account = AccountLookup.abq(sid, store.are());
+                  account = AccountLookup.FindAccount(sid, store.GetMachineName());
                 }
               }
               if (account != null)
               {
-                entry = new AccessEntry(account.ajc, account.ajb, account.ajd, (uint)account.ajd.Length, account.aje, AccessRule.AceAccessType.AccessAllowed, AccessRule.AccessMask.GENERIC_READ, 0, account.ajf.ToString());
+                entry = new AccessEntry(account.ajc, account.ajb, account.ajd, (uint)account.ajd.Length, account.aje, AccessRule.AceAccessType.AccessAllowed, AccessRule.AccessMask.GENERIC_READ, 0, account.DomainName.ToString());
               }
               else
               {
-                AccountDetails details = store.asc().abl(text3);
+                AccountDetails details = store.GetDirectory().abl(text3);
                 if (string.IsNullOrEmpty(details.acc()))
                 {
                   continue;

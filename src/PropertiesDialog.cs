@@ -121,50 +121,50 @@ sealed class PropertiesDialog : Form
         {
             MainForm main = (MainForm)Owner;
 
-            RemoteMasterCredentials credentials = new RemoteMasterCredentials();
-            String caption = main.GetStore().GetServiceAccounts().Execute()[0].GetFqdn().ToLower();
+            CredentialsForm credentials = new CredentialsForm();
+            String caption = main.GetStore().GetServiceAccounts().GetFirstInstance().GetFqdn().ToLower();
             credentials.SetCaption(caption);
             credentials.SetOriginalCaption(caption);
 
-            if (main.GetStore().GetServiceAccounts().Execute()[0].GetIsDomain().Value)
+            if (main.GetStore().GetServiceAccounts().GetFirstInstance().GetIsDomain().Value)
             {
                 credentials.SetDomainAccount(true);
                 credentials.SetDomainSelected(true);
-                String login = main.GetStore().GetServiceAccounts().Execute()[0].GetLogin();
-                credentials.SetUserName(login);
+                String login = main.GetStore().GetServiceAccounts().GetFirstInstance().GetLogin();
+                credentials.SetUserText(login);
                 credentials.SetOriginalUserName(login);
-                credentials.SetHostName(string.Empty);
+                credentials.SetHostText(string.Empty);
             }
             else
             {
                 credentials.SetDomainAccount(false);
                 credentials.SetDomainSelected(false);
-                String hostName = main.GetStore().GetServiceAccounts().Execute()[0].GetHostName();
-                credentials.SetHostName(hostName);
+                String hostName = main.GetStore().GetServiceAccounts().GetFirstInstance().GetHostName();
+                credentials.SetHostText(hostName);
                 credentials.SetOriginalHostName(hostName);
-                credentials.SetUserName(string.Empty);
+                credentials.SetUserText(string.Empty);
             }
 
             try
             {
                 if (credentials.ShowDialog(this) == DialogResult.OK)
                 {
-                    if (main.GetStore().GetServiceAccounts().Execute()[0].GetIsDomain().Value)
+                    if (main.GetStore().GetServiceAccounts().GetFirstInstance().GetIsDomain().Value)
                     {
                         SetSourceText(LocalizedResources.StringResource076() + Strings.Colon);
-                        SetTargetText(main.GetStore().GetServiceAccounts().Execute()[0].GetLogin());
-                        SetNameValue(String.Format(Strings.Domain2, main.GetStore().GetServiceAccounts().Execute()[0].GetFqdn(), main.GetStore().GetServiceAccounts().Execute()[0].GetLogin()).ToLower());
+                        SetTargetText(main.GetStore().GetServiceAccounts().GetFirstInstance().GetLogin());
+                        SetNameValue(String.Format(Strings.Domain2, main.GetStore().GetServiceAccounts().GetFirstInstance().GetFqdn(), main.GetStore().GetServiceAccounts().GetFirstInstance().GetLogin()).ToLower());
                     }
                     else
                     {
                         SetSourceText(LocalizedResources.StringResource384() + Strings.Colon);
-                        SetTargetText(main.GetStore().GetServiceAccounts().Execute()[0].GetHostName());
-                        SetNameValue(main.GetStore().GetServiceAccounts().Execute()[0].GetFqdn());
+                        SetTargetText(main.GetStore().GetServiceAccounts().GetFirstInstance().GetHostName());
+                        SetNameValue(main.GetStore().GetServiceAccounts().GetFirstInstance().GetFqdn());
                     }
 
                     if (main.GetStore().IsProfessional())
                     {
-                        if (String.Compare(credentials.GetOriginalHostName(), credentials.GetHostName(), true) != 0)
+                        if (String.Compare(credentials.GetOriginalHostName(), credentials.GetHostText(), true) != 0)
                         {
                             labelD.Text += String.Format(Strings.ViaTwoHopLoginEquals, credentials.GetOriginalHostName());
                         }
@@ -307,7 +307,7 @@ sealed class PropertiesDialog : Form
             labelB.Text = String.Empty;
             labelC.Enabled = labelB.Enabled = labelV.Enabled = buttonReconnect.Enabled = false;
             // The notice is appended to labelV's current text, not replacing it.
-            labelV.Text += Strings.NotEnoughPrivileges + String.Format(LocalizedResources.StringResource230(), main.GetStore().GetAdministration().GetServiceSettings().GetProductName() + Strings.WindowsInstallerPackage);
+            labelV.Text += Strings.NotEnoughPrivileges + String.Format(LocalizedResources.StringResource230(), main.GetStore().GetAdministration().GetFirstItem().GetProductName() + Strings.WindowsInstallerPackage);
         }
     }
 
@@ -360,17 +360,17 @@ sealed class PropertiesDialog : Form
         // This is an ordinal, case-sensitive comparison. Entering the current name with a
         // different case counts as a change, and an unchanged name writes nothing, not even an
         // audit entry.
-        if (login != main.GetStore().GetAdministration().GetServiceSettings().GetLogonName())
+        if (login != main.GetStore().GetAdministration().GetFirstItem().GetLogonName())
         {
             // A read-only user only gets an audit entry. Apply still returns normally, so OK
             // closes the dialog even though the logon name was not changed.
-            if (main.GetStore().GetAdministration().GetServiceSettings().RequiresAccess(AccessControl.AccessLevel.ReadOnly))
+            if (main.GetStore().GetAdministration().GetFirstItem().RequiresAccess(AccessControl.AccessLevel.ReadOnly))
             {
                 main.GetStore().GetAuditLog().Append(String.Format(Strings.LogFileTryingToChangeRemoteMasterCredentials, GetInputText()));
             }
             else
             {
-                main.GetStore().GetAdministration().GetServiceSettings().SetLogonName(GetInputText());
+                main.GetStore().GetAdministration().GetFirstItem().SetLogonName(GetInputText());
             }
         }
     }

@@ -1,3 +1,5 @@
+using Microsoft.Win32;
+
 internal sealed class RegistryKey {
     private System.Management.ManagementClass registry;
     private RegistryHive hive;

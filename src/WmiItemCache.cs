@@ -8,8 +8,8 @@ internal sealed class WmiItemCache : RepositoryBase<TrackInfo>
 
 	public WmiItemCache(ManagementScope e)
 	{
-		dib = e;
-        this.dic = new ManagementPath(StringTable.dia(-934069490));
+		Scope = e;
+        this.ClassPath = new ManagementPath(StringTable.dia(-934069490));
 	}
     public TrackInfo[] GetItems()
     {
@@ -27,7 +27,7 @@ internal sealed class WmiItemCache : RepositoryBase<TrackInfo>
     {
         items = new List<TrackInfo>();
         ManagementClass managementClass;
-        managementClass = new ManagementClass(dib, dic, null);
+        managementClass = new ManagementClass(Scope, ClassPath, null);
         ManagementObjectCollection instances;
         instances = managementClass.GetInstances();
         foreach (ManagementObject current in instances)

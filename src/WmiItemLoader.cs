@@ -7,8 +7,8 @@ internal sealed class WmiItemLoader : RepositoryBase<WmiItem>
 
 	public WmiItemLoader(ManagementScope scope)
 	{
-		dib = scope;
-		dic = new ManagementPath(StringTable.dia(-934071116));
+		Scope = scope;
+		ClassPath = new ManagementPath(StringTable.dia(-934071116));
 	}
 
 	public WmiItem[] GetItems()
@@ -27,8 +27,8 @@ internal sealed class WmiItemLoader : RepositoryBase<WmiItem>
 	{
 		// Calling this again throws away the cache and queries the machine again.
 		items = new List<WmiItem>();
-		ManagementScope scope = dib;
-		ManagementClass managementClass = new ManagementClass(scope, dic, null);
+		ManagementScope scope = Scope;
+		ManagementClass managementClass = new ManagementClass(scope, ClassPath, null);
 		ManagementObjectCollection managementObjectCollection = managementClass.GetInstances();
 		foreach (ManagementObject item in managementObjectCollection)
 		{

@@ -1,5 +1,6 @@
 using System;
 using System.Management;
+using Microsoft.Win32;
 
 /// <summary>
 /// Typed access to one management object; getters return null when the property is missing, null or

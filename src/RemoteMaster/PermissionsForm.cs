@@ -506,7 +506,7 @@ namespace RemoteMaster
 		private void OnFormLoad(object sender, EventArgs args)
 		{
 			AppState store = ((MainForm)Owner).GetStore();
-			AccessRule[] saDacl = securityObject.GetDescriptor().GetDacl();
+			AccessRule[] saDacl = securityObject.GetObjectBatch().GetDacl();
 
 			for (int i = 0; i < saDacl.Length; i++)
 			{

@@ -1,0 +1,116 @@
+using System.Management;
+
+/// <summary>
+/// The machine's logical disks.
+/// </summary>
+internal sealed class LogicalDiskRepository : RepositoryBase<TextPart>
+{
+    public LogicalDiskRepository(ManagementScope scope) : base(scope, "Win32_LogicalDisk", o => new TextPart(o))
+    {
+    }
+
+    public TextPart[] aka() { return this.Items(); }
+
+    public void akb() { this.Load(); }
+}
+
+/// <summary>
+/// The machine's video controllers; the summary shows the first.
+/// </summary>
+internal sealed class VideoRepository : RepositoryBase<VideoController>
+{
+    public VideoRepository(ManagementScope scope) : base(scope, "Win32_VideoController", o => new VideoController(o))
+    {
+    }
+
+    public VideoController bha() { return this.First(); }
+
+    public void bgz() { this.Load(); }
+}
+
+/// <summary>
+/// The machine's product record (vendor and name).
+/// </summary>
+internal sealed class ProductRepository : RepositoryBase<ProductInfo>
+{
+    public ProductRepository(ManagementScope scope) : base(scope, "Win32_ComputerSystemProduct", o => new ProductInfo(o))
+    {
+    }
+
+    public ProductInfo id() { return this.First(); }
+
+    public void ic() { this.Load(); }
+}
+
+/// <summary>
+/// The machine's sound devices; the summary shows the first.
+/// </summary>
+internal sealed class SoundRepository : RepositoryBase<SoundDevice>
+{
+    public SoundRepository(ManagementScope scope) : base(scope, "Win32_SoundDevice", o => new SoundDevice(o))
+    {
+    }
+
+    public SoundDevice cvv() { return this.First(); }
+
+    public void cvu() { this.Load(); }
+}
+
+/// <summary>
+/// The machine's disk drives.
+/// </summary>
+internal sealed class DiskDriveRepository : RepositoryBase<ReleaseInfo>
+{
+    public DiskDriveRepository(ManagementScope scope) : base(scope, "Win32_DiskDrive", o => new ReleaseInfo(o))
+    {
+    }
+
+    public ReleaseInfo[] bfv() { return this.Items(); }
+
+    public void bfw() { this.Load(); }
+}
+
+/// <summary>
+/// The machine's processes: aqc loads them, aqb gives the last loaded list.
+/// </summary>
+internal sealed class ScanResult : RepositoryBase<ProcessRecord>
+{
+    public ScanResult(ManagementScope scope) : base(scope, "Win32_Process", o => new ProcessRecord(o))
+    {
+    }
+
+    public void aqc() { this.Load(); }
+
+    public ProcessRecord[] aqb() { return this.Items(); }
+}
+
+/// <summary>
+/// The machine's event logs, each a ComboItem that pages through its records.
+/// </summary>
+internal sealed class EventLogRepository : RepositoryBase<ComboItem>
+{
+    public EventLogRepository(ManagementScope scope) : base(scope, "Win32_NTEventlogFile", o => new ComboItem(o))
+    {
+    }
+
+    public ComboItem[] clg()
+    {
+        this.Load();
+        return this.Items();
+    }
+
+    /// <summary>
+    /// The log of that name from the last list, or null.
+    /// </summary>
+    public ComboItem cli(string name)
+    {
+        foreach (ComboItem item in this.Items())
+        {
+            if (string.Compare(item.bbg(), name, true) == 0)
+            {
+                return item;
+            }
+        }
+        return null;
+    }
+}
