@@ -13,7 +13,7 @@ internal sealed class DetailsDialog : Form
 
     public DetailsDialog()
     {
-        details = new TextBox { Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical, Location = new Point(12, 12), Size = new Size(460, 260) };
+        details = new TextBox { Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical, TabStop = false, Location = new Point(12, 12), Size = new Size(460, 260) };
         previousButton = new Button { Text = "Previous", Location = new Point(12, 284) };
         nextButton = new Button { Text = "Next", Location = new Point(93, 284) };
         Button closeButton = new Button { Text = "Close", Location = new Point(397, 284), DialogResult = DialogResult.Cancel };

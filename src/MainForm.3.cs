@@ -447,9 +447,9 @@ internal sealed partial class MainForm: Form {
 
             ToolStripMenuItem menuItem = (ToolStripMenuItem) sender;
             ProcessListItem item = (ProcessListItem) lstProcess.SelectedItems[0];
-            // After Replace, the remainder must exactly match a PriorityClass member name.
-            // Enum.Parse runs outside the try, so a mismatch is thrown from this handler.
-            PriorityClass priority = (PriorityClass) Enum.Parse(typeof(PriorityClass), menuItem.Name.Substring(4).Replace("-Miw-AllProcessList-MenuStrip-ChangePriority-Pri-", String.Empty));
+            // Entry names end in the PriorityClass member name that OnProcessMenuOpening checks, so
+            // removing the common prefix leaves that name.
+            PriorityClass priority = (PriorityClass) Enum.Parse(typeof(PriorityClass), menuItem.Name.Replace("Miw-AllProcessList-MenuStrip-ChangePriority-Pri-", String.Empty));
 
             try { item.GetRecord().atz(priority); } catch (Exception ex) { ShowError(ex); }
 

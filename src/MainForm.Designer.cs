@@ -205,6 +205,7 @@ internal sealed partial class MainForm : Form
         processStrip = new ToolStrip();
         processStrip.Items.AddRange(new ToolStripItem[] { oq, os });
         lstProcess = DetailsList("lstProcess", imageList6);
+        lstProcess.MultiSelect = false;
         lstProcess.ContextMenuStrip = processMenu;
         lstProcess.SelectedIndexChanged += (sender, e) => UpdateProcessButtons();
         emptyHint = new Label { Text = "No processes to show.", Dock = DockStyle.Top, Visible = false };
@@ -226,6 +227,7 @@ internal sealed partial class MainForm : Form
         logMenu.Items.Add("Cancel", null, OnCancelLogClick);
         logMenu.Opening += OnLogMenuOpening;
         lx = DetailsList("lx", imageList5);
+        lx.MultiSelect = false;
         foreach (ColumnKind kind in qf)
             lx.Columns.Add(kind.ToString(), kind == ColumnKind.Message ? 400 : 90);
         lx.ContextMenuStrip = logMenu;

@@ -30,6 +30,7 @@ internal sealed class ThumbnailControl : Label
         this.BorderStyle = BorderStyle.FixedSingle;
         this.BackColor = kind == OutputKind.ItemError ? Color.MistyRose : kind == OutputKind.ItemWarning ? Color.LightYellow : SystemColors.Info;
         this.Text = text;
+        this.UseCompatibleTextRendering = true;
     }
 
     internal enum OutputKind
@@ -40,17 +41,20 @@ internal sealed class ThumbnailControl : Label
     }
 
     /// <summary>
-    /// Shows the message on top of its list.
+    /// Shows the message on top of its list, beside it in the list's parent.
     /// </summary>
     public void azx()
     {
-        this.container.Controls.Add(this);
+        this.container.Parent.Controls.Add(this);
         this.BringToFront();
     }
 
     public Size GetSize() { return this.PreferredSize; }
 
-    public void SetLocation(Point location) { this.Location = location; }
+    /// <summary>
+    /// Places the message at a point of the list.
+    /// </summary>
+    public void SetLocation(Point location) { this.Location = location + (Size)this.container.Location; }
 }
 
 /// <summary>

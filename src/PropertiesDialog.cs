@@ -147,7 +147,7 @@ sealed class PropertiesDialog : Form
 
             try
             {
-                if (credentials.ShowDialog(this) == DialogResult.OK)
+                if (credentials.ShowDialog(main) == DialogResult.OK)
                 {
                     if (main.GetStore().GetServiceAccounts().GetFirstInstance().GetIsDomain().Value)
                     {
