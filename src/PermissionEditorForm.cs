@@ -274,12 +274,11 @@ internal sealed class PermissionEditorForm : Form
 
   /// <summary>
   /// An entry whose mask is 0 has no box ticked; it is dropped before the list is sent so that no
-  /// empty rule is written. The loop removes items from the collection it walks, so callers should
-  /// not rely on every zero entry going in one pass.
+  /// empty rule is written. The loop walks a copy of the items, so every zero entry goes in one pass.
   /// </summary>
   private void RemoveEmptyEntries()
   {
-    foreach (ListViewItem listViewItem in this.entriesListView.Items)
+    foreach (ListViewItem listViewItem in new System.Collections.ArrayList(this.entriesListView.Items))
     {
       AccessEntry entry = listViewItem.Tag as AccessEntry;
       if (entry.Mask == 0)
@@ -413,8 +412,7 @@ internal sealed class PermissionEditorForm : Form
   /// <summary>
   /// Remote accounts, whose domain differs from the store's machine name, are shown qualified as
   /// domain and name and use the second icon set. If an entry with the same key is already listed,
-  /// that item is selected instead, and the new item returned is never added; the caller's entries
-  /// list still gains the duplicate.
+  /// that item is selected instead, and the new item returned is never added.
   /// </summary>
   private ListViewItem AddEntryItem(AccessEntry entry)
   {
@@ -1122,7 +1120,7 @@ internal sealed class PermissionEditorForm : Form
                 }
                 entry = new AccessEntry(details, AccessRule.AceAccessType.AccessAllowed, AccessRule.AccessMask.GENERIC_READ, 0);
               }
-              this.entries.Add(entry);
+              if (this.FindEntryIndex(entry.SidString) == -1) this.entries.Add(entry);
               ListViewItem listViewItem = this.AddEntryItem(entry);
               listViewItem.Selected = true;
               this.OnInputChanged(null, null);
