@@ -47,7 +47,7 @@ internal sealed class AccountDirectory
 
         if (!savePassword && !autoConnect)
         {
-            File.Delete(SettingsPath);
+            if (File.Exists(SettingsPath)) File.Delete(SettingsPath);
             return;
         }
         Directory.CreateDirectory(AppState.DataFolder);
