@@ -304,6 +304,7 @@ internal sealed partial class MainForm: Form {
         ThumbnailControl overlay = new ThumbnailControl(this.lstProcess, ThumbnailControl.OutputKind.ItemInformation, LocalizedResources.StringResource231());
 
         CenterControl(overlay, this.lstProcess);
+        RemoveCache("ProcessRefresh");
         thumbnailCache.Add("ProcessRefresh", overlay);
         overlay.azx();
 
