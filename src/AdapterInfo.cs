@@ -19,20 +19,23 @@ internal sealed class AdapterInfo : WmiObjectBase
 	{
 		// The query runs only on the first call. Later calls reuse the cached list, so changes on
 		// the machine after that call are not seen. An empty result is cached too and is not
-		// re-queried.
+		// re-queried; a failed query caches nothing.
 		if (this.dependents == null)
 		{
-			this.dependents = new List<AdapterInfo>();
+			List<AdapterInfo> list = new List<AdapterInfo>();
 			string text = StringTable.dia(-934068460);
 			// The name is joined between two fixed query pieces. This line and the one in
 			// GetDependencies differ only in the closing piece.
 			ObjectQuery query = new ObjectQuery(text + this.Name() + StringTable.dia(-934068421));
-			ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher(this.WmiObject.Scope, query);
-			ManagementObjectCollection managementObjectCollection = managementObjectSearcher.Get();
-			foreach (ManagementObject managementObject in managementObjectCollection)
+			using (ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher(this.WmiObject.Scope, query))
+			using (ManagementObjectCollection managementObjectCollection = managementObjectSearcher.Get())
 			{
-				this.dependents.Add(new AdapterInfo(managementObject));
+				foreach (ManagementObject managementObject in managementObjectCollection)
+				{
+					list.Add(new AdapterInfo(managementObject));
+				}
 			}
+			this.dependents = list;
 		}
 		// ToArray returns a new array on each call, so callers cannot change the cache.
 		return this.dependents.ToArray();
@@ -41,15 +44,18 @@ internal sealed class AdapterInfo : WmiObjectBase
 	{
 		if (this.dependencies == null)
 		{
-			this.dependencies = new List<AdapterInfo>();
+			List<AdapterInfo> list = new List<AdapterInfo>();
 			string text = StringTable.dia(-934068460);
 			ObjectQuery query = new ObjectQuery(text + this.Name() + StringTable.dia(-934068357));
-			ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher(this.WmiObject.Scope, query);
-			ManagementObjectCollection managementObjectCollection = managementObjectSearcher.Get();
-			foreach (ManagementObject managementObject in managementObjectCollection)
+			using (ManagementObjectSearcher managementObjectSearcher = new ManagementObjectSearcher(this.WmiObject.Scope, query))
+			using (ManagementObjectCollection managementObjectCollection = managementObjectSearcher.Get())
 			{
-				this.dependencies.Add(new AdapterInfo(managementObject));
+				foreach (ManagementObject managementObject in managementObjectCollection)
+				{
+					list.Add(new AdapterInfo(managementObject));
+				}
 			}
+			this.dependencies = list;
 		}
 		return this.dependencies.ToArray();
 	}
@@ -85,9 +91,11 @@ internal sealed class AdapterInfo : WmiObjectBase
 			registryKey.SetValue(StringTable.dia(-934060527), e, RegistryValueKind.String);
 			return;
 		}
-		// DeleteValue(string) throws ArgumentException when the value does not exist, so clearing
-		// an absent description fails.
-		registryKey.DeleteValue(StringTable.dia(-934060527));
+		// DeleteValue throws when the value does not exist, so an absent description is left as it is.
+		if (registryKey.GetValue(StringTable.dia(-934060527), RegistryValueKind.String, null) != null)
+		{
+			registryKey.DeleteValue(StringTable.dia(-934060527));
+		}
 	}
 	public string DisplayName()
 	{

@@ -30,16 +30,21 @@ internal sealed class InstanceRepository : RepositoryBase<ManagedInstance>
 
 	/// <summary>
 	/// Replaces the cached list, so callers of GetAllInstances see fresh data only after this is
-	/// called.
+	/// called; a load that fails keeps the list it had.
 	/// </summary>
 	public void LoadInstances()
 	{
-		this.instances = new List<ManagedInstance>();
-		foreach (ManagementObject managementObject in new ManagementClass(this.Scope, this.ClassPath, null).GetInstances())
+		List<ManagedInstance> list = new List<ManagedInstance>();
+		using (ManagementClass managementClass = new ManagementClass(this.Scope, this.ClassPath, null))
+		using (ManagementObjectCollection collection = managementClass.GetInstances())
 		{
-			ManagedInstance item = new ManagedInstance(managementObject);
-			this.instances.Add(item);
+			foreach (ManagementObject managementObject in collection)
+			{
+				ManagedInstance item = new ManagedInstance(managementObject);
+				list.Add(item);
+			}
 		}
+		this.instances = list;
 	}
 
 	private List<ManagedInstance> instances;

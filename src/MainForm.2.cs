@@ -84,7 +84,7 @@ internal sealed partial class MainForm : Form
         info.AccessDenied = info.Message.Contains("0x80070005") || info.Message.Contains("0x80041001");
 
         pos = info.Message.IndexOf('(');
-        if (pos != -1)
+        if (pos > 0)
             info.Message = info.Message.Remove(pos - 1);
 
         // Display it (Make sure it is on UI thread)
@@ -139,6 +139,7 @@ internal sealed partial class MainForm : Form
         System.Net.NetworkInformation.PingReply reply = null;
         try { reply = ping.Send(appState.GetMachineName(), timeout, buff); }
         catch { error = true; }
+        ping.Dispose();
         if (error || reply.Status != System.Net.NetworkInformation.IPStatus.Success)
         {
             if (method == null)
@@ -178,7 +179,14 @@ internal sealed partial class MainForm : Form
             System.Net.NetworkInformation.PingReply reply = null;
             try { reply = ping.Send(appState.GetMachineName(), timeout, buff); }
             catch { error = true; }
-            if ((!error && reply.Status == System.Net.NetworkInformation.IPStatus.Success) || num++ < 3)
+            ping.Dispose();
+            // A reply starts the count again, so only failures in a row lead to the reconnect message.
+            if (!error && reply.Status == System.Net.NetworkInformation.IPStatus.Success)
+            {
+                num = 0;
+                continue;
+            }
+            if (num++ < 3)
                 continue;
 
             ReconnectInfo info = new ReconnectInfo();

@@ -132,14 +132,13 @@ internal sealed partial class MainForm: Form {
             HostState state = this.ra[((ComboItem) this.lz.SelectedItem).bbg()];
             ComboItem host = state.Host;
 
-            state.Index++;
-            lx.BeginUpdate();
             ListRowItem[] rows;
 
-            // Index has already been advanced. If it is past the cached pages, a new page is
-            // fetched and cached. Otherwise the cached page is reused. For example, with 2 cached
-            // pages and Index 2, the code fetches.
-            if (state.Index > state.Pages.Count - 1) {
+            // If the next Index is past the cached pages, a new page is fetched and cached.
+            // Otherwise the cached page is reused. For example, with 2 cached pages and Index 1,
+            // the code fetches. Index is advanced only once the page is there, so after a failed
+            // fetch it still names the page shown before.
+            if (state.Index + 1 > state.Pages.Count - 1) {
 
                 this.Cursor = Cursors.WaitCursor;
                 ItemModel[] records = host.bbe();
@@ -152,8 +151,10 @@ internal sealed partial class MainForm: Form {
                 }
 
                 state.Pages.Add(rows);
-            } else { rows = state.Pages[state.Index]; }
+            } else { rows = state.Pages[state.Index + 1]; }
 
+            state.Index++;
+            lx.BeginUpdate();
             lx.Items.AddRange(rows);
             lx.EndUpdate();
             yl(state);

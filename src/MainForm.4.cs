@@ -71,6 +71,8 @@ internal sealed partial class MainForm : Form
     /// <summary>Completion of the data worker</summary>
     private void OnWorkerCompleted(object sender, RunWorkerCompletedEventArgs args)
     {
+        if (!workers.ContainsValue((BackgroundWorker)sender)) return;
+
         if (args.Cancelled == false)
         {
             ShowOverview();

@@ -146,6 +146,9 @@ internal sealed partial class MainForm : Form
 
         summaryWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler((sender, args) =>
         {
+            // A worker that a later ReloadAll replaced leaves the list and the new workers alone.
+            if (!workers.ContainsValue((BackgroundWorker)sender)) return;
+
             if (args.Cancelled == false)
                 ShowSummary();
 
@@ -181,6 +184,8 @@ internal sealed partial class MainForm : Form
 
         diskWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler((sender, args) =>
         {
+            if (!workers.ContainsValue((BackgroundWorker)sender)) return;
+
             if (args.Cancelled == false)
                 ShowTags();
 
@@ -243,9 +248,9 @@ internal sealed partial class MainForm : Form
     /// <summary>Show summary items in ListView and status bar</summary>
     private void ShowSummary()
     {
-        // This returns only when both sources are null. The code below reads both of them without
+        // This returns when either source is null. The code below reads both of them without
         // further null checks.
-        if (appState.GetServiceAccounts().GetFirstInstance() == null && appState.GetAdministration().GetFirstItem() == null) return;
+        if (appState.GetServiceAccounts().GetFirstInstance() == null || appState.GetAdministration().GetFirstItem() == null) return;
 
         EntryItem header = (EntryItem)itemList.Items[StringTable.dia(-934054836)];
         header.ImageIndex = 0;

@@ -72,7 +72,7 @@ internal sealed class ObjectPickerDialog : CommonDialog
         format.Aspect = 1;
         format.Index = -1;
         format.Medium = 1;
-        Marshal.ThrowExceptionForHR(data.GetData(ref medium, ref format));
+        Marshal.ThrowExceptionForHR(data.GetData(ref format, ref medium));
         try
         {
             ItemBuffer buffer = new ItemBuffer();

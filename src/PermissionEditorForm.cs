@@ -390,10 +390,14 @@ internal sealed class PermissionEditorForm : Form
       }
       ManagementClass managementClass3 = new ManagementClass(StringTable.dia(-934063141));
       ManagementObject managementObject3 = managementClass3.CreateInstance();
-      managementObject3[StringTable.dia(-934063110)] = this.objectInfo.adu().GetManagementObject()[StringTable.dia(-934063110)];
-      managementObject3[StringTable.dia(-934063607)] = this.objectInfo.adu().GetManagementObject()[StringTable.dia(-934063607)];
-      managementObject3[StringTable.dia(-934063587)] = this.objectInfo.adu().GetManagementObject()[StringTable.dia(-934063587)];
-      managementObject3[StringTable.dia(-934063583)] = this.objectInfo.adu().GetManagementObject()[StringTable.dia(-934063583)];
+      // A share without a descriptor gets one holding only the access list, as a new share does.
+      if (this.objectInfo.adu() != null)
+      {
+        managementObject3[StringTable.dia(-934063110)] = this.objectInfo.adu().GetManagementObject()[StringTable.dia(-934063110)];
+        managementObject3[StringTable.dia(-934063607)] = this.objectInfo.adu().GetManagementObject()[StringTable.dia(-934063607)];
+        managementObject3[StringTable.dia(-934063587)] = this.objectInfo.adu().GetManagementObject()[StringTable.dia(-934063587)];
+        managementObject3[StringTable.dia(-934063583)] = this.objectInfo.adu().GetManagementObject()[StringTable.dia(-934063583)];
+      }
       managementObject3[StringTable.dia(-934063564)] = list.ToArray();
       holder = new ManagedObjectHolder(managementObject3);
     }
@@ -608,11 +612,16 @@ internal sealed class PermissionEditorForm : Form
   /// Keeps the boxes consistent: ticking a higher right ticks the lower ones in the same column and
   /// clears the other column, and unticking a lower right unticks the higher ones. Setting boxes
   /// here fires this handler again, so the cascade finishes through recursion; each step only moves
-  /// toward a settled state.
+  /// toward a settled state. A box set to indeterminate only shows an entry whose mask no box
+  /// stands for, so it changes nothing.
   /// </summary>
   private void OnPermissionCheckedChanged(object sender, EventArgs e)
   {
     CheckBox checkBox = sender as CheckBox;
+    if (checkBox.CheckState == CheckState.Indeterminate)
+    {
+      return;
+    }
     string name;
     if ((name = checkBox.Name) != null)
     {

@@ -25,15 +25,18 @@ internal sealed class WmiInstanceLoader : RepositoryBase<WmiInstance>
 
 	public void LoadInstances()
 	{
-		// The list is replaced before querying, so a failing query leaves it empty or partial, and
-		// GetAllInstances will not retry.
-		this.instances = new List<WmiInstance>();
-		ManagementClass managementClass = new ManagementClass(this.Scope, this.ClassPath, null);
-		ManagementObjectCollection collection = managementClass.GetInstances();
-		foreach (ManagementObject managementObject in collection)
+		// The list is replaced only after the query, so a failing query keeps the list it had, and
+		// GetAllInstances retries while there is none.
+		List<WmiInstance> list = new List<WmiInstance>();
+		using (ManagementClass managementClass = new ManagementClass(this.Scope, this.ClassPath, null))
+		using (ManagementObjectCollection collection = managementClass.GetInstances())
 		{
-			WmiInstance item = new WmiInstance(managementObject);
-			this.instances.Add(item);
+			foreach (ManagementObject managementObject in collection)
+			{
+				WmiInstance item = new WmiInstance(managementObject);
+				list.Add(item);
+			}
 		}
+		this.instances = list;
 	}
 }

@@ -25,17 +25,18 @@ internal sealed class WmiItemCache : RepositoryBase<TrackInfo>
     }
     public void LoadItems()
     {
-        items = new List<TrackInfo>();
-        ManagementClass managementClass;
-        managementClass = new ManagementClass(Scope, ClassPath, null);
-        ManagementObjectCollection instances;
-        instances = managementClass.GetInstances();
-        foreach (ManagementObject current in instances)
+        List<TrackInfo> list = new List<TrackInfo>();
+        using (ManagementClass managementClass = new ManagementClass(Scope, ClassPath, null))
+        using (ManagementObjectCollection instances = managementClass.GetInstances())
         {
-            TrackInfo item;
-            item = new TrackInfo(current);
-            items.Add(item);
+            foreach (ManagementObject current in instances)
+            {
+                TrackInfo item;
+                item = new TrackInfo(current);
+                list.Add(item);
+            }
         }
+        items = list;
     }
     public TrackInfo FindByName(string e)
     {

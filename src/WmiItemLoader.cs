@@ -25,16 +25,19 @@ internal sealed class WmiItemLoader : RepositoryBase<WmiItem>
 
 	public void LoadItems()
 	{
-		// Calling this again throws away the cache and queries the machine again.
-		items = new List<WmiItem>();
+		// Calling this again queries the machine again and replaces the cache once the query is done.
+		List<WmiItem> list = new List<WmiItem>();
 		ManagementScope scope = Scope;
-		ManagementClass managementClass = new ManagementClass(scope, ClassPath, null);
-		ManagementObjectCollection managementObjectCollection = managementClass.GetInstances();
-		foreach (ManagementObject item in managementObjectCollection)
+		using (ManagementClass managementClass = new ManagementClass(scope, ClassPath, null))
+		using (ManagementObjectCollection managementObjectCollection = managementClass.GetInstances())
 		{
-			WmiItem item2 = new WmiItem(item);
-			items.Add(item2);
+			foreach (ManagementObject item in managementObjectCollection)
+			{
+				WmiItem item2 = new WmiItem(item);
+				list.Add(item2);
+			}
 		}
+		items = list;
 	}
 
 	public WmiItem GetFirstItem()

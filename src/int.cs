@@ -23,8 +23,8 @@ internal interface IDataTransfer
     /// PreserveSig returns the HRESULT instead of throwing; GetDataHere lacks it, so its failures
     /// throw.
     /// </summary>
-    [PreserveSig] int GetData(ref StorageMedium p0, ref FormatSpec p1);
-    void GetDataHere(ref StorageMedium p0, ref FormatSpec p1);
+    [PreserveSig] int GetData(ref FormatSpec p0, ref StorageMedium p1);
+    void GetDataHere(ref FormatSpec p0, ref StorageMedium p1);
     [PreserveSig] int QueryGetData(System.IntPtr p0);
     [PreserveSig] int GetCanonicalFormatEtc(System.IntPtr p0, System.IntPtr p1);
     [PreserveSig] int SetData(System.IntPtr p0, System.IntPtr p1, int p2);

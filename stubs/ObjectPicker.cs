@@ -66,7 +66,7 @@ internal static class ObjectPicker
             }
         }
 
-        public int GetData(ref StorageMedium medium, ref FormatSpec format)
+        public int GetData(ref FormatSpec format, ref StorageMedium medium)
         {
             if (format.Format != DataFormats.GetFormat("CFSTR_DSOP_DS_SELECTION_LIST").Id)
             {
@@ -104,7 +104,7 @@ internal static class ObjectPicker
             return 0;
         }
 
-        public void GetDataHere(ref StorageMedium medium, ref FormatSpec format) { throw new NotImplementedException(); }
+        public void GetDataHere(ref FormatSpec format, ref StorageMedium medium) { throw new NotImplementedException(); }
 
         public int QueryGetData(IntPtr format) { return NotImplemented; }
 

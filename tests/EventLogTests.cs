@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Management;
+using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using Xunit;
@@ -73,6 +74,31 @@ public class EventLogTests
             Assert.Equal(50, list.Items.Count);
             Assert.Equal("650", list.Items[49].Name);
             Assert.Equal(new[] { true, false }, new[] { previous.Enabled, next.Enabled });
+        }
+    }
+
+    [Fact]
+    public void AFailedPageFetchShowsTheErrorAndPagingGoesOnFromTheShownPage()
+    {
+        using (MainForm form = LongLog())
+        {
+            ListView list = TestSupport.Get<ListView>(form, "lx");
+            ToolStripButton next = TestSupport.Get<ToolStripButton>(form, "nextPageButton");
+            ComboItem log = (ComboItem)TestSupport.Get<ToolStripComboBox>(form, "lz").SelectedItem;
+            FieldInfo records = typeof(ComboItem).GetField("records", BindingFlags.Instance | BindingFlags.NonPublic);
+            object kept = records.GetValue(log);
+            List<int> changed = new List<int>();
+            records.SetValue(log, changed.GetEnumerator());
+            changed.Add(0); // the connection is lost: the next read throws
+
+            next.PerformClick();
+            Assert.Empty(list.Items);
+            Assert.True(TestSupport.Get<Dictionary<string, ThumbnailControl>>(form, "thumbnailCache").ContainsKey("SystemLog"));
+
+            records.SetValue(log, kept);
+            next.PerformClick();
+            Assert.Equal("101", list.Items[0].Name);
+            Assert.Equal(new[] { true, true }, new[] { TestSupport.Get<ToolStripButton>(form, "previousPageButton").Enabled, next.Enabled });
         }
     }
 

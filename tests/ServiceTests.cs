@@ -86,16 +86,19 @@ public class ServiceTests
     }
 
     [Fact]
-    public void TheDescriptionIsWrittenToTheRegistryOrDeletedWhenEmpty()
+    public void TheDescriptionIsWrittenToTheRegistryOrDeletedWhenEmptyAndThere()
     {
         AdapterInfo spooler = new AdapterInfo(Service(0));
+        ManagementObject fax = Service(0);
+        fax["#-934063270"] = "Fax"; // a service whose key holds no description
         TestSupport.TakeCalls();
         spooler.SetDescription("Queues print jobs");
         spooler.SetDescription(string.Empty);
+        new AdapterInfo(fax).SetDescription(null);
         Assert.Equal(new[]
         {
             "StdRegProv - #-934083620 #-934077352=2147483650 #-934077334=#-934070033Spooler #-934083633=#-934060527 #-934083767=Queues print jobs",
             "StdRegProv - #-934084005 #-934077352=2147483650 #-934077334=#-934070033Spooler #-934083633=#-934060527"
-        }, TestSupport.TakeCalls().Where(call => !call.Contains("#-934077366")));
+        }, TestSupport.TakeCalls().Where(call => call.Contains("#-934083620") || call.Contains("#-934084005")));
     }
 }

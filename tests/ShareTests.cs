@@ -196,6 +196,43 @@ public class ShareTests
     }
 
     [Fact]
+    public void SelectingAnEntryWhoseMaskNoBoxStandsForShowsItUndecidedAndKeepsIt()
+    {
+        using (MainForm main = TestSupport.Form())
+        {
+            Held("#-934063209")[0]["#-934063193"] = 0x120089u;
+            using (PermissionEditorForm editor = Open(main, Share(main, "Public")))
+            {
+                ListView list = Entries(editor);
+                list.Items[0].Selected = true;
+                Assert.Equal(CheckState.Indeterminate, TestSupport.Get<CheckBox>(editor, "allowFullCheckBox").CheckState);
+                Assert.Equal(0x120089u, (uint)Entry(list, 0).Mask);
+                Assert.False(TestSupport.Get<Button>(editor, "applyButton").Enabled);
+            }
+        }
+    }
+
+    [Fact]
+    public void ChangingTheAccessOfAShareWithoutADescriptorSendsTheAccessListAlone()
+    {
+        using (MainForm main = TestSupport.Form())
+        {
+            Held("Win32_Share").Single(s => (string)s["Name"] == "ADMIN$")["Type"] = 0u;
+            using (PermissionEditorForm editor = Open(main, Share(main, "ADMIN$")))
+            {
+                ListView list = Entries(editor);
+                list.Items[0].Selected = true;
+                Tick(editor, "allowFull", true);
+                TestSupport.TakeCalls();
+
+                TestSupport.Call(editor, "UpdateShare");
+
+                Assert.Contains("Access={#-934063141 #-934063564=[{#-934063209 #-934063193=2032127 ", ShareCall("SetShareInfo"));
+            }
+        }
+    }
+
+    [Fact]
     public void SetAclSourceListsTheEntriesByDomainThenName()
     {
         using (MainForm main = TestSupport.Form())

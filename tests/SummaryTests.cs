@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Management;
+using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -76,6 +78,46 @@ public class SummaryTests
             Assert.Equal(16, Row(items, "Z:#-934054761").ImageIndex);
             Assert.Equal("StringResource195", Row(items, "Z:#-934054761").SubItems[1].Text);
         }
+    }
+
+    [Fact]
+    public void AReloadWhileTheLastOneIsNotYetShownShowsEachGroupOnce()
+    {
+        using (MainForm form = TestSupport.Form())
+        {
+            TestSupport.Call(form, "ReloadAll", true);
+            Thread.Sleep(500); // the first workers are done; their completions wait for the window
+            TestSupport.Call(form, "ReloadAll", true);
+            TestSupport.Pump(() => TestSupport.Get<bool>(form, "allWorkersDone"));
+            Thread.Sleep(500);
+            Application.DoEvents();
+
+            ListView items = TestSupport.Get<ListView>(form, "itemList");
+            foreach (string row in new[] { "StringResource171", "C:#-934054761", "StringResource186", "StringResource205" })
+            {
+                Row(items, row);
+            }
+        }
+    }
+
+    [Fact]
+    public void TheSummaryWaitsUntilBothTheComputerAndTheSystemAreThere()
+    {
+        using (MainForm form = TestSupport.Form())
+        {
+            TestSupport.Get<List<WmiItem>>(form.GetStore().GetAdministration(), "items").Clear();
+            Assert.Equal(21, Show(form, "ShowSummary").Items["#-934054836"].ImageIndex);
+        }
+    }
+
+    [Fact]
+    public void AReloadThatFailsKeepsTheComputerLoadedBefore()
+    {
+        InstanceRepository computers = TestSupport.Connect().GetServiceAccounts();
+        ManagedInstance computer = computers.GetFirstInstance();
+        typeof(ManagementBase).GetField("Scope", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(computers, new ManagementScope(@"\\unreachable\root\cimv2"));
+        Assert.Throws<COMException>(() => computers.LoadInstances());
+        Assert.Same(computer, computers.GetFirstInstance());
     }
 
     [Theory]

@@ -46,6 +46,7 @@ namespace RemoteMaster
 		private ManagedObjectHolder securityObject;
 		private List<AccessEntry> entries = new List<AccessEntry>();
 		private bool isDirty;
+		private bool isLoading;
 		private ImageList iconList;
 
 		public PermissionsForm(ManagedObjectHolder holder)
@@ -542,6 +543,8 @@ namespace RemoteMaster
 				AccessEntry ace = group[0];
 				checkBoxPanel.Enabled = true;
 				checkBoxPanel.SuspendLayout();
+				// The boxes only show the entry here; isLoading keeps OnCheckBoxChanged from writing them back.
+				isLoading = true;
 				SetCheckBoxesEnabled(null, true);
 
 				if ((ace.Flags & AccessRule.AceFlags.INHERITED_ACE) == AccessRule.AceFlags.INHERITED_ACE)
@@ -549,8 +552,9 @@ namespace RemoteMaster
 					SetCheckBoxesEnabled(null, false);
 				}
 
-				AccessRule.AceFlags inheritAll = AccessRule.AceFlags.OBJECT_INHERIT_ACE | AccessRule.AceFlags.CONTAINER_INHERIT_ACE;
-				AccessRule.AceFlags inheritContainers = AccessRule.AceFlags.CONTAINER_INHERIT_ACE;
+				// An inherited entry carries the inherited bit beside the same inheritance flags.
+				AccessRule.AceFlags inheritAll = AccessRule.AceFlags.OBJECT_INHERIT_ACE | AccessRule.AceFlags.CONTAINER_INHERIT_ACE | (ace.Flags & AccessRule.AceFlags.INHERITED_ACE);
+				AccessRule.AceFlags inheritContainers = AccessRule.AceFlags.CONTAINER_INHERIT_ACE | (ace.Flags & AccessRule.AceFlags.INHERITED_ACE);
 				bool matched = false;
 				bool isFull = (ace.Mask & AccessRule.AccessMask.GENERIC_FULL) == AccessRule.AccessMask.GENERIC_FULL;
 				bool isModify = (ace.Mask & AccessRule.AccessMask.GENERIC_MODIFY) == AccessRule.AccessMask.GENERIC_MODIFY;
@@ -654,6 +658,7 @@ namespace RemoteMaster
 					}
 				}
 
+				isLoading = false;
 				checkBoxPanel.ResumeLayout();
 			}
 			else
@@ -666,6 +671,11 @@ namespace RemoteMaster
 
 		private void OnCheckBoxChanged(object sender, EventArgs args)
 		{
+			if (isLoading)
+			{
+				return;
+			}
+
 			checkBoxPanel.SuspendLayout();
 			CheckBox ck = sender as CheckBox;
 
@@ -825,6 +835,8 @@ namespace RemoteMaster
 				}
 
 				AccessEntry ace = group[0];
+				// The mask is built again from the ticked boxes, so an unticked right leaves it.
+				ace.Mask = 0;
 
 				if (allowFullControlCheckBox.Checked)
 				{

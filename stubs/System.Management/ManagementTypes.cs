@@ -115,7 +115,7 @@ namespace System.Management
         }
     }
 
-    public class ManagementBaseObject
+    public class ManagementBaseObject : IDisposable
     {
         private readonly List<string> names = new List<string>();
         private readonly Dictionary<string, object> values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
@@ -126,6 +126,11 @@ namespace System.Management
         }
 
         internal string ClassName { get; }
+
+        /// <summary>Holds nothing outside the process, so there is nothing to release.</summary>
+        public void Dispose()
+        {
+        }
 
         public object this[string propertyName]
         {
