@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
+using System.Runtime.InteropServices.ComTypes;
 using System.Windows.Forms;
 using RemoteMaster;
 
@@ -50,7 +51,7 @@ internal sealed class ObjectPickerDialog : CommonDialog
     /// </summary>
     protected override bool RunDialog(IntPtr hwndOwner)
     {
-        FilterSet filters = new FilterSet();
+        DSOP_FILTER_FLAGS filters = new DSOP_FILTER_FLAGS();
         filters.BothModes = (uint)this.uplevelFilter;
         filters.NativeModeOnly = (uint)this.nativeModeFilter;
         filters.Downlevel = (uint)this.downlevelFilter;
@@ -61,31 +62,31 @@ internal sealed class ObjectPickerDialog : CommonDialog
         DSOP_SCOPE_INIT_INFO others = starting;
         others.flType = (uint)(this.scopeTypes & ~this.startingScopeTypes);
 
-        IDataTransfer data;
+        IDataObject data;
         if (ObjectPicker.InvokeDialog(hwndOwner, new[] { starting, others }, this.targetComputer, this.multiSelect, out data) != 0)
         {
             return false;
         }
-        StorageMedium medium = new StorageMedium();
-        FormatSpec format = new FormatSpec();
-        format.Format = DataFormats.GetFormat("CFSTR_DSOP_DS_SELECTION_LIST").Id;
-        format.Aspect = 1;
-        format.Index = -1;
-        format.Medium = 1;
+        STGMEDIUM medium = new STGMEDIUM();
+        FORMATETC format = new FORMATETC();
+        format.cfFormat = (short)DataFormats.GetFormat("CFSTR_DSOP_DS_SELECTION_LIST").Id;
+        format.dwAspect = DVASPECT.DVASPECT_CONTENT;
+        format.lindex = -1;
+        format.tymed = TYMED.TYMED_HGLOBAL;
         Marshal.ThrowExceptionForHR(data.GetData(ref format, ref medium));
         try
         {
-            ItemBuffer buffer = new ItemBuffer();
-            buffer.ByteSize = (uint)Marshal.ReadInt32(medium.Global);
-            buffer.ByteCount = (uint)Marshal.ReadInt32(medium.Global, 4);
-            buffer.Entries = new ItemEntry[buffer.ByteSize];
-            int size = Marshal.SizeOf(typeof(ItemEntry));
+            DS_SELECTION_LIST buffer = new DS_SELECTION_LIST();
+            buffer.ItemCount = (uint)Marshal.ReadInt32(medium.unionmember);
+            buffer.FetchedAttributeCount = (uint)Marshal.ReadInt32(medium.unionmember, 4);
+            buffer.Entries = new DS_SELECTION[buffer.ItemCount];
+            int size = Marshal.SizeOf(typeof(DS_SELECTION));
             for (int i = 0; i < buffer.Entries.Length; i++)
             {
-                buffer.Entries[i] = (ItemEntry)Marshal.PtrToStructure(new IntPtr(medium.Global.ToInt64() + 8 + i * size), typeof(ItemEntry));
+                buffer.Entries[i] = (DS_SELECTION)Marshal.PtrToStructure(new IntPtr(medium.unionmember.ToInt64() + 8 + i * size), typeof(DS_SELECTION));
             }
             List<LookupItem> items = new List<LookupItem>();
-            foreach (ItemEntry entry in buffer.Entries)
+            foreach (DS_SELECTION entry in buffer.Entries)
             {
                 items.Add(new LookupItem(entry.Name, entry.ADsPath, entry.Class, entry.Upn));
             }
@@ -93,7 +94,7 @@ internal sealed class ObjectPickerDialog : CommonDialog
         }
         finally
         {
-            Marshal.FreeHGlobal(medium.Global);
+            Marshal.FreeHGlobal(medium.unionmember);
         }
         return true;
     }
@@ -128,7 +129,7 @@ internal enum PickerOptions : uint
 /// The filters of one picker scope.
 /// </summary>
 [StructLayout(LayoutKind.Sequential)]
-internal struct FilterSet
+internal struct DSOP_FILTER_FLAGS
 {
     public uint BothModes;
     public uint MixedModeOnly;
@@ -140,7 +141,7 @@ internal struct FilterSet
 /// One pick of the selection list.
 /// </summary>
 [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-internal struct ItemEntry
+internal struct DS_SELECTION
 {
     [MarshalAs(UnmanagedType.LPWStr)] public string Name;
     [MarshalAs(UnmanagedType.LPWStr)] public string ADsPath;
@@ -148,28 +149,4 @@ internal struct ItemEntry
     [MarshalAs(UnmanagedType.LPWStr)] public string Upn;
     public IntPtr FetchedAttributes;
     public uint ScopeType;
-}
-
-/// <summary>
-/// The storage a data object hands its data over in.
-/// </summary>
-[StructLayout(LayoutKind.Sequential)]
-internal struct StorageMedium
-{
-    public uint Medium;
-    public IntPtr Global;
-    public IntPtr ReleaseObject;
-}
-
-/// <summary>
-/// The format asked of a data object.
-/// </summary>
-[StructLayout(LayoutKind.Sequential)]
-internal struct FormatSpec
-{
-    public int Format;
-    public IntPtr TargetDevice;
-    public uint Aspect;
-    public int Index;
-    public uint Medium;
 }

@@ -7,6 +7,7 @@
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
+using System.Runtime.InteropServices.ComTypes;
 using System.Windows.Forms;
 using RemoteMaster;
 
@@ -15,7 +16,7 @@ internal static class ObjectPicker
     /// <summary>
     /// Shows the dialog; 0 (S_OK) with the picks in data, or 1 (S_FALSE) when the user cancelled.
     /// </summary>
-    public static int InvokeDialog(IntPtr owner, DSOP_SCOPE_INIT_INFO[] scopes, string targetComputer, bool multiSelect, out IDataTransfer data)
+    public static int InvokeDialog(IntPtr owner, DSOP_SCOPE_INIT_INFO[] scopes, string targetComputer, bool multiSelect, out IDataObject data)
     {
         data = null;
         using (Form form = new Form())
@@ -48,7 +49,7 @@ internal static class ObjectPicker
         }
     }
 
-    private sealed class SelectionList : IDataTransfer
+    private sealed class SelectionList : IDataObject
     {
         private const int NotImplemented = unchecked((int)0x80004001);
         private readonly List<string[]> rows = new List<string[]>();
@@ -66,13 +67,13 @@ internal static class ObjectPicker
             }
         }
 
-        public int GetData(ref FormatSpec format, ref StorageMedium medium)
+        public int GetData(ref FORMATETC format, ref STGMEDIUM medium)
         {
-            if (format.Format != DataFormats.GetFormat("CFSTR_DSOP_DS_SELECTION_LIST").Id)
+            if (format.cfFormat != (short)DataFormats.GetFormat("CFSTR_DSOP_DS_SELECTION_LIST").Id)
             {
                 return unchecked((int)0x80040064);
             }
-            int rowSize = Marshal.SizeOf(typeof(ItemEntry));
+            int rowSize = Marshal.SizeOf(typeof(DS_SELECTION));
             int size = 8 + this.rows.Count * rowSize;
             foreach (string[] row in this.rows)
             {
@@ -99,12 +100,12 @@ internal static class ObjectPicker
                 Marshal.WriteIntPtr(block, rowOffset + 4 * IntPtr.Size, IntPtr.Zero);
                 Marshal.WriteInt32(block, rowOffset + 5 * IntPtr.Size, (int)this.scopeType);
             }
-            medium.Medium = 1;
-            medium.Global = block;
+            medium.tymed = TYMED.TYMED_HGLOBAL;
+            medium.unionmember = block;
             return 0;
         }
 
-        public void GetDataHere(ref FormatSpec format, ref StorageMedium medium) { throw new NotImplementedException(); }
+        public void GetDataHere(ref FORMATETC format, ref STGMEDIUM medium) { throw new NotImplementedException(); }
 
         public int QueryGetData(IntPtr format) { return NotImplemented; }
 

@@ -15,7 +15,7 @@ namespace RemoteMaster
         /// <summary>
         /// Nested struct is marshalled inline, keeping the fields after it at their native offsets.
         /// </summary>
-        [MarshalAs(UnmanagedType.Struct)]public FilterSet FilterFlags;
+        [MarshalAs(UnmanagedType.Struct)]public DSOP_FILTER_FLAGS FilterFlags;
         [MarshalAs(UnmanagedType.LPWStr)]public string pwzDcName;
         [MarshalAs(UnmanagedType.LPWStr)]public string pwzADsPath;
         public uint hr;

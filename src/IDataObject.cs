@@ -1,14 +1,15 @@
 using System.Runtime.InteropServices;
+using System.Runtime.InteropServices.ComTypes;
 
 [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Auto)]
-internal struct ItemBuffer
+internal struct DS_SELECTION_LIST
 {
-    public uint ByteSize;
-    public uint ByteCount;
+    public uint ItemCount;
+    public uint FetchedAttributeCount;
     /// <summary>
     /// A managed array marshals as a pointer, not inline entries.
     /// </summary>
-    public ItemEntry[] Entries;
+    public DS_SELECTION[] Entries;
 }
 
 /// <summary>
@@ -17,14 +18,14 @@ internal struct ItemBuffer
 [ComImport]
 [Guid("0000010e-0000-0000-C000-000000000046")]
 [InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
-internal interface IDataTransfer
+internal interface IDataObject
 {
     /// <summary>
     /// PreserveSig returns the HRESULT instead of throwing; GetDataHere lacks it, so its failures
     /// throw.
     /// </summary>
-    [PreserveSig] int GetData(ref FormatSpec p0, ref StorageMedium p1);
-    void GetDataHere(ref FormatSpec p0, ref StorageMedium p1);
+    [PreserveSig] int GetData(ref FORMATETC format, ref STGMEDIUM medium);
+    void GetDataHere(ref FORMATETC format, ref STGMEDIUM medium);
     [PreserveSig] int QueryGetData(System.IntPtr p0);
     [PreserveSig] int GetCanonicalFormatEtc(System.IntPtr p0, System.IntPtr p1);
     [PreserveSig] int SetData(System.IntPtr p0, System.IntPtr p1, int p2);
