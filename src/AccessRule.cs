@@ -98,7 +98,7 @@ internal sealed class AclSource
 }
 
 /// <summary>
-/// An editable access entry: the trustee's account, the type, mask and flags, and cgh, the kind of
+/// An editable access entry: the trustee's account, the type, mask and flags, and Kind, the kind of
 /// account. Entries sort by the name they show, domain first.
 /// </summary>
 internal sealed class AccessEntry : IComparable
@@ -111,7 +111,7 @@ internal sealed class AccessEntry : IComparable
     public AccessRule.AceAccessType AceType;
     public AccessRule.AccessMask Mask;
     public AccessRule.AceFlags Flags;
-    public string cgh;
+    public string Kind;
 
     public AccessEntry(string domain, string name, byte[] sid, uint sidLength, string sidString, AccessRule.AceAccessType aceType, AccessRule.AccessMask mask, AccessRule.AceFlags flags, string kind)
     {
@@ -123,7 +123,7 @@ internal sealed class AccessEntry : IComparable
         this.AceType = aceType;
         this.Mask = mask;
         this.Flags = flags;
-        this.cgh = kind;
+        this.Kind = kind;
     }
 
     public AccessEntry(AccessRule rule, string kind)
@@ -132,7 +132,7 @@ internal sealed class AccessEntry : IComparable
     }
 
     public AccessEntry(AccountDetails details, AccessRule.AceAccessType aceType, AccessRule.AccessMask mask, AccessRule.AceFlags flags)
-        : this(details.Account.ajc, details.Account.ajb, details.Account.ajd, (uint)details.Account.ajd.Length, details.Account.aje, aceType, mask, flags, details.Account.DomainName.ToString())
+        : this(details.Account.Domain, details.Account.Name, details.Account.Sid, (uint)details.Account.Sid.Length, details.Account.SidString, aceType, mask, flags, details.Account.Kind.ToString())
     {
     }
 
@@ -144,7 +144,7 @@ internal sealed class AccessEntry : IComparable
     /// <summary>
     /// The SID a picked name stands for when the name is itself a SID written as text, else null.
     /// </summary>
-    public static string cgj(string name)
+    public static string GetSidFromName(string name)
     {
         return name != null && name.StartsWith("S-1-", StringComparison.OrdinalIgnoreCase) ? name : null;
     }

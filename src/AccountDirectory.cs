@@ -30,7 +30,7 @@ internal sealed class AccountDirectory
     /// Connects to \\host\root\cimv2 as the current user or as domain\user, then keeps the settings
     /// when the password is to be saved or the connection made at start, and forgets them otherwise.
     /// </summary>
-    public void abf(string host, string password, string user, string domain, bool useCurrentUser, bool savePassword, bool autoConnect, bool logOnly)
+    public void Connect(string host, string password, string user, string domain, bool useCurrentUser, bool savePassword, bool autoConnect, bool logOnly)
     {
         ConnectionOptions options = new ConnectionOptions();
         string account = null;
@@ -70,7 +70,7 @@ internal sealed class AccountDirectory
             return false;
         }
         string password = kept[3].Length == 0 ? string.Empty : Encoding.UTF8.GetString(ProtectedData.Unprotect(Convert.FromBase64String(kept[3]), null, DataProtectionScope.CurrentUser));
-        this.abf(kept[0], password, kept[1], kept[2], false, bool.Parse(kept[4]), true, bool.Parse(kept[6]));
+        this.Connect(kept[0], password, kept[1], kept[2], false, bool.Parse(kept[4]), true, bool.Parse(kept[6]));
         return true;
     }
 
@@ -96,11 +96,11 @@ internal sealed class AccountDirectory
     /// The account whose domain and name, joined as the key is, match the key, or whose name alone
     /// does when the key has no domain; null when none does.
     /// </summary>
-    public AccountInfo abs(string key)
+    public AccountInfo FindAccount(string key)
     {
         foreach (AccountInfo account in AccountLookup.GetAccounts())
         {
-            if (string.Compare(account.ajc + StringTable.dia(-934055384) + account.ajb, key, true) == 0 || string.Compare(account.ajb, key, true) == 0)
+            if (string.Compare(account.Domain + StringTable.dia(-934055384) + account.Name, key, true) == 0 || string.Compare(account.Name, key, true) == 0)
             {
                 return account;
             }
@@ -111,11 +111,11 @@ internal sealed class AccountDirectory
     /// <summary>
     /// The first account of that name in any domain.
     /// </summary>
-    public AccountDetails abl(string name)
+    public AccountDetails FindByName(string name)
     {
         foreach (AccountInfo account in AccountLookup.GetAccounts())
         {
-            if (string.Compare(account.ajb, name, true) == 0)
+            if (string.Compare(account.Name, name, true) == 0)
             {
                 return new AccountDetails(account);
             }

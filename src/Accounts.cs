@@ -8,19 +8,19 @@ using System.Management;
 /// </summary>
 internal sealed class AccountInfo
 {
-    public string ajb;
-    public string ajc;
-    public byte[] ajd;
-    public string aje;
-    public AccountKind DomainName;
+    public string Name;
+    public string Domain;
+    public byte[] Sid;
+    public string SidString;
+    public AccountKind Kind;
 
     public AccountInfo(ManagementBaseObject account)
     {
-        this.ajb = (string)account["Name"];
-        this.ajc = (string)account["Domain"];
-        this.aje = (string)account["SID"];
-        this.ajd = AccountLookup.abp(this.aje);
-        this.DomainName = (AccountKind)Convert.ToInt32(account["SIDType"]);
+        this.Name = (string)account["Name"];
+        this.Domain = (string)account["Domain"];
+        this.SidString = (string)account["SID"];
+        this.Sid = AccountLookup.TextToSid(this.SidString);
+        this.Kind = (AccountKind)Convert.ToInt32(account["SIDType"]);
     }
 }
 
@@ -41,7 +41,7 @@ internal enum AccountKind
 }
 
 /// <summary>
-/// An account found by name, as AccountDirectory.abl gives it; acc is empty when none was found.
+/// An account found by name, as AccountDirectory.FindByName gives it; GetSidString is empty when none was found.
 /// </summary>
 internal sealed class AccountDetails
 {
@@ -52,9 +52,9 @@ internal sealed class AccountDetails
         this.Account = account;
     }
 
-    public string acc()
+    public string GetSidString()
     {
-        return this.Account == null ? string.Empty : this.Account.aje;
+        return this.Account == null ? string.Empty : this.Account.SidString;
     }
 }
 
@@ -90,7 +90,7 @@ internal static class AccountLookup
         string text = SidToText(sid);
         foreach (AccountInfo account in GetAccounts())
         {
-            if (string.Compare(account.aje, text, true) == 0)
+            if (string.Compare(account.SidString, text, true) == 0)
             {
                 return account;
             }
@@ -102,7 +102,7 @@ internal static class AccountLookup
     /// The binary form of a SID written as text (S-1-5-32-544): revision, count of sub-authorities,
     /// the authority in six big-endian bytes, then each sub-authority in four little-endian bytes.
     /// </summary>
-    public static byte[] abp(string text)
+    public static byte[] TextToSid(string text)
     {
         string[] parts = text.Split('-');
         byte[] sid = new byte[8 + 4 * (parts.Length - 3)];
@@ -177,7 +177,7 @@ internal sealed class DirectoryEntryWrapper
 
     public string GetDomain() { return GetDomainFromPath(this.entry.Path); }
 
-    public string GetName() { return bea(this.entry.Path); }
+    public string GetName() { return GetNameFromPath(this.entry.Path); }
 
     public string GetSchemaClassName() { return this.entry.SchemaClassName; }
 
@@ -193,7 +193,7 @@ internal sealed class DirectoryEntryWrapper
     /// <summary>
     /// The last part of the path, the name.
     /// </summary>
-    public static string bea(string path)
+    public static string GetNameFromPath(string path)
     {
         string[] parts = Segments(path);
         return parts[parts.Length - 1];

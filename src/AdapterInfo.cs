@@ -84,7 +84,7 @@ internal sealed class AdapterInfo : WmiObjectBase
 		ScopeAccessor scopeAccessor = this.GetScopeAccessor();
 		RegistryHive hive = RegistryHive.LocalMachine;
 		string hr = StringTable.dia(-934070033);
-		RegistryKey registryKey = scopeAccessor.cjx(hive, hr + this.Name());
+		RegistryKey registryKey = scopeAccessor.OpenKey(hive, hr + this.Name());
 		// A null or empty description removes the value instead of storing an empty string.
 		if (!string.IsNullOrEmpty(e))
 		{

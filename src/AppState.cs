@@ -73,7 +73,7 @@ internal sealed class AppState
         this.shares = new ShareRepository(connected, this.directory);
         this.eventLogs = new EventLogRepository(connected);
         this.services = new RepositoryBase<AdapterInfo>(connected, "Win32_Service", o => new AdapterInfo(o));
-        this.systems.GetFirstItem().djw(SettingKey.LogOnly, logOnly);
+        this.systems.GetFirstItem().SetSetting(SettingKey.LogOnly, logOnly);
     }
 
     public AccountDirectory GetDirectory() { return this.directory; }
@@ -81,12 +81,12 @@ internal sealed class AppState
     /// <summary>
     /// True once connected.
     /// </summary>
-    public bool ari() { return this.scope != null; }
+    public bool IsConnected() { return this.scope != null; }
 
     /// <summary>
     /// The path of the connection, as the status bar shows it.
     /// </summary>
-    public string arf() { return this.scope.Path.ToString(); }
+    public string GetPath() { return this.scope.Path.ToString(); }
 
     public string GetMachineName() { return this.machineName; }
 
@@ -98,9 +98,9 @@ internal sealed class AppState
     /// <summary>
     /// True when a connection replaced an earlier one that the main window still shows.
     /// </summary>
-    public bool arj() { return this.reconnected; }
+    public bool IsReconnected() { return this.reconnected; }
 
-    public void ark(bool value) { this.reconnected = value; }
+    public void SetReconnected(bool value) { this.reconnected = value; }
 
     public bool IsProfessional() { return this.metadata != null; }
 
@@ -112,27 +112,27 @@ internal sealed class AppState
 
     public WmiItemLoader GetAdministration() { return this.systems; }
 
-    public ScanResult aro() { return this.processes; }
+    public ScanResult GetProcesses() { return this.processes; }
 
-    public WmiInstanceLoader arp() { return this.processors; }
+    public WmiInstanceLoader GetProcessors() { return this.processors; }
 
-    public VideoRepository arq() { return this.video; }
+    public VideoRepository GetVideoControllers() { return this.video; }
 
-    public ProductRepository arr() { return this.products; }
+    public ProductRepository GetProducts() { return this.products; }
 
-    public SoundRepository ars() { return this.sound; }
+    public SoundRepository GetSoundDevices() { return this.sound; }
 
-    public DiskDriveRepository art() { return this.diskDrives; }
+    public DiskDriveRepository GetDiskDrives() { return this.diskDrives; }
 
-    public LogicalDiskRepository aru() { return this.logicalDisks; }
+    public LogicalDiskRepository GetLogicalDisks() { return this.logicalDisks; }
 
-    public ManagementBase arv() { return this.defaults; }
+    public ManagementBase GetDefaults() { return this.defaults; }
 
-    public WmiItemCache arw() { return this.adapters; }
+    public WmiItemCache GetNetworkAdapters() { return this.adapters; }
 
     public ShareRepository GetShares() { return this.shares; }
 
-    public EventLogRepository asb() { return this.eventLogs; }
+    public EventLogRepository GetEventLogs() { return this.eventLogs; }
 
     public RepositoryBase<AdapterInfo> GetServices() { return this.services; }
 }

@@ -183,7 +183,7 @@ internal sealed class CredentialsForm : Form
 
             // All eight values go to the store in one call; if it throws, DialogResult stays unset
             // and the dialog remains open.
-            store.GetDirectory().abf(GetHostText(), GetPasswordText(), GetUserText(), GetDomainText(), GetUseCurrentUser(), GetSavePassword(), GetAutoConnect(), GetLogOnly());
+            store.GetDirectory().Connect(GetHostText(), GetPasswordText(), GetUserText(), GetDomainText(), GetUseCurrentUser(), GetSavePassword(), GetAutoConnect(), GetLogOnly());
 
             DialogResult = DialogResult.OK;
         }

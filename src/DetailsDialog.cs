@@ -17,8 +17,8 @@ internal sealed class DetailsDialog : Form
         previousButton = new Button { Text = "Previous", Location = new Point(12, 284) };
         nextButton = new Button { Text = "Next", Location = new Point(93, 284) };
         Button closeButton = new Button { Text = "Close", Location = new Point(397, 284), DialogResult = DialogResult.Cancel };
-        previousButton.Click += (sender, e) => als(((MainForm)Owner).SelectPreviousEntry());
-        nextButton.Click += (sender, e) => als(((MainForm)Owner).SelectNextEntry());
+        previousButton.Click += (sender, e) => ShowRecord(((MainForm)Owner).SelectPreviousEntry());
+        nextButton.Click += (sender, e) => ShowRecord(((MainForm)Owner).SelectNextEntry());
         Controls.AddRange(new Control[] { details, previousButton, nextButton, closeButton });
         CancelButton = closeButton;
         ClientSize = new Size(484, 319);
@@ -32,19 +32,19 @@ internal sealed class DetailsDialog : Form
     /// <summary>
     /// Shows the record; previous and next are enabled only where the list goes on.
     /// </summary>
-    public void als(ItemModel record)
+    public void ShowRecord(ItemModel record)
     {
         details.Text = string.Join(Environment.NewLine, new[]
         {
-            "Type: " + record.awu(),
-            "Date: " + record.awx(),
-            "Source: " + record.awr(),
-            "Category: " + record.awt(),
-            "Event: " + record.awp(),
-            "Record: " + record.awm(),
-            "User: " + record.awz(),
+            "Type: " + record.GetEventType(),
+            "Date: " + record.GetTimeGenerated(),
+            "Source: " + record.GetSource(),
+            "Category: " + record.GetCategory(),
+            "Event: " + record.GetEventCode(),
+            "Record: " + record.GetRecordNumber(),
+            "User: " + record.GetUser(),
             string.Empty,
-            record.awq()
+            record.GetMessage()
         });
         MainForm owner = (MainForm)Owner;
         previousButton.Enabled = owner.HasPreviousItem();

@@ -10,32 +10,32 @@ internal sealed class DeviceRecord : WmiObjectBase
     {
     }
 
-    public string adx() { return this.GetString("Name"); }
+    public string GetName() { return this.GetString("Name"); }
 
-    public string adz() { return this.GetString("Description"); }
+    public string GetDescription() { return this.GetString("Description"); }
 
-    public string aea() { return this.GetString("Path"); }
+    public string GetPath() { return this.GetString("Path"); }
 
-    public DeviceClass aeb() { return (DeviceClass)(this.GetNullableUInt32("Type") ?? 0); }
+    public DeviceClass GetShareType() { return (DeviceClass)(this.GetNullableUInt32("Type") ?? 0); }
 
     /// <summary>
     /// True when the share has no limit of connections.
     /// </summary>
-    public bool? aec() { return this.GetNullableBool("AllowMaximum"); }
+    public bool? GetAllowMaximum() { return this.GetNullableBool("AllowMaximum"); }
 
-    public uint? aed() { return this.GetNullableUInt32("MaximumAllowed"); }
+    public uint? GetMaximumAllowed() { return this.GetNullableUInt32("MaximumAllowed"); }
 
     /// <summary>
     /// The security descriptor of the share, or null when the machine gives none.
     /// </summary>
-    public ManagedObjectHolder adu() { return this.GetDescriptor("Win32_LogicalShareSecuritySetting"); }
+    public ManagedObjectHolder GetShareSecurity() { return this.GetDescriptor("Win32_LogicalShareSecuritySetting"); }
 
     /// <summary>
     /// The security descriptor of the shared folder, or null when the machine gives none.
     /// </summary>
-    public ManagedObjectHolder adv() { return this.GetDescriptor("Win32_LogicalFileSecuritySetting"); }
+    public ManagedObjectHolder GetFolderSecurity() { return this.GetDescriptor("Win32_LogicalFileSecuritySetting"); }
 
-    public void adw(ManagedObjectHolder holder)
+    public void SetFolderSecurity(ManagedObjectHolder holder)
     {
         foreach (ManagementObject setting in this.WmiObject.GetRelated("Win32_LogicalFileSecuritySetting"))
         {
@@ -49,7 +49,7 @@ internal sealed class DeviceRecord : WmiObjectBase
     /// Changes the limit (uint.MaxValue for none) and description; the access list only when a
     /// descriptor is given.
     /// </summary>
-    public void aeh(uint maximum, string description, ManagedObjectHolder holder)
+    public void SetShareInfo(uint maximum, string description, ManagedObjectHolder holder)
     {
         ManagementBaseObject inParams = this.WmiObject.GetMethodParameters("SetShareInfo");
         inParams["MaximumAllowed"] = maximum;
@@ -100,7 +100,7 @@ internal enum DeviceClass : uint
 }
 
 /// <summary>
-/// The machine's shares; ayi creates one, ayg reloads the list.
+/// The machine's shares; Create creates one, LoadItems reloads the list.
 /// </summary>
 internal sealed class ShareRepository : RepositoryBase<DeviceRecord>
 {
@@ -113,9 +113,9 @@ internal sealed class ShareRepository : RepositoryBase<DeviceRecord>
 
     public DeviceRecord[] GetItems() { return this.Items(); }
 
-    public void ayg() { this.Load(); }
+    public void LoadItems() { this.Load(); }
 
-    public void ayi(string path, string name, DeviceClass type, uint maximum, string description, ManagedObjectHolder holder)
+    public void Create(string path, string name, DeviceClass type, uint maximum, string description, ManagedObjectHolder holder)
     {
         ManagementClass shares = new ManagementClass(this.Scope, this.ClassPath, null);
         ManagementBaseObject inParams = shares.GetMethodParameters("Create");
@@ -138,17 +138,17 @@ internal sealed class ShareRepository : RepositoryBase<DeviceRecord>
         foreach (DirectoryEntryWrapper wrapper in accounts)
         {
             string key = string.IsNullOrEmpty(wrapper.GetDomain()) ? wrapper.GetName() : wrapper.GetDomain() + StringTable.dia(-934055384) + wrapper.GetName();
-            AccountInfo account = this.directory.abs(key);
+            AccountInfo account = this.directory.FindAccount(key);
             if (account == null)
             {
                 continue;
             }
             ManagementObject trustee = new ManagementClass(StringTable.dia(-934063299)).CreateInstance();
-            trustee[StringTable.dia(-934063287)] = account.ajc;
-            trustee[StringTable.dia(-934063270)] = account.ajb;
-            trustee[StringTable.dia(-934063263)] = account.ajd;
-            trustee[StringTable.dia(-934063241)] = (uint)account.ajd.Length;
-            trustee[StringTable.dia(-934063225)] = account.aje;
+            trustee[StringTable.dia(-934063287)] = account.Domain;
+            trustee[StringTable.dia(-934063270)] = account.Name;
+            trustee[StringTable.dia(-934063263)] = account.Sid;
+            trustee[StringTable.dia(-934063241)] = (uint)account.Sid.Length;
+            trustee[StringTable.dia(-934063225)] = account.SidString;
             ManagementObject ace = new ManagementClass(StringTable.dia(-934063209)).CreateInstance();
             ace[StringTable.dia(-934063193)] = AccessRule.AccessMask.GENERIC_READ;
             ace[StringTable.dia(-934063180)] = AccessRule.AceAccessType.AccessAllowed;
@@ -158,6 +158,6 @@ internal sealed class ShareRepository : RepositoryBase<DeviceRecord>
         }
         ManagementObject descriptor = new ManagementClass(StringTable.dia(-934063141)).CreateInstance();
         descriptor[StringTable.dia(-934063564)] = aces.ToArray();
-        this.ayi(path, name, DeviceClass.DiskDrive, uint.MaxValue, string.Empty, new ManagedObjectHolder(descriptor));
+        this.Create(path, name, DeviceClass.DiskDrive, uint.MaxValue, string.Empty, new ManagedObjectHolder(descriptor));
     }
 }

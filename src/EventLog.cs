@@ -5,7 +5,7 @@ using System.Management;
 using System.Windows.Forms;
 
 /// <summary>
-/// One event log of the machine. bbe reads its records a page at a time; bbf starts over and bbc
+/// One event log of the machine. ReadPage reads its records a page at a time; Rewind starts over and SetLimit
 /// caps how many records are read in all.
 /// </summary>
 internal sealed class ComboItem : WmiObjectBase
@@ -20,21 +20,21 @@ internal sealed class ComboItem : WmiObjectBase
     {
     }
 
-    public string bbg() { return this.GetString("LogfileName"); }
+    public string GetLogName() { return this.GetString("LogfileName"); }
 
-    public void bbf()
+    public void Rewind()
     {
         this.records = null;
         this.read = 0;
         this.limit = int.MaxValue;
     }
 
-    public void bbc(int count)
+    public void SetLimit(int count)
     {
         this.limit = count;
     }
 
-    public ItemModel[] bbe()
+    public ItemModel[] ReadPage()
     {
         if (this.records == null)
         {
@@ -51,7 +51,7 @@ internal sealed class ComboItem : WmiObjectBase
 
     public override string ToString()
     {
-        return this.bbg();
+        return this.GetLogName();
     }
 }
 
@@ -64,21 +64,21 @@ internal sealed class ItemModel : WmiObjectBase
     {
     }
 
-    public StatusKind awu() { return (StatusKind)(this.GetNullableByte("EventType") ?? 0); }
+    public StatusKind GetEventType() { return (StatusKind)(this.GetNullableByte("EventType") ?? 0); }
 
-    public uint? awm() { return this.GetNullableUInt32("RecordNumber"); }
+    public uint? GetRecordNumber() { return this.GetNullableUInt32("RecordNumber"); }
 
-    public ushort? awp() { return this.GetNullableUInt16("EventCode"); }
+    public ushort? GetEventCode() { return this.GetNullableUInt16("EventCode"); }
 
-    public string awq() { return this.GetString("Message"); }
+    public string GetMessage() { return this.GetString("Message"); }
 
-    public string awr() { return this.GetString("SourceName"); }
+    public string GetSource() { return this.GetString("SourceName"); }
 
-    public DateTime? awx() { return this.GetNullableDateTime("TimeGenerated"); }
+    public DateTime? GetTimeGenerated() { return this.GetNullableDateTime("TimeGenerated"); }
 
-    public string awz() { return this.GetString("User"); }
+    public string GetUser() { return this.GetString("User"); }
 
-    public string awt() { return this.GetString("CategoryString"); }
+    public string GetCategory() { return this.GetString("CategoryString"); }
 }
 
 /// <summary>
@@ -126,9 +126,9 @@ internal abstract class ItemRowBase<TItem, TColumn> : ListViewItem
         this.RefreshSubItems();
     }
 
-    public TItem cjr() { return this.item; }
+    public TItem GetItem() { return this.item; }
 
-    public List<TColumn> cjt() { return this.columns; }
+    public List<TColumn> GetColumns() { return this.columns; }
 
     public abstract void RefreshSubItems();
 }

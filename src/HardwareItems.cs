@@ -10,9 +10,9 @@ internal sealed class VideoController : WmiObjectBase
     {
     }
 
-    public string crt() { return this.GetString("Name"); }
+    public string GetName() { return this.GetString("Name"); }
 
-    public uint? crx() { return this.GetNullableUInt32("AdapterRAM"); }
+    public uint? GetAdapterRam() { return this.GetNullableUInt32("AdapterRAM"); }
 }
 
 /// <summary>
@@ -24,9 +24,9 @@ internal sealed class ProductInfo : WmiObjectBase
     {
     }
 
-    public string bdf() { return this.GetString("Vendor") ?? string.Empty; }
+    public string GetVendor() { return this.GetString("Vendor") ?? string.Empty; }
 
-    public string bdh() { return this.GetString("Name") ?? string.Empty; }
+    public string GetName() { return this.GetString("Name") ?? string.Empty; }
 }
 
 internal sealed class SoundDevice : WmiObjectBase
@@ -35,7 +35,7 @@ internal sealed class SoundDevice : WmiObjectBase
     {
     }
 
-    public string ajt() { return this.GetString("Name"); }
+    public string GetName() { return this.GetString("Name"); }
 }
 
 /// <summary>
@@ -47,7 +47,7 @@ internal sealed class WmiInstance : WmiObjectBase
     {
     }
 
-    public string axg() { return this.GetString("Name"); }
+    public string GetName() { return this.GetString("Name"); }
 }
 
 /// <summary>
@@ -64,7 +64,7 @@ internal sealed class ReleaseInfo : WmiObjectBase
     /// <summary>
     /// The partitions related to the drive, read once.
     /// </summary>
-    public TagGroup[] baa()
+    public TagGroup[] GetPartitions()
     {
         if (this.partitions == null)
         {
@@ -77,18 +77,18 @@ internal sealed class ReleaseInfo : WmiObjectBase
         return this.partitions.ToArray();
     }
 
-    public string bac() { return this.GetString("Model"); }
+    public string GetModel() { return this.GetString("Model"); }
 
-    public string bak() { return this.GetString("MediaType"); }
+    public string GetMediaType() { return this.GetString("MediaType"); }
 
     /// <summary>
     /// Size in bytes.
     /// </summary>
-    public ulong? ban() { return this.GetNullableUInt64("Size"); }
+    public ulong? GetSize() { return this.GetNullableUInt64("Size"); }
 }
 
 /// <summary>
-/// A network adapter; bzf is its configuration.
+/// A network adapter; GetConfiguration is its configuration.
 /// </summary>
 internal sealed class TrackInfo : WmiObjectBase
 {
@@ -102,7 +102,7 @@ internal sealed class TrackInfo : WmiObjectBase
     /// The configuration related to the adapter, read once; an adapter without one gets a
     /// configuration whose values are all null.
     /// </summary>
-    public AdapterConfiguration bzf()
+    public AdapterConfiguration GetConfiguration()
     {
         if (this.configuration == null)
         {
@@ -117,12 +117,12 @@ internal sealed class TrackInfo : WmiObjectBase
         return this.configuration;
     }
 
-    public string bzg() { return this.GetString("Name"); }
+    public string GetName() { return this.GetString("Name"); }
 
     /// <summary>
     /// The MAC address; null for adapters without one.
     /// </summary>
-    public string bzl() { return this.GetString("MACAddress"); }
+    public string GetMacAddress() { return this.GetString("MACAddress"); }
 }
 
 internal sealed class AdapterConfiguration : WmiObjectBase
@@ -131,19 +131,19 @@ internal sealed class AdapterConfiguration : WmiObjectBase
     {
     }
 
-    public string[] bwx() { return this.GetStringArray("IPAddress"); }
+    public string[] GetIPAddresses() { return this.GetStringArray("IPAddress"); }
 
-    public string[] bwy() { return this.GetStringArray("IPSubnet"); }
+    public string[] GetIPSubnets() { return this.GetStringArray("IPSubnet"); }
 
-    public string[] bwz() { return this.GetStringArray("DefaultIPGateway"); }
+    public string[] GetDefaultIPGateways() { return this.GetStringArray("DefaultIPGateway"); }
 
-    public string[] bxa() { return this.GetStringArray("DNSServerSearchOrder"); }
+    public string[] GetDnsServers() { return this.GetStringArray("DNSServerSearchOrder"); }
 
-    public bool? bxb() { return this.GetNullableBool("IPEnabled"); }
+    public bool? GetIPEnabled() { return this.GetNullableBool("IPEnabled"); }
 
-    public bool? bxc() { return this.GetNullableBool("DHCPEnabled"); }
+    public bool? GetDhcpEnabled() { return this.GetNullableBool("DHCPEnabled"); }
 
-    public string bxm() { return this.GetString("DNSDomain"); }
+    public string GetDnsDomain() { return this.GetString("DNSDomain"); }
 
-    public string bxn() { return this.GetString("DNSHostName"); }
+    public string GetDnsHostName() { return this.GetString("DNSHostName"); }
 }

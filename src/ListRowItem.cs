@@ -2,10 +2,10 @@ internal sealed class ListRowItem : ItemRowBase<ItemModel, ColumnKind> {
     public ListRowItem(ItemModel item, System.Collections.Generic.List<ColumnKind> columns) : base(item, columns) {
     }
     public override void RefreshSubItems() {
-        for (int index = 0; index < cjt().Count; index++) {
-            switch (cjt()[index]) {
+        for (int index = 0; index < GetColumns().Count; index++) {
+            switch (GetColumns()[index]) {
             case ColumnKind.Type:
-                switch (cjr().awu()) {
+                switch (GetItem().GetEventType()) {
                 case StatusKind.Warning:
                     SubItems[index].Text = LocalizedResources.StringResource165();
                     ImageIndex = 1;
@@ -30,55 +30,55 @@ internal sealed class ListRowItem : ItemRowBase<ItemModel, ColumnKind> {
                 }
                 break;
             case ColumnKind.RecordNumber:
-                SubItems[index].Text = cjr().awm().ToString();
+                SubItems[index].Text = GetItem().GetRecordNumber().ToString();
                 break;
             case ColumnKind.EventCode:
-                SubItems[index].Text = cjr().awp().ToString();
+                SubItems[index].Text = GetItem().GetEventCode().ToString();
                 break;
             case ColumnKind.Message:
-                if (cjr().awq() == null) {
+                if (GetItem().GetMessage() == null) {
                     SubItems[index].Text = string.Empty;
                     break;
                 }
-                string[] lines = cjr().awq().Split(new char[]{'\n', '\t', '\r'});
+                string[] lines = GetItem().GetMessage().Split(new char[]{'\n', '\t', '\r'});
                 SubItems[index].Text = string.Join(StringTable.dia(-934054655), lines).Trim();
                 break;
             case ColumnKind.Source:
-                SubItems[index].Text = cjr().awr();
+                SubItems[index].Text = GetItem().GetSource();
                 break;
             case ColumnKind.Date:
-                SubItems[index].Text = cjr().awx().Value.ToShortDateString();
+                SubItems[index].Text = GetItem().GetTimeGenerated().Value.ToShortDateString();
                 break;
             case ColumnKind.Time:
-                SubItems[index].Text = cjr().awx().Value.TimeOfDay.ToString();
+                SubItems[index].Text = GetItem().GetTimeGenerated().Value.TimeOfDay.ToString();
                 break;
             case ColumnKind.DateTime:
-                SubItems[index].Text = cjr().awx().Value.ToString();
+                SubItems[index].Text = GetItem().GetTimeGenerated().Value.ToString();
                 break;
             case ColumnKind.User:
-                if (cjr().awz() == null) {
+                if (GetItem().GetUser() == null) {
                     SubItems[index].Text = LocalizedResources.StringResource159();
                     break;
                 }
-                int separator = cjr().awz().IndexOf('\\');
+                int separator = GetItem().GetUser().IndexOf('\\');
                 if (separator == -1) {
-                    SubItems[index].Text = cjr().awz();
+                    SubItems[index].Text = GetItem().GetUser();
                     break;
                 }
-                SubItems[index].Text = cjr().awz().Substring(separator + 1);
+                SubItems[index].Text = GetItem().GetUser().Substring(separator + 1);
                 break;
             case ColumnKind.Category:
-                if (cjr().awt() == null) {
+                if (GetItem().GetCategory() == null) {
                     SubItems[index].Text = LocalizedResources.StringResource158();
                 } else {
-                    SubItems[index].Text = cjr().awt();
+                    SubItems[index].Text = GetItem().GetCategory();
                 }
                 break;
             default:
                 break;
             }
         }
-        ToolTipText = cjr().awq();
-        Name = cjr().awm().ToString();
+        ToolTipText = GetItem().GetMessage();
+        Name = GetItem().GetRecordNumber().ToString();
     }
 }

@@ -22,29 +22,29 @@ internal sealed partial class MainForm : Form
     private Dictionary<string, ThumbnailControl> thumbnailCache = new Dictionary<string, ThumbnailControl>();
 
     /// <summary>Columns of the process list, in order.</summary>
-    private List<ColumnKind2> qd = new List<ColumnKind2>
+    private List<ColumnKind2> processColumns = new List<ColumnKind2>
     {
         ColumnKind2.Name, ColumnKind2.Id, ColumnKind2.CategoryId, ColumnKind2.ItemType,
         ColumnKind2.Source, ColumnKind2.EventLog, ColumnKind2.Message
     };
 
     /// <summary>Image index of the process rows.</summary>
-    private int qb;
+    private int processImageIndex;
 
     /// <summary>Columns of the event log list, in order.</summary>
-    private List<ColumnKind> qf = new List<ColumnKind>
+    private List<ColumnKind> logColumns = new List<ColumnKind>
     {
         ColumnKind.Type, ColumnKind.Date, ColumnKind.Time, ColumnKind.Source,
         ColumnKind.Category, ColumnKind.EventCode, ColumnKind.User, ColumnKind.Message
     };
 
     /// <summary>Paging state of each event log, by name.</summary>
-    private Dictionary<string, HostState> ra = new Dictionary<string, HostState>();
+    private Dictionary<string, HostState> logStates = new Dictionary<string, HostState>();
 
-    private ScanResult qx;
-    private StatusReporter qw;
-    private BackgroundWorker ks;
-    private BackgroundWorker md;
+    private ScanResult processResult;
+    private StatusReporter statusReporter;
+    private BackgroundWorker processWorker;
+    private BackgroundWorker logWorker;
     private Timer _refreshTimer;
 
     private ImageList imageList1, imageList2, imageList3, imageList4, imageList5, imageList6, imageList7, imageList8;
@@ -58,14 +58,14 @@ internal sealed partial class MainForm : Form
     private ToolStripButton btnServiceExtra1, btnServiceExtra2, btnServiceExtra3, btnServiceExtra4, btnServiceExtra5;
     private ToolStripButton btnNewFilter, btnNewAction, btnComplianceOption;
     private ToolStripButton btnSendMaint, btnLogonMaintMd, btnRefreshMaint, btnCopyFile;
-    private ToolStripButton oq, os, previousPageButton, nextPageButton;
-    private ToolStripComboBox lz;
+    private ToolStripButton endProcessButton, processPropertiesButton, previousPageButton, nextPageButton;
+    private ToolStripComboBox logCombo;
     private TabControl tabs;
     private TabPage libraryTab, sharesTab, tabStatus, logTab, servicesTab, complianceTab, maintenanceTab;
-    private ListView itemList, shareList, lstProcess, lx, serviceList, lstMain;
+    private ListView itemList, shareList, lstProcess, logList, serviceList, lstMain;
     private Label emptyHint;
     private ContextMenuStrip processMenu, logMenu;
-    private ToolStripMenuItem kg, kw;
+    private ToolStripMenuItem endProcessMenuItem, priorityMenuItem;
     private StatusStrip statusStrip;
     private ToolStripStatusLabel summaryLabel, pathLabel, statusCaption, statusValue, picAlertExp;
 
@@ -191,48 +191,48 @@ internal sealed partial class MainForm : Form
         shareList.ItemActivate += OnShareActivate;
 
         // processes page
-        kg = new ToolStripMenuItem("End process", null, OnEndProcessClick);
-        kw = new ToolStripMenuItem("Change priority") { Name = "Miw-AllProcessList-MenuStrip-ChangePriority" };
+        endProcessMenuItem = new ToolStripMenuItem("End process", null, OnEndProcessClick);
+        priorityMenuItem = new ToolStripMenuItem("Change priority") { Name = "Miw-AllProcessList-MenuStrip-ChangePriority" };
         foreach (PriorityClass priority in new[] { PriorityClass.RealTime, PriorityClass.High, PriorityClass.AboveNormal, PriorityClass.Normal, PriorityClass.BelowNormal, PriorityClass.Idle })
         {
-            kw.DropDownItems.Add(new ToolStripMenuItem(priority.ToString(), null, OnChangePriorityClick, "Miw-AllProcessList-MenuStrip-ChangePriority-Pri-" + priority));
+            priorityMenuItem.DropDownItems.Add(new ToolStripMenuItem(priority.ToString(), null, OnChangePriorityClick, "Miw-AllProcessList-MenuStrip-ChangePriority-Pri-" + priority));
         }
         processMenu = new ContextMenuStrip(components);
-        processMenu.Items.AddRange(new ToolStripItem[] { kg, kw });
+        processMenu.Items.AddRange(new ToolStripItem[] { endProcessMenuItem, priorityMenuItem });
         processMenu.Opening += OnProcessMenuOpening;
-        oq = new ToolStripButton("End process", null, OnEndProcessClick) { Enabled = false };
-        os = new ToolStripButton("Properties") { Enabled = false };
+        endProcessButton = new ToolStripButton("End process", null, OnEndProcessClick) { Enabled = false };
+        processPropertiesButton = new ToolStripButton("Properties") { Enabled = false };
         processStrip = new ToolStrip();
-        processStrip.Items.AddRange(new ToolStripItem[] { oq, os });
+        processStrip.Items.AddRange(new ToolStripItem[] { endProcessButton, processPropertiesButton });
         lstProcess = DetailsList("lstProcess", imageList6);
         lstProcess.MultiSelect = false;
         lstProcess.ContextMenuStrip = processMenu;
         lstProcess.SelectedIndexChanged += (sender, e) => UpdateProcessButtons();
         emptyHint = new Label { Text = "No processes to show.", Dock = DockStyle.Top, Visible = false };
-        ks = new BackgroundWorker();
-        ks.DoWork += OnProcessWorkerDoWork;
-        ks.RunWorkerCompleted += OnProcessWorkerCompleted;
+        processWorker = new BackgroundWorker();
+        processWorker.DoWork += OnProcessWorkerDoWork;
+        processWorker.RunWorkerCompleted += OnProcessWorkerCompleted;
         _refreshTimer = new Timer(components) { Interval = 5000 };
         _refreshTimer.Tick += OnRefreshTimerTick;
 
         // event log page
-        lz = new ToolStripComboBox("lz") { DropDownStyle = ComboBoxStyle.DropDownList, Width = 200 };
-        lz.SelectedIndexChanged += (sender, e) => LoadSystemLog();
+        logCombo = new ToolStripComboBox("logCombo") { DropDownStyle = ComboBoxStyle.DropDownList, Width = 200 };
+        logCombo.SelectedIndexChanged += (sender, e) => LoadSystemLog();
         previousPageButton = new ToolStripButton("Previous page", null, OnPreviousPageClick) { Enabled = false };
         nextPageButton = new ToolStripButton("Next page", null, (sender, e) => ShowNextLogPage()) { Enabled = false };
         logStrip = new ToolStrip();
-        logStrip.Items.AddRange(new ToolStripItem[] { lz, previousPageButton, nextPageButton });
+        logStrip.Items.AddRange(new ToolStripItem[] { logCombo, previousPageButton, nextPageButton });
         logMenu = new ContextMenuStrip(components);
         logMenu.Items.Add("Details", null, OnLogItemActivate);
         logMenu.Items.Add("Cancel", null, OnCancelLogClick);
         logMenu.Opening += OnLogMenuOpening;
-        lx = DetailsList("lx", imageList5);
-        lx.MultiSelect = false;
-        foreach (ColumnKind kind in qf)
-            lx.Columns.Add(kind.ToString(), kind == ColumnKind.Message ? 400 : 90);
-        lx.ContextMenuStrip = logMenu;
-        lx.ItemActivate += OnLogItemActivate;
-        md = new BackgroundWorker { WorkerSupportsCancellation = true };
+        logList = DetailsList("logList", imageList5);
+        logList.MultiSelect = false;
+        foreach (ColumnKind kind in logColumns)
+            logList.Columns.Add(kind.ToString(), kind == ColumnKind.Message ? 400 : 90);
+        logList.ContextMenuStrip = logMenu;
+        logList.ItemActivate += OnLogItemActivate;
+        logWorker = new BackgroundWorker { WorkerSupportsCancellation = true };
 
         // services page
         serviceList = DetailsList("serviceList", imageList4);
@@ -249,7 +249,7 @@ internal sealed partial class MainForm : Form
         libraryTab = Page(-934055865, "Summary", 0, itemList);
         sharesTab = Page(-934054474, "Shares", 1, shareList);
         tabStatus = Page(-934054460, "Processes", 2, lstProcess, emptyHint, processStrip);
-        logTab = Page(-934054443, "Event logs", 3, lx, logStrip);
+        logTab = Page(-934054443, "Event logs", 3, logList, logStrip);
         servicesTab = Page(-934054429, "Services", 4, serviceList);
         complianceTab = Page(-934054531, "Compliance", 5);
         maintenanceTab = Page(-934054401, "Maintenance", 6, lstMain);
@@ -265,7 +265,7 @@ internal sealed partial class MainForm : Form
         picAlertExp = new ToolStripStatusLabel(LocalizedResources.BitmapResource167());
         statusStrip = new StatusStrip();
         statusStrip.Items.AddRange(new ToolStripItem[] { summaryLabel, pathLabel, statusCaption, statusValue, picAlertExp });
-        qw = new StatusReporter(statusCaption, statusValue);
+        statusReporter = new StatusReporter(statusCaption, statusValue);
 
         SuspendLayout();
         Controls.Add(tabs);

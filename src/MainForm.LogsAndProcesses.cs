@@ -16,12 +16,12 @@ internal sealed partial class MainForm: Form {
 
         int errors = 0, warnings = 0, infos = 0;
 
-        for (int index = 0; index < this.lx.Items.Count; index++) {
+        for (int index = 0; index < this.logList.Items.Count; index++) {
 
-            ListRowItem row = (ListRowItem) this.lx.Items[index];
+            ListRowItem row = (ListRowItem) this.logList.Items[index];
 
             // Entries of any other kind still count toward the total but not toward any category.
-            switch (row.cjr().awu()) {
+            switch (row.GetItem().GetEventType()) {
 
                 case StatusKind.Error: { errors++; break; }
                 case StatusKind.Warning: { warnings++; break; }
@@ -30,7 +30,7 @@ internal sealed partial class MainForm: Form {
         }
 
         // The text is also stored in summaryCache, so it can be shown again when this tab regains focus.
-        summaryLabel.Text = summaryCache["ErrorStatus"] = String.Format(LocalizedResources.StringResource237(), this.lx.Items.Count, errors, warnings, infos);
+        summaryLabel.Text = summaryCache["ErrorStatus"] = String.Format(LocalizedResources.StringResource237(), this.logList.Items.Count, errors, warnings, infos);
     }
 
     private void LoadHosts () {
@@ -38,23 +38,23 @@ internal sealed partial class MainForm: Form {
         try {
 
             this.Cursor = Cursors.WaitCursor;
-            lz.Items.Clear();
-            ra.Clear();
+            logCombo.Items.Clear();
+            logStates.Clear();
 
-            foreach (ComboItem item in appState.asb().clg()) {
+            foreach (ComboItem item in appState.GetEventLogs().LoadLogs()) {
 
-                // Hosts are keyed by bbg(). A duplicate key throws and leaves the list partly
+                // Hosts are keyed by GetLogName(). A duplicate key throws and leaves the list partly
                 // filled.
-                ra.Add(item.bbg(), new HostState(appState.asb().cli(item.bbg())));
-                lz.Items.Add(item);
+                logStates.Add(item.GetLogName(), new HostState(appState.GetEventLogs().FindByName(item.GetLogName())));
+                logCombo.Items.Add(item);
             }
 
             // With no hosts, setting index 0 throws. The error is then reported by the catch
             // below.
-            lz.SelectedIndex = 0;
+            logCombo.SelectedIndex = 0;
         } catch (Exception ex) {
 
-            yk(ThumbnailControl.OutputKind.ItemError, ex.Message);
+            ShowLogMessage(ThumbnailControl.OutputKind.ItemError, ex.Message);
         } finally {
 
             this.Cursor = Cursors.Default;
@@ -62,64 +62,64 @@ internal sealed partial class MainForm: Form {
 
         // These run even after a failure, so the status always matches whatever the list now
         // holds.
-        ym();
+        UpdateLogCommands();
         UpdateLogStatus();
     }
 
     private void LoadSystemLog () {
 
-        this.lx.Items.Clear();
+        this.logList.Items.Clear();
         RemoveCache("SystemLog");
 
         try {
 
             this.Cursor = Cursors.WaitCursor;
-            lx.Items.Clear();
-            HostState state = ra[((ComboItem) lz.SelectedItem).bbg()];
+            logList.Items.Clear();
+            HostState state = logStates[((ComboItem) logCombo.SelectedItem).GetLogName()];
             ComboItem host = state.Host;
-            host.bbf();
+            host.Rewind();
             // Selecting a log resets paging, so Index 0 always refers to the first page fetched
             // here.
             state.Pages.Clear();
             state.Index = 0;
 
-            // Only users without UpdateSystemLog access get bbc(500) applied before the read.
-            if ( !appState.GetAdministration().GetFirstItem().RequiresAccess(AccessControl.AccessLevel.UpdateSystemLog)) { host.bbc(500); }
-            ItemModel[] records = host.bbe();
+            // Only users without UpdateSystemLog access get SetLimit(500) applied before the read.
+            if ( !appState.GetAdministration().GetFirstItem().HasAccess(AccessControl.AccessLevel.UpdateSystemLog)) { host.SetLimit(500); }
+            ItemModel[] records = host.ReadPage();
 
             // This early return still runs finally, so the cursor is restored.
             if (records.Length == 0) {
 
-                yk(ThumbnailControl.OutputKind.ItemWarning, LocalizedResources.StringResource228());
-                yl(state);
-                ym();
+                ShowLogMessage(ThumbnailControl.OutputKind.ItemWarning, LocalizedResources.StringResource228());
+                UpdatePageButtons(state);
+                UpdateLogCommands();
                 UpdateLogStatus();
                 return;
             }
 
-            lx.BeginUpdate();
+            logList.BeginUpdate();
             ListRowItem[] rows = new ListRowItem[records.Length];
             int position = 0;
 
             foreach (ItemModel record in records) {
 
-                rows[position++] = new ListRowItem(record, qf);
+                rows[position++] = new ListRowItem(record, logColumns);
             }
 
             state.Index = 0;
             state.Pages.Add(rows);
-            lx.Items.AddRange(rows);
-            lx.EndUpdate();
-            yl(state);
+            logList.Items.AddRange(rows);
+            logList.EndUpdate();
+            UpdatePageButtons(state);
         } catch (Exception ex) {
 
-            yk(ThumbnailControl.OutputKind.ItemError, ex.Message);
+            ShowLogMessage(ThumbnailControl.OutputKind.ItemError, ex.Message);
         } finally {
 
             this.Cursor = Cursors.Default;
         }
 
-        ym();
+        UpdateLogCommands();
         UpdateLogStatus();
     }
 
@@ -127,9 +127,9 @@ internal sealed partial class MainForm: Form {
 
         try {
 
-            this.lx.Items.Clear();
+            this.logList.Items.Clear();
             RemoveCache("SystemLog");
-            HostState state = this.ra[((ComboItem) this.lz.SelectedItem).bbg()];
+            HostState state = this.logStates[((ComboItem) this.logCombo.SelectedItem).GetLogName()];
             ComboItem host = state.Host;
 
             ListRowItem[] rows;
@@ -141,68 +141,68 @@ internal sealed partial class MainForm: Form {
             if (state.Index + 1 > state.Pages.Count - 1) {
 
                 this.Cursor = Cursors.WaitCursor;
-                ItemModel[] records = host.bbe();
+                ItemModel[] records = host.ReadPage();
                 rows = new ListRowItem[records.Length];
                 int position = 0;
 
                 foreach (ItemModel record in records) {
 
-                    rows[position++] = new ListRowItem(record, qf);
+                    rows[position++] = new ListRowItem(record, logColumns);
                 }
 
                 state.Pages.Add(rows);
             } else { rows = state.Pages[state.Index + 1]; }
 
             state.Index++;
-            lx.BeginUpdate();
-            lx.Items.AddRange(rows);
-            lx.EndUpdate();
-            yl(state);
+            logList.BeginUpdate();
+            logList.Items.AddRange(rows);
+            logList.EndUpdate();
+            UpdatePageButtons(state);
         } catch (Exception ex) {
 
-            yk(ThumbnailControl.OutputKind.ItemError, ex.Message);
+            ShowLogMessage(ThumbnailControl.OutputKind.ItemError, ex.Message);
         } finally {
 
             this.Cursor = Cursors.Default;
         }
 
-        ym();
+        UpdateLogCommands();
         UpdateLogStatus();
     }
 
     private void ShowPreviousLogPage () {
 
-        this.lx.Items.Clear();
+        this.logList.Items.Clear();
         RemoveCache("SystemLog");
-        HostState state = this.ra[((ComboItem) this.lz.SelectedItem).bbg()];
+        HostState state = this.logStates[((ComboItem) this.logCombo.SelectedItem).GetLogName()];
 
         // There is no bounds check, so the caller must make sure Index is above 0. Otherwise
         // Pages[-1] throws, and nothing here catches it.
         state.Index--;
-        lx.BeginUpdate();
+        logList.BeginUpdate();
         ListRowItem[] rows = state.Pages[state.Index];
 
-        this.lx.Items.AddRange(rows);
-        this.lx.EndUpdate();
-        yl(state);
-        ym();
+        this.logList.Items.AddRange(rows);
+        this.logList.EndUpdate();
+        UpdatePageButtons(state);
+        UpdateLogCommands();
         UpdateLogStatus();
     }
 
     private void ShowCurrentLogPage () {
 
-        this.lx.Items.Clear();
+        this.logList.Items.Clear();
         RemoveCache("SystemLog");
-        HostState state = this.ra[((ComboItem) this.lz.SelectedItem).bbg()];
+        HostState state = this.logStates[((ComboItem) this.logCombo.SelectedItem).GetLogName()];
 
-        this.lx.BeginUpdate();
+        this.logList.BeginUpdate();
         // Shows the cached page again without going back to the host.
         ListRowItem[] rows = state.Pages[state.Index];
 
-        this.lx.Items.AddRange(rows);
-        this.lx.EndUpdate();
-        yl(state);
-        ym();
+        this.logList.Items.AddRange(rows);
+        this.logList.EndUpdate();
+        UpdatePageButtons(state);
+        UpdateLogCommands();
         UpdateLogStatus();
     }
 
@@ -213,7 +213,7 @@ internal sealed partial class MainForm: Form {
         dialog.Owner = this;
         // SelectedItems[0] throws when nothing is selected. OnLogItemActivate checks the count
         // first.
-        ListRowItem row = (ListRowItem) this.lx.SelectedItems[0];
+        ListRowItem row = (ListRowItem) this.logList.SelectedItems[0];
 
         if (row == null) {
 
@@ -221,7 +221,7 @@ internal sealed partial class MainForm: Form {
             return;
         }
 
-        dialog.als(row.cjr());
+        dialog.ShowRecord(row.GetItem());
         dialog.ShowDialog();
         dialog.Dispose();
     }
@@ -229,57 +229,57 @@ internal sealed partial class MainForm: Form {
     public bool HasPreviousItem () {
 
         // This needs a selection, because SelectedIndices[0] throws on an empty one.
-        return this.lx.SelectedIndices[0] != 0;
+        return this.logList.SelectedIndices[0] != 0;
     }
 
     public bool HasNextItem () {
 
-        int index = this.lx.SelectedIndices[0];
+        int index = this.logList.SelectedIndices[0];
 
-        return index != this.lx.Items.Count - 1;
+        return index != this.logList.Items.Count - 1;
     }
 
     internal ItemModel SelectPreviousEntry () {
 
         // Callers must check HasPreviousItem first, or index -1 throws.
-        int index = this.lx.SelectedIndices[0] - 1;
+        int index = this.logList.SelectedIndices[0] - 1;
 
-        ((ListViewItem) this.lx.Items[index]).Selected = true;
-        this.lx.Items[index].EnsureVisible();
+        ((ListViewItem) this.logList.Items[index]).Selected = true;
+        this.logList.Items[index].EnsureVisible();
 
-        return ((ListRowItem) this.lx.Items[index]).cjr();
+        return ((ListRowItem) this.logList.Items[index]).GetItem();
     }
 
     internal ItemModel SelectNextEntry () {
 
         // Callers must check HasNextItem first, or the index runs past the end.
-        int index = this.lx.SelectedIndices[0] + 1;
+        int index = this.logList.SelectedIndices[0] + 1;
 
-        ((ListViewItem) this.lx.Items[index]).Selected = true;
-        this.lx.Items[index].EnsureVisible();
+        ((ListViewItem) this.logList.Items[index]).Selected = true;
+        this.logList.Items[index].EnsureVisible();
 
-        return ((ListRowItem) this.lx.Items[index]).cjr();
+        return ((ListRowItem) this.logList.Items[index]).GetItem();
     }
 
     /// <summary>
     /// This only requests cancellation. The worker stops only once it checks CancellationPending.
     /// </summary>
-    private void OnCancelLogClick (object sender, EventArgs e) { this.md.CancelAsync(); }
+    private void OnCancelLogClick (object sender, EventArgs e) { this.logWorker.CancelAsync(); }
 
     private void OnLogItemActivate (object sender, EventArgs e) {
 
-        if (this.lx.SelectedItems.Count == 0) { return; }
+        if (this.logList.SelectedItems.Count == 0) { return; }
 
         ShowLogDetails();
     }
 
-    private void OnLogMenuOpening (object sender, CancelEventArgs e) { if (this.lx.SelectedItems.Count == 0) { e.Cancel = true; } }
+    private void OnLogMenuOpening (object sender, CancelEventArgs e) { if (this.logList.SelectedItems.Count == 0) { e.Cancel = true; } }
     private void OnPreviousPageClick (object sender, EventArgs e) { ShowPreviousLogPage(); }
 
     private void CreateProcessColumns () {
 
-        // Columns follow the order in qd. The same order drives ComputeRecordHash and FillColumns.
-        foreach (ColumnKind2 kind in this.qd) {
+        // Columns follow the order in processColumns. The same order drives ComputeRecordHash and FillColumns.
+        foreach (ColumnKind2 kind in this.processColumns) {
 
             ColumnHeader column = new ColumnHeader();
 
@@ -307,15 +307,15 @@ internal sealed partial class MainForm: Form {
         CenterControl(overlay, this.lstProcess);
         RemoveCache("ProcessRefresh");
         thumbnailCache.Add("ProcessRefresh", overlay);
-        overlay.azx();
+        overlay.ShowOnList();
 
         // While a refresh is running, a second request is dropped instead of being queued.
-        if ( !ks.IsBusy) ks.RunWorkerAsync( true );
+        if ( !processWorker.IsBusy) processWorker.RunWorkerAsync( true );
     }
 
     private void UpdateProcessButtons () {
 
-        oq.Enabled = os.Enabled = this.lstProcess.SelectedItems.Count != 0;
+        endProcessButton.Enabled = processPropertiesButton.Enabled = this.lstProcess.SelectedItems.Count != 0;
     }
 
     private void ShowProcesses (ScanResult result, bool fullRefresh) {
@@ -329,16 +329,16 @@ internal sealed partial class MainForm: Form {
         foreach (ProcessListItem item in lstProcess.Items) { if ( !item.IsHighlighted()) lstProcess.Items.Remove(item); }
         foreach (ProcessListItem item in lstProcess.Items) { item.SetHighlighted(false); }
 
-        for (int index = 0; index < result.aqb().Length; index++) {
+        for (int index = 0; index < result.GetItems().Length; index++) {
 
-            ProcessListItem existing = FindProcessItem(result.aqb()[index].asq().Value);
+            ProcessListItem existing = FindProcessItem(result.GetItems()[index].GetProcessId().Value);
 
             if (existing != null) {
 
                 // Skipping the refill when the hash matches only works if ComputeRecordHash is
                 // built from the same column values as the item's own GetHashCode. A collision
                 // just leaves a row unrefreshed.
-                if (existing.GetHashCode() != ComputeRecordHash(result.aqb()[index])) { existing.FillColumns(result.aqb()[index], qb, qd); }
+                if (existing.GetHashCode() != ComputeRecordHash(result.GetItems()[index])) { existing.FillColumns(result.GetItems()[index], processImageIndex, processColumns); }
 
                 existing.SetHighlighted(true);
 
@@ -348,7 +348,7 @@ internal sealed partial class MainForm: Form {
 
             } else {
 
-                ProcessListItem added = new ProcessListItem(result.aqb()[index], qb, qd);
+                ProcessListItem added = new ProcessListItem(result.GetItems()[index], processImageIndex, processColumns);
                 added.SetHighlighted(true);
                 // On a full refresh every row is new, so only incremental refreshes paint
                 // additions lime.
@@ -368,35 +368,35 @@ internal sealed partial class MainForm: Form {
     }
 
     /// <summary>
-    /// Adds up the hashes of the strings each column displays, in qd order, plus the priority.
+    /// Adds up the hashes of the strings each column displays, in processColumns order, plus the priority.
     /// Overflow wraps, since the code runs unchecked.
     /// </summary>
     private int ComputeRecordHash (ProcessRecord record) {
 
         int hash = 0;
 
-        foreach (ColumnKind2 kind in qd) {
+        foreach (ColumnKind2 kind in processColumns) {
 
             switch (kind) {
 
-                case ColumnKind2.Name: { hash += ProcessListItem.FormatValue(record.ask()).GetHashCode(); break; }
-                case ColumnKind2.Id: { hash += ProcessListItem.FormatValue(record.asq()).GetHashCode(); break; }
-                case ColumnKind2.CategoryId: { hash += ProcessListItem.FormatValue(record.atu()).GetHashCode(); break; }
+                case ColumnKind2.Name: { hash += ProcessListItem.FormatValue(record.GetName()).GetHashCode(); break; }
+                case ColumnKind2.Id: { hash += ProcessListItem.FormatValue(record.GetProcessId()).GetHashCode(); break; }
+                case ColumnKind2.CategoryId: { hash += ProcessListItem.FormatValue(record.GetThreadCount()).GetHashCode(); break; }
                 case ColumnKind2.ItemType: {
 
                     // Lifted division keeps a null memory value null. For example, 2,097,152
                     // becomes 2048.
-                    ulong? memory = record.atl();
+                    ulong? memory = record.GetWorkingSetSize();
                     hash += (ProcessListItem.FormatValue(memory / 1024) + StringTable.dia(-934054655) + LocalizedResources.StringResource060()).GetHashCode();
                     break;
                 }
-                case ColumnKind2.Source: { hash += ProcessListItem.FormatValue(record.asy()).GetHashCode(); break; }
-                case ColumnKind2.EventLog: { hash += ProcessListItem.FormatValue(record.asv()).GetHashCode(); break; }
-                case ColumnKind2.Message: { hash += ProcessListItem.FormatValue(record.asn()).GetHashCode(); break; }
+                case ColumnKind2.Source: { hash += ProcessListItem.FormatValue(record.GetHandleCount()).GetHashCode(); break; }
+                case ColumnKind2.EventLog: { hash += ProcessListItem.FormatValue(record.GetExecutablePath()).GetHashCode(); break; }
+                case ColumnKind2.Message: { hash += ProcessListItem.FormatValue(record.GetCommandLine()).GetHashCode(); break; }
             }
         }
 
-        hash += (int) record.asu();
+        hash += (int) record.GetPriority();
 
         return hash;
     }
@@ -405,7 +405,7 @@ internal sealed partial class MainForm: Form {
 
         // This is a linear scan, so matching a whole result costs the number of rows times the
         // number of processes.
-        foreach (ProcessListItem item in lstProcess.Items) { if (item.GetRecord().asq() == processId) { return item; } }
+        foreach (ProcessListItem item in lstProcess.Items) { if (item.GetRecord().GetProcessId() == processId) { return item; } }
         return null;
     }
 
@@ -416,13 +416,13 @@ internal sealed partial class MainForm: Form {
     private void OnProcessWorkerDoWork (object sender, DoWorkEventArgs e) {
 
         e.Result = e.Argument;
-        appState.aro().aqc();
-        qx = appState.aro();
+        appState.GetProcesses().LoadItems();
+        processResult = appState.GetProcesses();
     }
 
     private void OnProcessMenuOpening (object sender, CancelEventArgs e) {
 
-        kg.Enabled = kw.Enabled = this.lstProcess.SelectedItems.Count != 0;
+        endProcessMenuItem.Enabled = priorityMenuItem.Enabled = this.lstProcess.SelectedItems.Count != 0;
 
         if (lstProcess.SelectedItems.Count != 0) {
 
@@ -430,12 +430,12 @@ internal sealed partial class MainForm: Form {
             ProcessListItem item = (ProcessListItem) lstProcess.SelectedItems[0];
 
             // For process id 0 the menu is cancelled, not opened.
-            if (item.GetRecord().asq() == 0) { e.Cancel = true; }
+            if (item.GetRecord().GetProcessId() == 0) { e.Cancel = true; }
 
             ToolStripMenuItem priorityMenu = (ToolStripMenuItem) menu.Items["Miw-AllProcessList-MenuStrip-ChangePriority"];
             // Menu entry names end in the priority value, so the entry matching the process's
             // current priority gets the check mark.
-            string checkedName = "Miw-AllProcessList-MenuStrip-ChangePriority-Pri-" + item.GetRecord().asu().ToString();
+            string checkedName = "Miw-AllProcessList-MenuStrip-ChangePriority-Pri-" + item.GetRecord().GetPriority().ToString();
 
             foreach (ToolStripMenuItem entry in priorityMenu.DropDownItems) { entry.Checked = entry.Name == checkedName; }
         }
@@ -445,7 +445,7 @@ internal sealed partial class MainForm: Form {
 
         if (this.lstProcess.SelectedItems.Count == 0) { return; }
 
-        if (appState.GetAdministration().GetFirstItem().RequiresAccess(AccessControl.AccessLevel.ChangeProcess)) {
+        if (appState.GetAdministration().GetFirstItem().HasAccess(AccessControl.AccessLevel.ChangeProcess)) {
 
             ToolStripMenuItem menuItem = (ToolStripMenuItem) sender;
             ProcessListItem item = (ProcessListItem) lstProcess.SelectedItems[0];
@@ -453,7 +453,7 @@ internal sealed partial class MainForm: Form {
             // removing the common prefix leaves that name.
             PriorityClass priority = (PriorityClass) Enum.Parse(typeof(PriorityClass), menuItem.Name.Replace("Miw-AllProcessList-MenuStrip-ChangePriority-Pri-", String.Empty));
 
-            try { item.GetRecord().atz(priority); } catch (Exception ex) { ShowError(ex); }
+            try { item.GetRecord().SetPriority(priority); } catch (Exception ex) { ShowError(ex); }
 
         } else { MessageBox.Show(this, String.Format(LocalizedResources.StringResource230(), appState.GetAdministration().GetFirstItem().GetProductName()), LocalizedResources.StringResource009(), MessageBoxButtons.OK, MessageBoxIcon.Information); }
     }
@@ -466,9 +466,9 @@ internal sealed partial class MainForm: Form {
 
         try {
 
-            // Red and dimmed are set only after aty() succeeds. On failure the selection stays as
+            // Red and dimmed are set only after Terminate() succeeds. On failure the selection stays as
             // it was.
-            item.GetRecord().aty();
+            item.GetRecord().Terminate();
             item.BackColor = Color.Red;
             item.SetDimmed(true);
         } catch (Exception ex) {
@@ -482,8 +482,8 @@ internal sealed partial class MainForm: Form {
 
     private void ClearSessionStatus () {
 
-        qw.crm(LocalizedResources.StringResource236() + ": ");
-        qw.cro(String.Empty);
+        statusReporter.SetCaption(LocalizedResources.StringResource236() + ": ");
+        statusReporter.SetValue(String.Empty);
     }
 
     private sealed class ErrorInfo {
@@ -502,9 +502,9 @@ internal sealed partial class MainForm: Form {
 
         public void Show () {
 
-            // qx is cleared before the message blocks, so nothing uses the old data while the
+            // processResult is cleared before the message blocks, so nothing uses the old data while the
             // dialog is open.
-            Owner.qx = null;
+            Owner.processResult = null;
             MessageBox.Show(Owner, String.Format(LocalizedResources.StringResource225(), MachineName), LocalizedResources.StringResource013(), MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
         }
     }
@@ -522,9 +522,9 @@ internal sealed partial class MainForm: Form {
 
         public void ShowRefreshStatus () {
 
-            StatusReporter reporter = this.Owner.qw;
+            StatusReporter reporter = this.Owner.statusReporter;
 
-            reporter.cro(this.Source.PathName());
+            reporter.SetValue(this.Source.PathName());
         }
     }
 
@@ -547,9 +547,9 @@ internal sealed partial class MainForm: Form {
 
         public void ShowSaveStatus () {
 
-            this.Owner.qw.crm(LocalizedResources.StringResource233() + ": ");
-            StatusReporter reporter = this.Owner.qw;
-            reporter.cro(this.Source.PathName());
+            this.Owner.statusReporter.SetCaption(LocalizedResources.StringResource233() + ": ");
+            StatusReporter reporter = this.Owner.statusReporter;
+            reporter.SetValue(this.Source.PathName());
         }
     }
 
@@ -560,9 +560,9 @@ internal sealed partial class MainForm: Form {
 
         public void ShowLoadStatus () {
 
-            this.Owner.qw.crm(LocalizedResources.StringResource234() + ": ");
-            StatusReporter reporter = this.Owner.qw;
-            reporter.cro(this.Source.PathName());
+            this.Owner.statusReporter.SetCaption(LocalizedResources.StringResource234() + ": ");
+            StatusReporter reporter = this.Owner.statusReporter;
+            reporter.SetValue(this.Source.PathName());
         }
     }
 
@@ -573,9 +573,9 @@ internal sealed partial class MainForm: Form {
 
         public void ShowResetStatus () {
 
-            StatusReporter reporter = this.Owner.qw;
+            StatusReporter reporter = this.Owner.statusReporter;
 
-            reporter.cro(this.Source.PathName());
+            reporter.SetValue(this.Source.PathName());
         }
     }
 }

@@ -33,14 +33,14 @@ internal sealed partial class MainForm : Form
             }
         }
 
-        rr();
+        ShowConnection();
     }
 
     /// <summary>
     /// Shows the connection the store now holds: title, status, the connection checks and the
     /// summary.
     /// </summary>
-    private void rr()
+    private void ShowConnection()
     {
         UpdateTitle();
         m_machineLive = true;
@@ -64,7 +64,7 @@ internal sealed partial class MainForm : Form
     /// </summary>
     private void RefreshStatus()
     {
-        pathLabel.Text = appState.ari() ? appState.arf() : string.Empty;
+        pathLabel.Text = appState.IsConnected() ? appState.GetPath() : string.Empty;
         pathLabel.Enabled = m_machineLive == true;
     }
 
@@ -91,14 +91,14 @@ internal sealed partial class MainForm : Form
 
     // ---- processes page
 
-    private void xi(bool full)
+    private void ReloadProcesses(bool full)
     {
         RefreshProcessList();
     }
 
     private void OnRefreshTimerTick(object sender, EventArgs e)
     {
-        if (!ks.IsBusy) ks.RunWorkerAsync(false);
+        if (!processWorker.IsBusy) processWorker.RunWorkerAsync(false);
     }
 
     private void OnProcessWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
@@ -110,7 +110,7 @@ internal sealed partial class MainForm : Form
             return;
         }
 
-        ShowProcesses(qx, (bool)e.Result);
+        ShowProcesses(processResult, (bool)e.Result);
         ShowEmptyHint(lstProcess.Items.Count == 0);
     }
 
@@ -126,7 +126,7 @@ internal sealed partial class MainForm : Form
         LoadHosts();
     }
 
-    private void yo()
+    private void ReloadEventLogs()
     {
         LoadHosts();
     }
@@ -134,19 +134,19 @@ internal sealed partial class MainForm : Form
     /// <summary>
     /// Lays a message over the log list.
     /// </summary>
-    private void yk(ThumbnailControl.OutputKind kind, string message)
+    private void ShowLogMessage(ThumbnailControl.OutputKind kind, string message)
     {
         RemoveCache("SystemLog");
-        ThumbnailControl overlay = new ThumbnailControl(lx, kind, message);
-        CenterControl(overlay, lx);
+        ThumbnailControl overlay = new ThumbnailControl(logList, kind, message);
+        CenterControl(overlay, logList);
         thumbnailCache.Add("SystemLog", overlay);
-        overlay.azx();
+        overlay.ShowOnList();
     }
 
     /// <summary>
     /// Previous pages are cached; a next page is there when one is cached or the shown page is full.
     /// </summary>
-    private void yl(HostState state)
+    private void UpdatePageButtons(HostState state)
     {
         previousPageButton.Enabled = state.Index > 0;
         nextPageButton.Enabled = state.Index < state.Pages.Count - 1
@@ -155,7 +155,7 @@ internal sealed partial class MainForm : Form
 
     // ---- services page
 
-    private void tk()
+    private void ReloadServices()
     {
         LoadServGrid();
     }
@@ -223,8 +223,8 @@ internal sealed partial class MainForm : Form
     {
         try
         {
-            appState.GetShares().ayg();
-            rh();
+            appState.GetShares().LoadItems();
+            ShowShares();
         }
         catch (Exception ex)
         {
@@ -235,14 +235,14 @@ internal sealed partial class MainForm : Form
     /// <summary>
     /// Fills the shares page from the shares last loaded.
     /// </summary>
-    internal void rh()
+    internal void ShowShares()
     {
         shareList.BeginUpdate();
         shareList.Items.Clear();
         foreach (DeviceRecord share in appState.GetShares().GetItems())
         {
-            ListViewItem row = new ListViewItem(new[] { share.adx() ?? string.Empty, share.aea() ?? string.Empty, share.adz() ?? string.Empty });
-            row.Name = share.adx();
+            ListViewItem row = new ListViewItem(new[] { share.GetName() ?? string.Empty, share.GetPath() ?? string.Empty, share.GetDescription() ?? string.Empty });
+            row.Name = share.GetName();
             row.Tag = share;
             shareList.Items.Add(row);
         }
@@ -253,9 +253,9 @@ internal sealed partial class MainForm : Form
     /// <summary>
     /// Fills the shares page and selects the named share.
     /// </summary>
-    internal void ri(string name)
+    internal void ShowShares(string name)
     {
-        rh();
+        ShowShares();
         ListViewItem row = shareList.Items[name];
         if (row != null)
         {
@@ -323,9 +323,9 @@ internal sealed partial class MainForm : Form
     private void loadEnforceCompliance() { }
     private void loadMaintAgent() { }
     private void refList() { }
-    private void rf() { }
-    private void uq() { }
-    private void ym() { }
+    private void ReloadCompliance() { }
+    private void ReloadMaintenance() { }
+    private void UpdateLogCommands() { }
     private void OnCopyAllClick(object sender, EventArgs e) { }
     private void OnSaveClick(object sender, EventArgs e) { }
     private void OnExportClick(object sender, EventArgs e) { }

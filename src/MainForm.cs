@@ -9,7 +9,7 @@ internal sealed partial class MainForm : Form
     {
         PropertiesDialog dialog = new PropertiesDialog();
         dialog.Owner = this;
-        dialog.SetInputText(appState.GetAdministration().GetFirstItem().GetLogonName());
+        dialog.SetInputText(appState.GetAdministration().GetFirstItem().GetDescription());
 
         // The three states of GetIsDomain decide the dialog contents. true shows cqg, with the address
         // built from GetFqdn and GetLogin in lower case. false shows GetHostName with GetFqdn as is. null shows only
@@ -39,14 +39,14 @@ internal sealed partial class MainForm : Form
         {
             dialog.ShowDialog(this);
 
-            // A reconnect happens only when the dialog returned OK, arj() is true and the user
+            // A reconnect happens only when the dialog returned OK, IsReconnected() is true and the user
             // answers Yes. Otherwise the edited values are left without reconnecting.
-            if (dialog.DialogResult == DialogResult.OK && appState.arj() && MessageBox.Show(this, LocalizedResources.StringResource304(), LocalizedResources.StringResource010(), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
+            if (dialog.DialogResult == DialogResult.OK && appState.IsReconnected() && MessageBox.Show(this, LocalizedResources.StringResource304(), LocalizedResources.StringResource010(), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
             {
-                // The Reconnect setting is stored before ark(false) and rr() run.
-                appState.GetAdministration().GetFirstItem().djw(SettingKey.Reconnect, true);
-                appState.ark(false);
-                rr();
+                // The Reconnect setting is stored before SetReconnected(false) and ShowConnection() run.
+                appState.GetAdministration().GetFirstItem().SetSetting(SettingKey.Reconnect, true);
+                appState.SetReconnected(false);
+                ShowConnection();
             }
         }
         catch (Exception ex)
@@ -64,19 +64,19 @@ internal sealed partial class MainForm : Form
     /// <summary>Run the action that belongs to the selected tab</summary>
     private void RunTabAction()
     {
-        // Nothing runs until appState exists and ari() reports true.
+        // Nothing runs until appState exists and IsConnected() reports true.
         if (appState == null) return;
-        if (!appState.ari()) return;
+        if (!appState.IsConnected()) return;
 
         string name = tabs.SelectedTab.Name;
         if (name == null) return;
 
         if (name == StringTable.dia(-934055865)) ReloadAll(true);
-        else if (name == StringTable.dia(-934054460)) xi(false);
-        else if (name == StringTable.dia(-934054443)) yo();
-        else if (name == StringTable.dia(-934054429)) tk();
-        else if (name == StringTable.dia(-934054531)) rf();
-        else if (name == StringTable.dia(-934054401)) uq();
+        else if (name == StringTable.dia(-934054460)) ReloadProcesses(false);
+        else if (name == StringTable.dia(-934054443)) ReloadEventLogs();
+        else if (name == StringTable.dia(-934054429)) ReloadServices();
+        else if (name == StringTable.dia(-934054531)) ReloadCompliance();
+        else if (name == StringTable.dia(-934054401)) ReloadMaintenance();
     }
 
 
@@ -178,7 +178,7 @@ internal sealed partial class MainForm : Form
             BackgroundWorker worker = sender as BackgroundWorker;
             if (worker.CancellationPending == true) { args.Cancel = true; return; }
 
-            appState.aru().akb();
+            appState.GetLogicalDisks().LoadItems();
             if (worker.CancellationPending == true) { args.Cancel = true; }
         });
 
@@ -265,8 +265,8 @@ internal sealed partial class MainForm : Form
         if (!string.IsNullOrEmpty(appState.GetServiceAccounts().GetFirstInstance().GetFqdn()))
         {
             string name = appState.GetServiceAccounts().GetFirstInstance().GetFqdn();
-            if (!string.IsNullOrEmpty(appState.GetAdministration().GetFirstItem().GetLogonName()))
-                name += string.Format(StringTable.dia(-934054761), appState.GetAdministration().GetFirstItem().GetLogonName());
+            if (!string.IsNullOrEmpty(appState.GetAdministration().GetFirstItem().GetDescription()))
+                name += string.Format(StringTable.dia(-934054761), appState.GetAdministration().GetFirstItem().GetDescription());
 
             // GetIsDomain is a three-state flag. true and false pick different labels and values, and null
             // adds nothing.
@@ -278,49 +278,49 @@ internal sealed partial class MainForm : Form
                     name += string.Format(StringTable.dia(-934054760), LocalizedResources.StringResource384(), appState.GetServiceAccounts().GetFirstInstance().GetHostName());
             }
 
-            if (appState.GetAdministration().GetFirstItem().djb().HasValue)
-                name += string.Format(StringTable.dia(-934054760), LocalizedResources.StringResource179(), appState.GetAdministration().GetFirstItem().djb().ToString());
+            if (appState.GetAdministration().GetFirstItem().GetNumberOfUsers().HasValue)
+                name += string.Format(StringTable.dia(-934054760), LocalizedResources.StringResource179(), appState.GetAdministration().GetFirstItem().GetNumberOfUsers().ToString());
 
             itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource171(), name, 2));
         }
 
-        if (!string.IsNullOrEmpty(appState.GetServiceAccounts().GetFirstInstance().cqd()))
-            itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource170(), appState.GetServiceAccounts().GetFirstInstance().cqd(), 2));
+        if (!string.IsNullOrEmpty(appState.GetServiceAccounts().GetFirstInstance().GetDomain()))
+            itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource170(), appState.GetServiceAccounts().GetFirstInstance().GetDomain(), 2));
 
         string system = null;
-        if (!string.IsNullOrEmpty(appState.GetAdministration().GetFirstItem().dig()))
+        if (!string.IsNullOrEmpty(appState.GetAdministration().GetFirstItem().GetCaption()))
         {
-            system = appState.GetAdministration().GetFirstItem().dig();
-            if (!string.IsNullOrEmpty(appState.GetAdministration().GetFirstItem().dij()))
-                system += string.Format(StringTable.dia(-934054743), LocalizedResources.StringResource180(), appState.GetAdministration().GetFirstItem().dij());
-            if (!string.IsNullOrEmpty(appState.GetAdministration().GetFirstItem().diu()))
-                system += string.Format(StringTable.dia(-934054727), appState.GetAdministration().GetFirstItem().diu());
-            if (appState.GetAdministration().GetFirstItem().dim() != null)
-                system += string.Format(StringTable.dia(-934054761), appState.GetAdministration().GetFirstItem().dim().ThreeLetterWindowsLanguageName);
+            system = appState.GetAdministration().GetFirstItem().GetCaption();
+            if (!string.IsNullOrEmpty(appState.GetAdministration().GetFirstItem().GetCsdVersion()))
+                system += string.Format(StringTable.dia(-934054743), LocalizedResources.StringResource180(), appState.GetAdministration().GetFirstItem().GetCsdVersion());
+            if (!string.IsNullOrEmpty(appState.GetAdministration().GetFirstItem().GetArchitecture()))
+                system += string.Format(StringTable.dia(-934054727), appState.GetAdministration().GetFirstItem().GetArchitecture());
+            if (appState.GetAdministration().GetFirstItem().GetLanguage() != null)
+                system += string.Format(StringTable.dia(-934054761), appState.GetAdministration().GetFirstItem().GetLanguage().ThreeLetterWindowsLanguageName);
 
             itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource178(), system, 3));
         }
 
-        if (appState.GetAdministration().GetFirstItem().dja().HasValue)
+        if (appState.GetAdministration().GetFirstItem().GetServicePackMajorVersion().HasValue)
         {
-            string version = string.Format(StringTable.dia(-934054707), LocalizedResources.StringResource173(), appState.GetAdministration().GetFirstItem().dja().ToString());
-            if (!string.IsNullOrEmpty(appState.GetAdministration().GetFirstItem().djo()))
-                version += string.Format(StringTable.dia(-934054760), LocalizedResources.StringResource174(), appState.GetAdministration().GetFirstItem().djo());
+            string version = string.Format(StringTable.dia(-934054707), LocalizedResources.StringResource173(), appState.GetAdministration().GetFirstItem().GetServicePackMajorVersion().ToString());
+            if (!string.IsNullOrEmpty(appState.GetAdministration().GetFirstItem().GetVersion()))
+                version += string.Format(StringTable.dia(-934054760), LocalizedResources.StringResource174(), appState.GetAdministration().GetFirstItem().GetVersion());
 
             itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource172(), version, 3));
         }
 
-        if (!string.IsNullOrEmpty(appState.GetAdministration().GetFirstItem().diz()))
+        if (!string.IsNullOrEmpty(appState.GetAdministration().GetFirstItem().GetBuildNumber()))
         {
-            string build = string.Format(StringTable.dia(-934054707), LocalizedResources.StringResource177(), appState.GetAdministration().GetFirstItem().diz());
+            string build = string.Format(StringTable.dia(-934054707), LocalizedResources.StringResource177(), appState.GetAdministration().GetFirstItem().GetBuildNumber());
             itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource175(), build, 3));
         }
 
-        string summary = string.Format(StringTable.dia(-934054692), appState.GetMachineName().ToUpperInvariant(), appState.GetAdministration().GetFirstItem().GetLogonName(), system);
+        string summary = string.Format(StringTable.dia(-934054692), appState.GetMachineName().ToUpperInvariant(), appState.GetAdministration().GetFirstItem().GetDescription(), system);
         // The text is cached under the same key as the tab name that triggers ReloadAll in
         // RunTabAction.
         summaryLabel.Text = summaryCache[StringTable.dia(-934055865)] = summary.Replace(StringTable.dia(-934054666), string.Empty);
-        pathLabel.Text = appState.arf();
+        pathLabel.Text = appState.GetPath();
     }
 
 
@@ -332,92 +332,92 @@ internal sealed partial class MainForm : Form
         header.Text = header.Text.Remove(header.Text.Length - 3);
         var index = header.Index + 1;
 
-        if (appState.arr().id() != null)
+        if (appState.GetProducts().GetFirstItem() != null)
         {
-            string text = string.Format(StringTable.dia(-934054660), appState.arr().id().bdf().Trim(), appState.arr().id().bdh().Trim());
+            string text = string.Format(StringTable.dia(-934054660), appState.GetProducts().GetFirstItem().GetVendor().Trim(), appState.GetProducts().GetFirstItem().GetName().Trim());
             text = text.Trim();
             itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource184(), text, 24));
         }
 
-        if (appState.arp().GetAllInstances() != null)
+        if (appState.GetProcessors().GetAllInstances() != null)
         {
             var value = string.Empty;
-            var count = appState.arp().GetAllInstances().Length;
+            var count = appState.GetProcessors().GetAllInstances().Length;
             // The count prefix appears only when there is more than one element. Only the first
             // element's text is shown.
             if (count > 1) value += string.Format(StringTable.dia(-934053106), count);
-            value += appState.arp().GetAllInstances()[0].axg();
+            value += appState.GetProcessors().GetAllInstances()[0].GetName();
             itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource186(), value, 5));
         }
 
-        if (appState.GetServiceAccounts().GetFirstInstance().cqc().HasValue)
+        if (appState.GetServiceAccounts().GetFirstInstance().GetTotalPhysicalMemory().HasValue)
         {
             // Bytes are divided by 1048576 (2^20); for example, 4294967296 becomes 4096.
-            var value = string.Format(StringTable.dia(-934053102), appState.GetServiceAccounts().GetFirstInstance().cqc() / 1048576.0, LocalizedResources.StringResource061());
+            var value = string.Format(StringTable.dia(-934053102), appState.GetServiceAccounts().GetFirstInstance().GetTotalPhysicalMemory() / 1048576.0, LocalizedResources.StringResource061());
             itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource183(), value, 6));
         }
 
-        if (appState.arq().bha() != null)
+        if (appState.GetVideoControllers().GetFirstItem() != null)
         {
-            var value = string.Format(StringTable.dia(-934053085), appState.arq().bha().crt());
-            if (appState.arq().bha().crx().HasValue)
-                value += string.Format(StringTable.dia(-934053079), appState.arq().bha().crx() / 1048576.0, LocalizedResources.StringResource061());
+            var value = string.Format(StringTable.dia(-934053085), appState.GetVideoControllers().GetFirstItem().GetName());
+            if (appState.GetVideoControllers().GetFirstItem().GetAdapterRam().HasValue)
+                value += string.Format(StringTable.dia(-934053079), appState.GetVideoControllers().GetFirstItem().GetAdapterRam() / 1048576.0, LocalizedResources.StringResource061());
 
             itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource188(), value, 7));
         }
 
-        if (appState.ars().cvv() != null)
+        if (appState.GetSoundDevices().GetFirstItem() != null)
         {
-            var value = string.Format(StringTable.dia(-934053085), appState.ars().cvv().ajt());
+            var value = string.Format(StringTable.dia(-934053085), appState.GetSoundDevices().GetFirstItem().GetName());
             itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource187(), value, 8));
         }
 
-        if (appState.arw().GetItems() != null)
+        if (appState.GetNetworkAdapters().GetItems() != null)
         {
-            foreach (TrackInfo track in appState.arw().GetItems())
+            foreach (TrackInfo track in appState.GetNetworkAdapters().GetItems())
             {
-                if (track.bzf().bxb().HasValue)
+                if (track.GetConfiguration().GetIPEnabled().HasValue)
                 {
-                    // Only adapters with bxb true and a non-null bzl are listed; ShowStreams
+                    // Only adapters with GetIPEnabled true and a non-null GetMacAddress are listed; ShowStreams
                     // applies the same filter.
-                    if (track.bzf().bxb().Value && track.bzl() != null)
-                        itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource185(), track.bzg(), 10));
+                    if (track.GetConfiguration().GetIPEnabled().Value && track.GetMacAddress() != null)
+                        itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource185(), track.GetName(), 10));
                 }
             }
         }
 
-        if (appState.art().bfv() != null)
+        if (appState.GetDiskDrives().GetItems() != null)
         {
-            foreach (ReleaseInfo release in appState.art().bfv())
+            foreach (ReleaseInfo release in appState.GetDiskDrives().GetItems())
             {
                 string size;
-                if (release.ban().HasValue)
-                    size = string.Format(StringTable.dia(-934053056), release.ban() / 1000000000.0, LocalizedResources.StringResource059());
+                if (release.GetSize().HasValue)
+                    size = string.Format(StringTable.dia(-934053056), release.GetSize() / 1000000000.0, LocalizedResources.StringResource059());
                 else
                     size = string.Empty;
 
-                string text = string.Format(StringTable.dia(-934055412), size, release.bac());
+                string text = string.Format(StringTable.dia(-934055412), size, release.GetModel());
 
                 var group = string.Empty;
-                foreach (TagGroup tagGroup in release.baa())
+                foreach (TagGroup tagGroup in release.GetPartitions())
                     foreach (TextPart part in tagGroup.GetRelatedEntries())
                     {
                         // Parts from all tag groups are joined into one string with the separator
                         // placed only between them.
                         if (group != string.Empty) group += StringTable.dia(-934053025);
-                        group += part.cax();
+                        group += part.GetName();
                     }
 
                 // The second format is used only when at least one part was found.
                 var format = group == string.Empty ? StringTable.dia(-934053085) : StringTable.dia(-934053020);
 
                 int status;
-                // Status 9 needs bak to contain both strings. A null bak or a partial match gives
+                // Status 9 needs GetMediaType to contain both strings. A null GetMediaType or a partial match gives
                 // 23.
-                if (release.bak() == null)
+                if (release.GetMediaType() == null)
                     status = 23;
                 else
-                    status = release.bak().Contains(StringTable.dia(-934053004)) && release.bak().Contains(StringTable.dia(-934053000)) ? 9 : 23;
+                    status = release.GetMediaType().Contains(StringTable.dia(-934053004)) && release.GetMediaType().Contains(StringTable.dia(-934053000)) ? 9 : 23;
 
                 itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource182(), string.Format(format, text, group), status));
             }
@@ -428,23 +428,23 @@ internal sealed partial class MainForm : Form
     /// <summary>Show disk items in ListView</summary>
     private void ShowTags()
     {
-        if (appState.aru().aka() == null) return;
+        if (appState.GetLogicalDisks().GetItems() == null) return;
 
         EntryItem header = (EntryItem)itemList.Items[StringTable.dia(-934054822)];
         header.ImageIndex = 12;
         header.Text = header.Text.Remove(header.Text.Length - 3);
         var index = header.Index + 1;
 
-        foreach (TextPart disk in appState.aru().aka())
+        foreach (TextPart disk in appState.GetLogicalDisks().GetItems())
         {
             // 19 is the icon for kinds not matched below.
             int imageIndex = 19;
-            string name = disk.cax();
-            if (!string.IsNullOrEmpty(disk.cbb()))
-                name += string.Format(StringTable.dia(-934054761), disk.cbb());
+            string name = disk.GetName();
+            if (!string.IsNullOrEmpty(disk.GetVolumeName()))
+                name += string.Format(StringTable.dia(-934054761), disk.GetVolumeName());
 
             string kind;
-            switch (disk.cbd())
+            switch (disk.GetDriveType())
             {
                 case ItemKind.LocalDisk:
                     kind = LocalizedResources.StringResource191();
@@ -472,9 +472,9 @@ internal sealed partial class MainForm : Form
                     break;
 
                 case ItemKind.Removable:
-                    // A removable drive counts as a floppy only when cbe reports Floppy; anything
+                    // A removable drive counts as a floppy only when GetMediaType reports Floppy; anything
                     // else gets the generic removable label.
-                    if (disk.cbe() == ItemMode.Floppy)
+                    if (disk.GetMediaType() == ItemMode.Floppy)
                     {
                         kind = LocalizedResources.StringResource190();
                         imageIndex = 17;
@@ -491,16 +491,16 @@ internal sealed partial class MainForm : Form
                     break;
             }
 
-            // For network drives, cba replaces the kind text. The result can be null and is
+            // For network drives, GetProviderName replaces the kind text. The result can be null and is
             // replaced with an empty string below.
-            string description = disk.cbd() != ItemKind.Network ? kind : disk.cba();
+            string description = disk.GetDriveType() != ItemKind.Network ? kind : disk.GetProviderName();
 
             // show free and total size of local disks
-            if (disk.cbd() == ItemKind.LocalDisk)
+            if (disk.GetDriveType() == ItemKind.LocalDisk)
             {
-                if (disk.cbi().HasValue)
-                    if (disk.cbj().HasValue)
-                        description += string.Format(StringTable.dia(-934052974), disk.cbj() / 1073741824.0, LocalizedResources.StringResource059(), LocalizedResources.StringResource064(), disk.cbi() / 1073741824.0, LocalizedResources.StringResource059(), LocalizedResources.StringResource058());
+                if (disk.GetSize().HasValue)
+                    if (disk.GetFreeSpace().HasValue)
+                        description += string.Format(StringTable.dia(-934052974), disk.GetFreeSpace() / 1073741824.0, LocalizedResources.StringResource059(), LocalizedResources.StringResource064(), disk.GetSize() / 1073741824.0, LocalizedResources.StringResource059(), LocalizedResources.StringResource058());
             }
             description = description ?? string.Empty;
 
@@ -512,7 +512,7 @@ internal sealed partial class MainForm : Form
     /// <summary>Show network adapter items in ListView</summary>
     private void ShowStreams()
     {
-        if (appState.arw().GetItems() == null) return;
+        if (appState.GetNetworkAdapters().GetItems() == null) return;
 
         EntryItem header = (EntryItem)itemList.Items[StringTable.dia(-934054791)];
         header.ImageIndex = 20;
@@ -521,40 +521,40 @@ internal sealed partial class MainForm : Form
         header.Text = header.Text.Remove(header.Text.Length - 3);
         bool found = false;
 
-        foreach (TrackInfo track in appState.arw().GetItems())
+        foreach (TrackInfo track in appState.GetNetworkAdapters().GetItems())
         {
-            if (track.bzf().bxb().HasValue)
+            if (track.GetConfiguration().GetIPEnabled().HasValue)
             {
-                if (track.bzf().bxb().Value && track.bzl() != null)
+                if (track.GetConfiguration().GetIPEnabled().Value && track.GetMacAddress() != null)
                 {
                     // The index is reset to just below the header for each adapter. Each later
                     // adapter's block is therefore inserted above the earlier ones, so adapters
                     // appear in reverse enumeration order.
                     int index = header.Index + 1;
-                    itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource203(), track.bzg(), 1));
+                    itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource203(), track.GetName(), 1));
 
                     string state = string.Empty;
-                    if (track.bzf().bxc().HasValue)
-                        state = track.bzf().bxc().Value ? LocalizedResources.StringResource199() : LocalizedResources.StringResource200();
+                    if (track.GetConfiguration().GetDhcpEnabled().HasValue)
+                        state = track.GetConfiguration().GetDhcpEnabled().Value ? LocalizedResources.StringResource199() : LocalizedResources.StringResource200();
 
-                    string address = track.bzf().bwx()[0] ?? string.Empty;
-                    string mask = track.bzf().bwy()[0] ?? string.Empty;
+                    string address = track.GetConfiguration().GetIPAddresses()[0] ?? string.Empty;
+                    string mask = track.GetConfiguration().GetIPSubnets()[0] ?? string.Empty;
                     string text = string.Format(StringTable.dia(-934052931), address, state, LocalizedResources.StringResource207(), mask);
                     itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource204(), text, 1));
 
-                    string value = track.bzl() ?? string.Empty;
+                    string value = track.GetMacAddress() ?? string.Empty;
                     itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource205(), value, 1));
 
-                    if (track.bzf().bwz() != null)
+                    if (track.GetConfiguration().GetDefaultIPGateways() != null)
                     {
-                        string gateway = track.bzf().bwz()[0] ?? string.Empty;
+                        string gateway = track.GetConfiguration().GetDefaultIPGateways()[0] ?? string.Empty;
                         itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource202(), gateway, 1));
                     }
 
                     string servers = string.Empty;
-                    if (track.bzf().bxa() != null)
+                    if (track.GetConfiguration().GetDnsServers() != null)
                     {
-                        foreach (string server in track.bzf().bxa())
+                        foreach (string server in track.GetConfiguration().GetDnsServers())
                         {
                             // The separator is added only after an entry has already been written.
                             // Null servers contribute an empty string but still trigger a
@@ -568,13 +568,13 @@ internal sealed partial class MainForm : Form
                     if (!string.IsNullOrEmpty(servers))
                         itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource201(), servers, 1));
 
-                    string domain = track.bzf().bxm() ?? string.Empty;
-                    // bxn is appended to bxm, with the separator only when both are non-empty.
-                    if (!string.IsNullOrEmpty(track.bzf().bxn()))
+                    string domain = track.GetConfiguration().GetDnsDomain() ?? string.Empty;
+                    // GetDnsHostName is appended to GetDnsDomain, with the separator only when both are non-empty.
+                    if (!string.IsNullOrEmpty(track.GetConfiguration().GetDnsHostName()))
                     {
                         if (!string.IsNullOrEmpty(domain))
                             domain += StringTable.dia(-934053025);
-                        domain += track.bzf().bxn();
+                        domain += track.GetConfiguration().GetDnsHostName();
                     }
 
                     if (!string.IsNullOrEmpty(domain))
@@ -602,25 +602,25 @@ internal sealed partial class MainForm : Form
 
         // The fetches run in this fixed order, with a cancellation check after each one.
         // Cancelling skips every later fetch.
-        appState.arp().LoadInstances();
+        appState.GetProcessors().LoadInstances();
         if (worker.CancellationPending == true) { e.Cancel = true; return; }
 
-        appState.arq().bgz();
+        appState.GetVideoControllers().LoadItems();
         if (worker.CancellationPending == true) { e.Cancel = true; return; }
 
-        appState.arr().ic();
+        appState.GetProducts().LoadItems();
         if (worker.CancellationPending == true) { e.Cancel = true; return; }
 
-        appState.ars().cvu();
+        appState.GetSoundDevices().LoadItems();
         if (worker.CancellationPending == true) { e.Cancel = true; return; }
 
-        appState.art().bfw();
+        appState.GetDiskDrives().LoadItems();
         if (worker.CancellationPending == true) { e.Cancel = true; return; }
 
-        appState.arv().ih();
+        appState.GetDefaults().LoadDefaults();
         if (worker.CancellationPending == true) { e.Cancel = true; return; }
 
-        appState.arw().LoadItems();
+        appState.GetNetworkAdapters().LoadItems();
         if (worker.CancellationPending == true) { e.Cancel = true; }
     }
 }

@@ -43,7 +43,7 @@ internal sealed class ThumbnailControl : Label
     /// <summary>
     /// Shows the message on top of its list, beside it in the list's parent.
     /// </summary>
-    public void azx()
+    public void ShowOnList()
     {
         this.container.Parent.Controls.Add(this);
         this.BringToFront();
@@ -71,9 +71,9 @@ internal sealed class StatusReporter
         this.value = value;
     }
 
-    public void crm(string text) { this.caption.Text = text; }
+    public void SetCaption(string text) { this.caption.Text = text; }
 
-    public void cro(string text) { this.value.Text = text; }
+    public void SetValue(string text) { this.value.Text = text; }
 }
 
 /// <summary>

@@ -26,10 +26,10 @@ internal sealed class ManagedInstance : WmiObjectBase
     /// <summary>
     /// The domain or workgroup the machine belongs to.
     /// </summary>
-    public string cqd() { return this.GetString("Domain"); }
+    public string GetDomain() { return this.GetString("Domain"); }
 
     /// <summary>
     /// Physical memory in bytes.
     /// </summary>
-    public ulong? cqc() { return this.GetNullableUInt64("TotalPhysicalMemory"); }
+    public ulong? GetTotalPhysicalMemory() { return this.GetNullableUInt64("TotalPhysicalMemory"); }
 }

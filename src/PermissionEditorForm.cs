@@ -164,7 +164,7 @@ internal sealed class PermissionEditorForm : Form
       AccountInfo account = AccountLookup.FindAccount(current.GetTrustee().Sid, store.GetMachineName());
       // An unresolved account leaves the text empty instead of failing, so the entry is still
       // listed.
-      string text = (account != null) ? account.DomainName.ToString() : string.Empty;
+      string text = (account != null) ? account.Kind.ToString() : string.Empty;
       this.entries.Add(new AccessEntry(current, text));
     }
     this.entries.Sort();
@@ -182,20 +182,20 @@ internal sealed class PermissionEditorForm : Form
   internal void SetObjectInfo(DeviceRecord value)
   {
     this.objectInfo = value;
-    this.SetName(this.objectInfo.adx());
-    this.SetOwner(this.objectInfo.aea());
-    this.SetLocation(this.objectInfo.adz());
+    this.SetName(this.objectInfo.GetName());
+    this.SetOwner(this.objectInfo.GetPath());
+    this.SetLocation(this.objectInfo.GetDescription());
     // Missing values fall back to no limit; a missing limit value becomes uint.MaxValue through
     // the -1 cast, which SetExpiryValue then ignores because no-limit is checked.
-    this.SetNoExpiry((this.objectInfo.aec().HasValue)? this.objectInfo.aec().Value : true);
-    this.SetExpiryValue((uint)((this.objectInfo.aed().HasValue)? (int)this.objectInfo.aed().Value : -1));
+    this.SetNoExpiry((this.objectInfo.GetAllowMaximum().HasValue)? this.objectInfo.GetAllowMaximum().Value : true);
+    this.SetExpiryValue((uint)((this.objectInfo.GetMaximumAllowed().HasValue)? (int)this.objectInfo.GetMaximumAllowed().Value : -1));
     // Administrative share classes hide the permissions tab when the dialog is shown.
-    this.SetAdminObject(this.objectInfo.aeb() == DeviceClass.DeviceAdmin || this.objectInfo.aeb() == DeviceClass.DiskDriveAdmin || this.objectInfo.aeb() == DeviceClass.IPCAdmin || this.objectInfo.aeb() == DeviceClass.PrintQueueAdmin);
+    this.SetAdminObject(this.objectInfo.GetShareType() == DeviceClass.DeviceAdmin || this.objectInfo.GetShareType() == DeviceClass.DiskDriveAdmin || this.objectInfo.GetShareType() == DeviceClass.IPCAdmin || this.objectInfo.GetShareType() == DeviceClass.PrintQueueAdmin);
     // With no security descriptor the object gets the same single default entry a new share starts
     // with.
-    if (this.objectInfo.adu() != null)
+    if (this.objectInfo.GetShareSecurity() != null)
     {
-      this.SetAclSource(this.objectInfo.adu().GetObjectBatch());
+      this.SetAclSource(this.objectInfo.GetShareSecurity().GetObjectBatch());
       return;
     }
     this.AddDefaultEntry();
@@ -323,9 +323,9 @@ internal sealed class PermissionEditorForm : Form
     ManagementObject managementObject3 = managementClass3.CreateInstance();
     managementObject3[StringTable.dia(-934063564)] = list.ToArray();
     ManagedObjectHolder holder = new ManagedObjectHolder(managementObject3);
-    mainForm.GetStore().GetShares().ayi(this.GetOwner(), this.GetName(), DeviceClass.DiskDrive, num, this.GetLocation(), holder);
-    mainForm.GetStore().GetShares().ayg();
-    mainForm.ri(this.GetName());
+    mainForm.GetStore().GetShares().Create(this.GetOwner(), this.GetName(), DeviceClass.DiskDrive, num, this.GetLocation(), holder);
+    mainForm.GetStore().GetShares().LoadItems();
+    mainForm.ShowShares(this.GetName());
   }
 
   /// <summary>
@@ -391,26 +391,26 @@ internal sealed class PermissionEditorForm : Form
       ManagementClass managementClass3 = new ManagementClass(StringTable.dia(-934063141));
       ManagementObject managementObject3 = managementClass3.CreateInstance();
       // A share without a descriptor gets one holding only the access list, as a new share does.
-      if (this.objectInfo.adu() != null)
+      if (this.objectInfo.GetShareSecurity() != null)
       {
-        managementObject3[StringTable.dia(-934063110)] = this.objectInfo.adu().GetManagementObject()[StringTable.dia(-934063110)];
-        managementObject3[StringTable.dia(-934063607)] = this.objectInfo.adu().GetManagementObject()[StringTable.dia(-934063607)];
-        managementObject3[StringTable.dia(-934063587)] = this.objectInfo.adu().GetManagementObject()[StringTable.dia(-934063587)];
-        managementObject3[StringTable.dia(-934063583)] = this.objectInfo.adu().GetManagementObject()[StringTable.dia(-934063583)];
+        managementObject3[StringTable.dia(-934063110)] = this.objectInfo.GetShareSecurity().GetManagementObject()[StringTable.dia(-934063110)];
+        managementObject3[StringTable.dia(-934063607)] = this.objectInfo.GetShareSecurity().GetManagementObject()[StringTable.dia(-934063607)];
+        managementObject3[StringTable.dia(-934063587)] = this.objectInfo.GetShareSecurity().GetManagementObject()[StringTable.dia(-934063587)];
+        managementObject3[StringTable.dia(-934063583)] = this.objectInfo.GetShareSecurity().GetManagementObject()[StringTable.dia(-934063583)];
       }
       managementObject3[StringTable.dia(-934063564)] = list.ToArray();
       holder = new ManagedObjectHolder(managementObject3);
     }
     // A null holder keeps the existing access list.
-    this.objectInfo.aeh(num, this.GetLocation(), holder);
+    this.objectInfo.SetShareInfo(num, this.GetLocation(), holder);
     if (this.permissionsForm != null)
     {
-      this.objectInfo.adw(this.permissionsForm.BuildSecurityObject());
+      this.objectInfo.SetFolderSecurity(this.permissionsForm.BuildSecurityObject());
       this.permissionsForm.Dispose();
       this.permissionsForm = null;
     }
-    mainForm.GetStore().GetShares().ayg();
-    mainForm.rh();
+    mainForm.GetStore().GetShares().LoadItems();
+    mainForm.ShowShares();
   }
 
   /// <summary>
@@ -431,7 +431,7 @@ internal sealed class PermissionEditorForm : Form
       }
       else
       {
-        if (string.Compare(entry.cgh, StringTable.dia(-934055407), true) == 0)
+        if (string.Compare(entry.Kind, StringTable.dia(-934055407), true) == 0)
         {
           listViewItem.ImageIndex = 1;
         }
@@ -450,7 +450,7 @@ internal sealed class PermissionEditorForm : Form
       }
       else
       {
-        if (string.Compare(entry.cgh, StringTable.dia(-934055407), true) == 0)
+        if (string.Compare(entry.Kind, StringTable.dia(-934055407), true) == 0)
         {
           listViewItem.ImageIndex = 0;
         }
@@ -550,8 +550,8 @@ internal sealed class PermissionEditorForm : Form
     {
       this.Cursor = Cursors.WaitCursor;
       this.UpdateShare();
-      mainForm.GetStore().GetShares().ayg();
-      mainForm.rh();
+      mainForm.GetStore().GetShares().LoadItems();
+      mainForm.ShowShares();
       this.applyButton.Enabled = false;
     }
     catch (Exception ex)
@@ -585,7 +585,7 @@ internal sealed class PermissionEditorForm : Form
       try
       {
         this.Cursor = Cursors.WaitCursor;
-        ManagedObjectHolder holder = this.objectInfo.adv();
+        ManagedObjectHolder holder = this.objectInfo.GetFolderSecurity();
         if (holder != null)
         {
           this.permissionsForm = new PermissionsForm(holder);
@@ -1103,27 +1103,27 @@ internal sealed class PermissionEditorForm : Form
               LookupItem item = array2[i];
               string text = store.GetDirectory().ResolvePath(item.GetName(), item.GetPath());
               string text2 = DirectoryEntryWrapper.GetDomainFromPath(text);
-              string text3 = DirectoryEntryWrapper.bea(text);
+              string text3 = DirectoryEntryWrapper.GetNameFromPath(text);
               string key = string.IsNullOrEmpty(text2) ? text3 : (text2 + StringTable.dia(-934055384) + text3);
-              AccountInfo account = store.GetDirectory().abs(key);
+              AccountInfo account = store.GetDirectory().FindAccount(key);
               AccessEntry entry = null;
               if (account == null)
               {
-                string text4 = AccessEntry.cgj(text3);
+                string text4 = AccessEntry.GetSidFromName(text3);
                 if (!string.IsNullOrEmpty(text4))
                 {
-                  byte[] sid = AccountLookup.abp(text4);
+                  byte[] sid = AccountLookup.TextToSid(text4);
                   account = AccountLookup.FindAccount(sid, store.GetMachineName());
                 }
               }
               if (account != null)
               {
-                entry = new AccessEntry(account.ajc, account.ajb, account.ajd, (uint)account.ajd.Length, account.aje, AccessRule.AceAccessType.AccessAllowed, AccessRule.AccessMask.GENERIC_READ, 0, account.DomainName.ToString());
+                entry = new AccessEntry(account.Domain, account.Name, account.Sid, (uint)account.Sid.Length, account.SidString, AccessRule.AceAccessType.AccessAllowed, AccessRule.AccessMask.GENERIC_READ, 0, account.Kind.ToString());
               }
               else
               {
-                AccountDetails details = store.GetDirectory().abl(text3);
-                if (string.IsNullOrEmpty(details.acc()))
+                AccountDetails details = store.GetDirectory().FindByName(text3);
+                if (string.IsNullOrEmpty(details.GetSidString()))
                 {
                   continue;
                 }

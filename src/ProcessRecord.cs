@@ -11,27 +11,27 @@ internal sealed class ProcessRecord : WmiObjectBase
     {
     }
 
-    public string ask() { return this.GetString("Name"); }
+    public string GetName() { return this.GetString("Name"); }
 
-    public uint? asq() { return this.GetNullableUInt32("ProcessId"); }
+    public uint? GetProcessId() { return this.GetNullableUInt32("ProcessId"); }
 
-    public uint? atu() { return this.GetNullableUInt32("ThreadCount"); }
+    public uint? GetThreadCount() { return this.GetNullableUInt32("ThreadCount"); }
 
     /// <summary>
     /// Working set in bytes.
     /// </summary>
-    public ulong? atl() { return this.GetNullableUInt64("WorkingSetSize"); }
+    public ulong? GetWorkingSetSize() { return this.GetNullableUInt64("WorkingSetSize"); }
 
-    public uint? asy() { return this.GetNullableUInt32("HandleCount"); }
+    public uint? GetHandleCount() { return this.GetNullableUInt32("HandleCount"); }
 
-    public string asv() { return this.GetString("ExecutablePath"); }
+    public string GetExecutablePath() { return this.GetString("ExecutablePath"); }
 
-    public string asn() { return this.GetString("CommandLine"); }
+    public string GetCommandLine() { return this.GetString("CommandLine"); }
 
     /// <summary>
     /// The priority class of the process's base priority; other priorities give Unknown.
     /// </summary>
-    public PriorityClass asu()
+    public PriorityClass GetPriority()
     {
         switch (this.GetNullableUInt32("Priority") ?? 0)
         {
@@ -48,7 +48,7 @@ internal sealed class ProcessRecord : WmiObjectBase
     /// <summary>
     /// Sets the priority class; the machine takes it as the class's Windows value.
     /// </summary>
-    public void atz(PriorityClass priority)
+    public void SetPriority(PriorityClass priority)
     {
         uint[] values = { 64, 16384, 32, 32768, 128, 256 };
         ManagementBaseObject inParams = this.WmiObject.GetMethodParameters("SetPriority");
@@ -59,7 +59,7 @@ internal sealed class ProcessRecord : WmiObjectBase
     /// <summary>
     /// Ends the process.
     /// </summary>
-    public void aty()
+    public void Terminate()
     {
         ManagementBaseObject inParams = this.WmiObject.GetMethodParameters("Terminate");
         inParams["Reason"] = 0u;
@@ -109,13 +109,13 @@ internal sealed class ProcessListItem : System.Windows.Forms.ListViewItem
             string text;
             switch (columns[index])
             {
-                case ColumnKind2.Name: text = FormatValue(record.ask()); break;
-                case ColumnKind2.Id: text = FormatValue(record.asq()); break;
-                case ColumnKind2.CategoryId: text = FormatValue(record.atu()); break;
-                case ColumnKind2.ItemType: text = FormatValue(record.atl() / 1024) + StringTable.dia(-934054655) + LocalizedResources.StringResource060(); break;
-                case ColumnKind2.Source: text = FormatValue(record.asy()); break;
-                case ColumnKind2.EventLog: text = FormatValue(record.asv()); break;
-                default: text = FormatValue(record.asn()); break;
+                case ColumnKind2.Name: text = FormatValue(record.GetName()); break;
+                case ColumnKind2.Id: text = FormatValue(record.GetProcessId()); break;
+                case ColumnKind2.CategoryId: text = FormatValue(record.GetThreadCount()); break;
+                case ColumnKind2.ItemType: text = FormatValue(record.GetWorkingSetSize() / 1024) + StringTable.dia(-934054655) + LocalizedResources.StringResource060(); break;
+                case ColumnKind2.Source: text = FormatValue(record.GetHandleCount()); break;
+                case ColumnKind2.EventLog: text = FormatValue(record.GetExecutablePath()); break;
+                default: text = FormatValue(record.GetCommandLine()); break;
             }
             this.SubItems[index].Text = text;
         }
@@ -145,7 +145,7 @@ internal sealed class ProcessListItem : System.Windows.Forms.ListViewItem
         {
             hash += subItem.Text.GetHashCode();
         }
-        return hash + (int)this.record.asu();
+        return hash + (int)this.record.GetPriority();
     }
 }
 

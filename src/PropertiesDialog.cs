@@ -360,17 +360,17 @@ sealed class PropertiesDialog : Form
         // This is an ordinal, case-sensitive comparison. Entering the current name with a
         // different case counts as a change, and an unchanged name writes nothing, not even an
         // audit entry.
-        if (login != main.GetStore().GetAdministration().GetFirstItem().GetLogonName())
+        if (login != main.GetStore().GetAdministration().GetFirstItem().GetDescription())
         {
             // A read-only user only gets an audit entry. Apply still returns normally, so OK
             // closes the dialog even though the logon name was not changed.
-            if (main.GetStore().GetAdministration().GetFirstItem().RequiresAccess(AccessControl.AccessLevel.ReadOnly))
+            if (main.GetStore().GetAdministration().GetFirstItem().HasAccess(AccessControl.AccessLevel.ReadOnly))
             {
                 main.GetStore().GetAuditLog().Append(String.Format(Strings.LogFileTryingToChangeRemoteMasterCredentials, GetInputText()));
             }
             else
             {
-                main.GetStore().GetAdministration().GetFirstItem().SetLogonName(GetInputText());
+                main.GetStore().GetAdministration().GetFirstItem().SetDescription(GetInputText());
             }
         }
     }

@@ -9,9 +9,9 @@ internal sealed class LogicalDiskRepository : RepositoryBase<TextPart>
     {
     }
 
-    public TextPart[] aka() { return this.Items(); }
+    public TextPart[] GetItems() { return this.Items(); }
 
-    public void akb() { this.Load(); }
+    public void LoadItems() { this.Load(); }
 }
 
 /// <summary>
@@ -23,9 +23,9 @@ internal sealed class VideoRepository : RepositoryBase<VideoController>
     {
     }
 
-    public VideoController bha() { return this.First(); }
+    public VideoController GetFirstItem() { return this.First(); }
 
-    public void bgz() { this.Load(); }
+    public void LoadItems() { this.Load(); }
 }
 
 /// <summary>
@@ -37,9 +37,9 @@ internal sealed class ProductRepository : RepositoryBase<ProductInfo>
     {
     }
 
-    public ProductInfo id() { return this.First(); }
+    public ProductInfo GetFirstItem() { return this.First(); }
 
-    public void ic() { this.Load(); }
+    public void LoadItems() { this.Load(); }
 }
 
 /// <summary>
@@ -51,9 +51,9 @@ internal sealed class SoundRepository : RepositoryBase<SoundDevice>
     {
     }
 
-    public SoundDevice cvv() { return this.First(); }
+    public SoundDevice GetFirstItem() { return this.First(); }
 
-    public void cvu() { this.Load(); }
+    public void LoadItems() { this.Load(); }
 }
 
 /// <summary>
@@ -65,13 +65,13 @@ internal sealed class DiskDriveRepository : RepositoryBase<ReleaseInfo>
     {
     }
 
-    public ReleaseInfo[] bfv() { return this.Items(); }
+    public ReleaseInfo[] GetItems() { return this.Items(); }
 
-    public void bfw() { this.Load(); }
+    public void LoadItems() { this.Load(); }
 }
 
 /// <summary>
-/// The machine's processes: aqc loads them, aqb gives the last loaded list.
+/// The machine's processes: LoadItems loads them, GetItems gives the last loaded list.
 /// </summary>
 internal sealed class ScanResult : RepositoryBase<ProcessRecord>
 {
@@ -79,9 +79,9 @@ internal sealed class ScanResult : RepositoryBase<ProcessRecord>
     {
     }
 
-    public void aqc() { this.Load(); }
+    public void LoadItems() { this.Load(); }
 
-    public ProcessRecord[] aqb() { return this.Items(); }
+    public ProcessRecord[] GetItems() { return this.Items(); }
 }
 
 /// <summary>
@@ -93,7 +93,7 @@ internal sealed class EventLogRepository : RepositoryBase<ComboItem>
     {
     }
 
-    public ComboItem[] clg()
+    public ComboItem[] LoadLogs()
     {
         this.Load();
         return this.Items();
@@ -102,11 +102,11 @@ internal sealed class EventLogRepository : RepositoryBase<ComboItem>
     /// <summary>
     /// The log of that name from the last list, or null.
     /// </summary>
-    public ComboItem cli(string name)
+    public ComboItem FindByName(string name)
     {
         foreach (ComboItem item in this.Items())
         {
-            if (string.Compare(item.bbg(), name, true) == 0)
+            if (string.Compare(item.GetLogName(), name, true) == 0)
             {
                 return item;
             }

@@ -14,7 +14,7 @@ internal class ManagementBase
     /// The data worker loads this repository, but nothing in the program shows what it would hold, so
     /// there is nothing to load.
     /// </summary>
-    public void ih()
+    public void LoadDefaults()
     {
     }
 }

@@ -35,7 +35,7 @@ internal sealed class ScopeAccessor
     /// <summary>
     /// The key at path under the hive, or null where the key is not there.
     /// </summary>
-    public RegistryKey cjx(RegistryHive hive, string path)
+    public RegistryKey OpenKey(RegistryHive hive, string path)
     {
         RegistryKey key = new RegistryKey(new ManagementClass(this.scope, new ManagementPath("StdRegProv"), null), hive, path);
         return key.Exists() ? key : null;

@@ -9,16 +9,16 @@ internal sealed class TextPart : WmiObjectBase
     {
     }
 
-    public string cax() { return this.GetString("Name"); }
+    public string GetName() { return this.GetString("Name"); }
 
     /// <summary>
     /// The network path of a mapped drive.
     /// </summary>
-    public string cba() { return this.GetString("ProviderName"); }
+    public string GetProviderName() { return this.GetString("ProviderName"); }
 
-    public string cbb() { return this.GetString("VolumeName"); }
+    public string GetVolumeName() { return this.GetString("VolumeName"); }
 
-    public ItemKind cbd()
+    public ItemKind GetDriveType()
     {
         uint? driveType = this.GetNullableUInt32("DriveType");
         return driveType.HasValue && driveType.Value <= (uint)ItemKind.RamDisk ? (ItemKind)driveType.Value : ItemKind.Unknown;
@@ -28,7 +28,7 @@ internal sealed class TextPart : WmiObjectBase
     /// Media types 1 to 10 and above 12 are floppy formats; 11 is removable media and 12 a fixed
     /// disk.
     /// </summary>
-    public ItemMode cbe()
+    public ItemMode GetMediaType()
     {
         uint? mediaType = this.GetNullableUInt32("MediaType");
         if (!mediaType.HasValue || mediaType.Value == 0)
@@ -45,12 +45,12 @@ internal sealed class TextPart : WmiObjectBase
     /// <summary>
     /// Size in bytes.
     /// </summary>
-    public ulong? cbi() { return this.GetNullableUInt64("Size"); }
+    public ulong? GetSize() { return this.GetNullableUInt64("Size"); }
 
     /// <summary>
     /// Free space in bytes.
     /// </summary>
-    public ulong? cbj() { return this.GetNullableUInt64("FreeSpace"); }
+    public ulong? GetFreeSpace() { return this.GetNullableUInt64("FreeSpace"); }
 }
 
 /// <summary>

@@ -19,20 +19,20 @@ internal sealed class WmiItem : WmiObjectBase
     /// <summary>
     /// The description of the machine, the name the properties dialog edits.
     /// </summary>
-    public string GetLogonName() { return this.GetString("Description"); }
+    public string GetDescription() { return this.GetString("Description"); }
 
-    public void SetLogonName(string name) { this.SetString("Description", name); }
+    public void SetDescription(string name) { this.SetString("Description", name); }
 
-    public string dig() { return this.GetString("Caption"); }
+    public string GetCaption() { return this.GetString("Caption"); }
 
-    public string dij() { return this.GetString("CSDVersion"); }
+    public string GetCsdVersion() { return this.GetString("CSDVersion"); }
 
-    public string diu() { return this.GetString("OSArchitecture"); }
+    public string GetArchitecture() { return this.GetString("OSArchitecture"); }
 
     /// <summary>
     /// The system language, or null when the machine reports none the framework knows.
     /// </summary>
-    public CultureInfo dim()
+    public CultureInfo GetLanguage()
     {
         uint? language = this.GetNullableUInt32("OSLanguage");
         try
@@ -45,17 +45,17 @@ internal sealed class WmiItem : WmiObjectBase
         }
     }
 
-    public ushort? dja() { return this.GetNullableUInt16("ServicePackMajorVersion"); }
+    public ushort? GetServicePackMajorVersion() { return this.GetNullableUInt16("ServicePackMajorVersion"); }
 
-    public string djo() { return this.GetString("Version"); }
+    public string GetVersion() { return this.GetString("Version"); }
 
-    public string diz() { return this.GetString("BuildNumber"); }
+    public string GetBuildNumber() { return this.GetString("BuildNumber"); }
 
-    public uint? djb() { return this.GetNullableUInt32("NumberOfUsers"); }
+    public uint? GetNumberOfUsers() { return this.GetNullableUInt32("NumberOfUsers"); }
 
     public string GetProductName() { return System.Windows.Forms.Application.ProductName; }
 
-    public void djw(SettingKey key, bool value)
+    public void SetSetting(SettingKey key, bool value)
     {
         lock (settings)
         {
@@ -67,7 +67,7 @@ internal sealed class WmiItem : WmiObjectBase
     /// A session connected to log only has ReadOnly and nothing else; any other session has every
     /// level but ReadOnly.
     /// </summary>
-    public bool RequiresAccess(AccessControl.AccessLevel level)
+    public bool HasAccess(AccessControl.AccessLevel level)
     {
         bool logOnly;
         lock (settings)

@@ -6,9 +6,9 @@ internal sealed class WmiItemCache : RepositoryBase<TrackInfo>
 {
     private List<TrackInfo> items;
 
-	public WmiItemCache(ManagementScope e)
+	public WmiItemCache(ManagementScope scope)
 	{
-		Scope = e;
+		Scope = scope;
         this.ClassPath = new ManagementPath(StringTable.dia(-934069490));
 	}
     public TrackInfo[] GetItems()
@@ -38,7 +38,7 @@ internal sealed class WmiItemCache : RepositoryBase<TrackInfo>
         }
         items = list;
     }
-    public TrackInfo FindByName(string e)
+    public TrackInfo FindByAddress(string address)
     {
         TrackInfo[] array = GetItems();
         for (int i = 0; i < array.Length; i++)
@@ -46,7 +46,7 @@ internal sealed class WmiItemCache : RepositoryBase<TrackInfo>
             TrackInfo item = array[i];
             // The null check guards indexing; the first match is returned, and null means none
             // matched.
-            if (item.bzf().bwx() != null && item.bzf().bwx()[0] == e)
+            if (item.GetConfiguration().GetIPAddresses() != null && item.GetConfiguration().GetIPAddresses()[0] == address)
             {
                 return item;
             }

@@ -262,7 +262,7 @@ internal class WmiObjectBase
 
 	protected bool? InvokeBoolMethod(RegistryHive hive, string str, string strType)
 	{
-		RegistryKey key = this.GetScopeAccessor().cjx(hive, str);
+		RegistryKey key = this.GetScopeAccessor().OpenKey(hive, str);
 		if (key == null)
 		{
 			return null;
@@ -284,7 +284,7 @@ internal class WmiObjectBase
 
 	protected uint? InvokeUInt32Method(RegistryHive hive, string str, string strType)
 	{
-		RegistryKey key = this.GetScopeAccessor().cjx(hive, str);
+		RegistryKey key = this.GetScopeAccessor().OpenKey(hive, str);
 		if (key == null)
 		{
 			return null;
@@ -301,7 +301,7 @@ internal class WmiObjectBase
 
 	protected string[] InvokeStringArrayMethod(RegistryHive hive, string str, string strType)
 	{
-		RegistryKey key = this.GetScopeAccessor().cjx(hive, str);
+		RegistryKey key = this.GetScopeAccessor().OpenKey(hive, str);
 		if (key == null)
 		{
 			return null;

@@ -9,15 +9,15 @@ public class ConnectTests
     public void ConnectingOpensTheMachineForTheAccountOrTheCurrentUser()
     {
         AppState store = new AppState(null);
-        store.GetDirectory().abf("localhost", "secret", "Administrator", "DEMO-PC", false, false, false, false);
-        Assert.True(store.ari());
-        Assert.Equal(@"\\localhost\root\cimv2", store.arf());
+        store.GetDirectory().Connect("localhost", "secret", "Administrator", "DEMO-PC", false, false, false, false);
+        Assert.True(store.IsConnected());
+        Assert.Equal(@"\\localhost\root\cimv2", store.GetPath());
         Assert.Equal("localhost", store.GetMachineName());
         Assert.Equal(@"DEMO-PC\Administrator", store.GetAccountName());
 
         AppState current = new AppState(null);
-        current.GetDirectory().abf("localhost", null, null, null, true, false, false, false);
-        Assert.True(current.ari());
+        current.GetDirectory().Connect("localhost", null, null, null, true, false, false, false);
+        Assert.True(current.IsConnected());
         Assert.Null(current.GetAccountName());
     }
 
@@ -25,11 +25,11 @@ public class ConnectTests
     public void RefusedConnectionsReportTheMachinesErrorAndLeaveTheStoreUnconnected()
     {
         AppState store = new AppState(null);
-        Exception denied = Assert.ThrowsAny<Exception>(() => store.GetDirectory().abf("localhost", "wrong", "Administrator", string.Empty, false, false, false, false));
+        Exception denied = Assert.ThrowsAny<Exception>(() => store.GetDirectory().Connect("localhost", "wrong", "Administrator", string.Empty, false, false, false, false));
         Assert.Contains("0x80070005", denied.Message);
-        Exception unreachable = Assert.ThrowsAny<Exception>(() => store.GetDirectory().abf("nohost", "secret", "Administrator", string.Empty, false, false, false, false));
+        Exception unreachable = Assert.ThrowsAny<Exception>(() => store.GetDirectory().Connect("nohost", "secret", "Administrator", string.Empty, false, false, false, false));
         Assert.Contains("0x800706BA", unreachable.Message);
-        Assert.False(store.ari());
+        Assert.False(store.IsConnected());
     }
 
     [Fact]
@@ -70,12 +70,12 @@ public class ConnectTests
     public void LogOnlySessionHasReadOnlyRightsAndAFullSessionTheOthers()
     {
         WmiItem item = TestSupport.Connect(logOnly: true).GetAdministration().GetFirstItem();
-        Assert.True(item.RequiresAccess(AccessControl.AccessLevel.ReadOnly));
-        Assert.False(item.RequiresAccess(AccessControl.AccessLevel.ChangeProcess));
+        Assert.True(item.HasAccess(AccessControl.AccessLevel.ReadOnly));
+        Assert.False(item.HasAccess(AccessControl.AccessLevel.ChangeProcess));
 
         item = TestSupport.Connect().GetAdministration().GetFirstItem();
-        Assert.False(item.RequiresAccess(AccessControl.AccessLevel.ReadOnly));
-        Assert.True(item.RequiresAccess(AccessControl.AccessLevel.ChangeProcess));
+        Assert.False(item.HasAccess(AccessControl.AccessLevel.ReadOnly));
+        Assert.True(item.HasAccess(AccessControl.AccessLevel.ChangeProcess));
     }
 
     [Fact]
@@ -85,20 +85,20 @@ public class ConnectTests
         try
         {
             AccountDirectory directory = new AppState(null).GetDirectory();
-            directory.abf("kept", "secret", "Administrator", string.Empty, false, false, true, false);
+            directory.Connect("kept", "secret", "Administrator", string.Empty, false, false, true, false);
             Assert.True(File.Exists(AccountDirectory.SettingsPath));
-            directory.abf("kept", "secret", "Administrator", string.Empty, false, true, false, false);
+            directory.Connect("kept", "secret", "Administrator", string.Empty, false, true, false, false);
             Assert.True(File.Exists(AccountDirectory.SettingsPath));
             Assert.False(new AppState(null).GetDirectory().ConnectSaved());
 
-            directory.abf("kept", "secret", "Administrator", string.Empty, false, true, true, true);
+            directory.Connect("kept", "secret", "Administrator", string.Empty, false, true, true, true);
             Assert.DoesNotContain("secret", File.ReadAllText(AccountDirectory.SettingsPath));
 
             AppState next = new AppState(null);
             Assert.True(next.GetDirectory().ConnectSaved());
             Assert.Equal("kept", next.GetMachineName());
             Assert.Equal("Administrator", next.GetAccountName());
-            Assert.True(next.GetAdministration().GetFirstItem().RequiresAccess(AccessControl.AccessLevel.ReadOnly));
+            Assert.True(next.GetAdministration().GetFirstItem().HasAccess(AccessControl.AccessLevel.ReadOnly));
 
             TestSupport.Connect("kept");
             Assert.False(File.Exists(AccountDirectory.SettingsPath));

@@ -48,10 +48,10 @@ public class EventLogTests
     {
         using (MainForm form = LongLog())
         {
-            ListView list = TestSupport.Get<ListView>(form, "lx");
+            ListView list = TestSupport.Get<ListView>(form, "logList");
             ToolStripButton previous = TestSupport.Get<ToolStripButton>(form, "previousPageButton");
             ToolStripButton next = TestSupport.Get<ToolStripButton>(form, "nextPageButton");
-            Assert.Equal("System", TestSupport.Get<ToolStripComboBox>(form, "lz").SelectedItem.ToString());
+            Assert.Equal("System", TestSupport.Get<ToolStripComboBox>(form, "logCombo").SelectedItem.ToString());
             ListViewItem first = list.Items[0];
             Assert.Equal(100, list.Items.Count);
             Assert.Equal("1", first.Name);
@@ -82,9 +82,9 @@ public class EventLogTests
     {
         using (MainForm form = LongLog())
         {
-            ListView list = TestSupport.Get<ListView>(form, "lx");
+            ListView list = TestSupport.Get<ListView>(form, "logList");
             ToolStripButton next = TestSupport.Get<ToolStripButton>(form, "nextPageButton");
-            ComboItem log = (ComboItem)TestSupport.Get<ToolStripComboBox>(form, "lz").SelectedItem;
+            ComboItem log = (ComboItem)TestSupport.Get<ToolStripComboBox>(form, "logCombo").SelectedItem;
             FieldInfo records = typeof(ComboItem).GetField("records", BindingFlags.Instance | BindingFlags.NonPublic);
             object kept = records.GetValue(log);
             List<int> changed = new List<int>();
@@ -107,7 +107,7 @@ public class EventLogTests
     {
         using (MainForm form = LongLog(true))
         {
-            ListView list = TestSupport.Get<ListView>(form, "lx");
+            ListView list = TestSupport.Get<ListView>(form, "logList");
             ToolStripButton next = TestSupport.Get<ToolStripButton>(form, "nextPageButton");
             int read = list.Items.Count;
             for (int page = 0; page < 10 && next.Enabled; page++)
@@ -135,12 +135,12 @@ public class EventLogTests
         {
             TestSupport.Call(form, "LoadHosts");
             Dictionary<string, ThumbnailControl> overlays = TestSupport.Get<Dictionary<string, ThumbnailControl>>(form, "thumbnailCache");
-            ToolStripComboBox logs = TestSupport.Get<ToolStripComboBox>(form, "lz");
+            ToolStripComboBox logs = TestSupport.Get<ToolStripComboBox>(form, "logCombo");
             Assert.False(overlays.ContainsKey("SystemLog"));
 
             logs.SelectedIndex = 1;
             Assert.Equal("StringResource228", overlays["SystemLog"].Text);
-            Assert.Empty(TestSupport.Get<ListView>(form, "lx").Items);
+            Assert.Empty(TestSupport.Get<ListView>(form, "logList").Items);
             Assert.False(TestSupport.Get<ToolStripButton>(form, "nextPageButton").Enabled);
             Assert.Equal("StringResource237 0 0 0 0", TestSupport.Get<ToolStripStatusLabel>(form, "summaryLabel").Text);
 
@@ -189,7 +189,7 @@ public class EventLogTests
         using (MainForm form = TestSupport.Form())
         {
             TestSupport.Call(form, "LoadHosts");
-            ListView list = TestSupport.Get<ListView>(form, "lx");
+            ListView list = TestSupport.Get<ListView>(form, "logList");
             IntPtr handle = list.Handle; // Mono's list reports its selection once it has a window
             CancelEventArgs opening = new CancelEventArgs();
             TestSupport.Call(form, "OnLogMenuOpening", null, opening);

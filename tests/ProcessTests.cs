@@ -20,13 +20,13 @@ public class ProcessTests
             ProcessRecord before = system.GetRecord();
             Assert.NotEqual(Color.Lime, Row(form, "2400").BackColor);
 
-            form.GetStore().GetDirectory().abf("changed", "secret", "Administrator", string.Empty, false, false, false, false);
+            form.GetStore().GetDirectory().Connect("changed", "secret", "Administrator", string.Empty, false, false, false, false);
             Refresh(form, false);
             Assert.Equal(Color.Lime, Row(form, "2500").BackColor);
             Assert.Equal(Color.Red, Row(form, "2400").BackColor);
             Assert.Equal("explorer2.exe", Row(form, "1200").Text);
             Assert.Same(before, system.GetRecord());
-            ProcessRecord now = form.GetStore().aro().aqb().Single(p => p.asq() == 4);
+            ProcessRecord now = form.GetStore().GetProcesses().GetItems().Single(p => p.GetProcessId() == 4);
             Assert.Equal(system.GetHashCode(), TestSupport.Call(form, "ComputeRecordHash", now));
 
             Refresh(form, false);
@@ -44,7 +44,7 @@ public class ProcessTests
             Refresh(form, true);
             Select(form, "2400");
             TestSupport.TakeCalls();
-            foreach (ToolStripItem entry in TestSupport.Get<ToolStripMenuItem>(form, "kw").DropDownItems)
+            foreach (ToolStripItem entry in TestSupport.Get<ToolStripMenuItem>(form, "priorityMenuItem").DropDownItems)
             {
                 TestSupport.Call(form, "OnChangePriorityClick", entry, EventArgs.Empty);
             }
@@ -59,7 +59,7 @@ public class ProcessTests
         {
             Refresh(form, true);
             ContextMenuStrip menu = TestSupport.Get<ContextMenuStrip>(form, "processMenu");
-            ToolStripMenuItem priorities = TestSupport.Get<ToolStripMenuItem>(form, "kw");
+            ToolStripMenuItem priorities = TestSupport.Get<ToolStripMenuItem>(form, "priorityMenuItem");
             Select(form, "2400");
             CancelEventArgs args = new CancelEventArgs();
             TestSupport.Call(form, "OnProcessMenuOpening", menu, args);
@@ -91,7 +91,7 @@ public class ProcessTests
                 box.Close();
             };
             timer.Start();
-            TestSupport.Call(form, "OnChangePriorityClick", TestSupport.Get<ToolStripMenuItem>(form, "kw").DropDownItems[0], EventArgs.Empty);
+            TestSupport.Call(form, "OnChangePriorityClick", TestSupport.Get<ToolStripMenuItem>(form, "priorityMenuItem").DropDownItems[0], EventArgs.Empty);
             timer.Dispose();
             Assert.True(shown);
             Assert.Empty(TestSupport.TakeCalls());
@@ -130,7 +130,7 @@ public class ProcessTests
 
     private static void Refresh(MainForm form, bool full)
     {
-        BackgroundWorker worker = TestSupport.Get<BackgroundWorker>(form, "ks");
+        BackgroundWorker worker = TestSupport.Get<BackgroundWorker>(form, "processWorker");
         TestSupport.Call(form, full ? "RefreshProcessList" : "OnRefreshTimerTick", full ? new object[0] : new object[] { null, EventArgs.Empty });
         TestSupport.Pump(() => !worker.IsBusy);
     }

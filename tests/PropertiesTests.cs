@@ -16,7 +16,7 @@ public class PropertiesTests
         {
             WmiItemLoader system = form.GetStore().GetAdministration();
             dialog.Owner = form;
-            dialog.SetInputText(system.GetFirstItem().GetLogonName());
+            dialog.SetInputText(system.GetFirstItem().GetDescription());
             dialog.Show();
             TestSupport.Pump(() => !dialog.IsApplyEnabled());
             dialog.SetInputText(string.Empty);
@@ -24,7 +24,7 @@ public class PropertiesTests
             TestSupport.Get<Button>(dialog, "buttonApply").PerformClick();
             Assert.False(dialog.IsApplyEnabled());
             system.LoadItems();
-            return system.GetFirstItem().GetLogonName();
+            return system.GetFirstItem().GetDescription();
         }
     }
 
@@ -52,12 +52,12 @@ public class PropertiesTests
     public void OnlyAConnectionReplacingAnotherOnTheSameStoreCountsAsReconnect()
     {
         AppState store = TestSupport.Connect();
-        Assert.False(store.arj());
-        Assert.ThrowsAny<System.Exception>(() => store.GetDirectory().abf("localhost", "wrong", "Administrator", string.Empty, false, false, false, false));
-        Assert.False(store.arj());
-        store.GetDirectory().abf("localhost", "secret", "Administrator", string.Empty, false, false, false, false);
-        Assert.True(store.arj());
-        store.ark(false);
-        Assert.False(store.arj());
+        Assert.False(store.IsReconnected());
+        Assert.ThrowsAny<System.Exception>(() => store.GetDirectory().Connect("localhost", "wrong", "Administrator", string.Empty, false, false, false, false));
+        Assert.False(store.IsReconnected());
+        store.GetDirectory().Connect("localhost", "secret", "Administrator", string.Empty, false, false, false, false);
+        Assert.True(store.IsReconnected());
+        store.SetReconnected(false);
+        Assert.False(store.IsReconnected());
     }
 }

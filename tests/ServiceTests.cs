@@ -81,8 +81,8 @@ public class ServiceTests
     {
         TestSupport.Connect();
         ScopeAccessor registry = new ScopeAccessor(AccountLookup.Scope);
-        Assert.NotNull(registry.cjx(RegistryHive.LocalMachine, "#-934070033Spooler"));
-        Assert.Null(registry.cjx(RegistryHive.LocalMachine, "#-934070033W32Time"));
+        Assert.NotNull(registry.OpenKey(RegistryHive.LocalMachine, "#-934070033Spooler"));
+        Assert.Null(registry.OpenKey(RegistryHive.LocalMachine, "#-934070033W32Time"));
     }
 
     [Fact]

@@ -46,7 +46,7 @@ public class ShareTests
 
     private static string[] Listed(ListView list)
     {
-        return list.Items.Cast<ListViewItem>().Select(i => ((AccessEntry)i.Tag).Name + ":" + ((AccessEntry)i.Tag).cgh + ":" + ((AccessEntry)i.Tag).Mask).ToArray();
+        return list.Items.Cast<ListViewItem>().Select(i => ((AccessEntry)i.Tag).Name + ":" + ((AccessEntry)i.Tag).Kind + ":" + ((AccessEntry)i.Tag).Mask).ToArray();
     }
 
     /// <summary>
@@ -241,11 +241,11 @@ public class ShareTests
             ManagementBaseObject[] aces = AccountLookup.GetAccounts().Reverse().Select(account =>
             {
                 ManagementObject trustee = new ManagementClass("#-934063299").CreateInstance();
-                trustee["#-934063287"] = account.ajc;
-                trustee["#-934063270"] = account.ajb;
-                trustee["#-934063263"] = account.ajd;
-                trustee["#-934063241"] = (uint)account.ajd.Length;
-                trustee["#-934063225"] = account.aje;
+                trustee["#-934063287"] = account.Domain;
+                trustee["#-934063270"] = account.Name;
+                trustee["#-934063263"] = account.Sid;
+                trustee["#-934063241"] = (uint)account.Sid.Length;
+                trustee["#-934063225"] = account.SidString;
                 ManagementObject ace = new ManagementClass("#-934063209").CreateInstance();
                 ace["#-934063193"] = 1179817u;
                 ace["#-934063180"] = 0u;

@@ -24,7 +24,7 @@ internal static class TestSupport
     public static AppState Connect(string host = "localhost", bool logOnly = false)
     {
         AppState store = new AppState(null);
-        store.GetDirectory().abf(host, "secret", "Administrator", string.Empty, false, false, false, logOnly);
+        store.GetDirectory().Connect(host, "secret", "Administrator", string.Empty, false, false, false, logOnly);
         return store;
     }
 
@@ -35,7 +35,7 @@ internal static class TestSupport
     {
         SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
         MainForm form = new MainForm();
-        form.GetStore().GetDirectory().abf(host, "secret", "Administrator", string.Empty, false, false, false, logOnly);
+        form.GetStore().GetDirectory().Connect(host, "secret", "Administrator", string.Empty, false, false, false, logOnly);
         return form;
     }
 

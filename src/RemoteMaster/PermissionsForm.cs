@@ -513,7 +513,7 @@ namespace RemoteMaster
 			{
 				AccessRule rule = saDacl[i];
 				AccountInfo account = AccountLookup.FindAccount(rule.GetTrustee().Sid, store.GetMachineName());
-				string str = account != null ? account.DomainName.ToString() : string.Empty;
+				string str = account != null ? account.Kind.ToString() : string.Empty;
 				entries.Add(new AccessEntry(rule, str));
 			}
 
