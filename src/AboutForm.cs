@@ -16,8 +16,7 @@ internal sealed class AboutForm : System.Windows.Forms.Form
 	{
 		if (disposing)
 		{
-			bool flag = this.components != null;
-			if (flag)
+			if (this.components != null)
 			{
 				this.components.Dispose();
 			}

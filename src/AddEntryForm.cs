@@ -30,8 +30,7 @@ internal sealed class AddEntryForm : System.Windows.Forms.Form
 	{
 		if (disposing)
 		{
-			bool flag = this.components != null;
-			if (flag)
+			if (this.components != null)
 			{
 				this.components.Dispose();
 			}
@@ -72,15 +71,13 @@ internal sealed class AddEntryForm : System.Windows.Forms.Form
 				DirectoryEntryWrapper[] array = new DirectoryEntryWrapper[this.entries.Count];
 				for (int i = 0; i < this.entries.Count; i++)
 				{
-					bool flag = this.entries[i] is DirectoryEntryWrapper;
-					if (flag)
+					if (this.entries[i] is DirectoryEntryWrapper)
 					{
 						array[i] = (this.entries[i] as DirectoryEntryWrapper);
 					}
 					else
 					{
-						bool flag2 = this.entries[i] is LookupItem;
-						if (flag2)
+						if (this.entries[i] is LookupItem)
 						{
 							array[i] = new DirectoryEntryWrapper(new System.DirectoryServices.DirectoryEntry(((LookupItem)this.entries[i]).GetPath()));
 						}
@@ -134,8 +131,7 @@ internal sealed class AddEntryForm : System.Windows.Forms.Form
 		this.removeButton.UseVisualStyleBackColor = true;
 		this.removeButton.Click += delegate(object sender, System.EventArgs e)
 		{
-			bool flag = this.accountsListView.SelectedItems.Count > 0;
-			if (flag)
+			if (this.accountsListView.SelectedItems.Count > 0)
 			{
 				object tag = this.accountsListView.SelectedItems[0].Tag;
 				this.entries.Remove(tag);
@@ -211,8 +207,7 @@ internal sealed class AddEntryForm : System.Windows.Forms.Form
 	{
 		foreach (System.Windows.Forms.ListViewItem listViewItem in this.accountsListView.Items)
 		{
-			bool flag = string.Compare(listViewItem.Text, text, true) == 0;
-			if (flag)
+			if (string.Compare(listViewItem.Text, text, true) == 0)
 			{
 				return listViewItem.Index;
 			}
@@ -228,31 +223,26 @@ internal sealed class AddEntryForm : System.Windows.Forms.Form
 	private void AddItem(object item)
 	{
 		AppState appState = ((MainForm)base.Owner).GetStore();
-		bool flag = !(item is DirectoryEntryWrapper);
-		if (flag)
+		if (!(item is DirectoryEntryWrapper))
 		{
 			LookupItem lookupItem = item as LookupItem;
-			bool flag4 = lookupItem == null;
-			if (!flag4)
+			if (lookupItem != null)
 			{
 				string text = string.Empty;
 				string text2 = DirectoryEntryWrapper.GetDomainFromPath(lookupItem.GetPath());
-				bool flag5 = appState.GetMachineName().ToLower() != text2.ToLower();
-				if (flag5)
+				if (appState.GetMachineName().ToLower() != text2.ToLower())
 				{
 					text = string.Format(StringTable.Get(-934054919), text2);
 				}
-				bool flag6 = text == StringTable.Get(-934055384);
-				if (flag6)
+				if (text == StringTable.Get(-934055384))
 				{
 					text = string.Empty;
 				}
 				string text3 = string.Format(StringTable.Get(-934055412), text, lookupItem.GetName());
 				int num = this.FindItemIndex(text3);
-				bool flag7 = num != -1;
 				// The caller has already added the item to entries. A duplicate is dropped from
 				// entries again, and the existing row is selected instead.
-				if (flag7)
+				if (num != -1)
 				{
 					this.entries.Remove(item);
 					this.accountsListView.Select();
@@ -261,8 +251,7 @@ internal sealed class AddEntryForm : System.Windows.Forms.Form
 				else
 				{
 					System.Windows.Forms.ListViewItem listViewItem = new System.Windows.Forms.ListViewItem(text3);
-					bool flag8 = string.Compare(lookupItem.GetClassName(), StringTable.Get(-934055376), true) == 0 || lookupItem.GetName().EndsWith(StringTable.Get(-934055357));
-					if (flag8)
+					if (string.Compare(lookupItem.GetClassName(), StringTable.Get(-934055376), true) == 0 || lookupItem.GetName().EndsWith(StringTable.Get(-934055357)))
 					{
 						// Row images assume the image list has entries at indexes 0, 1, 3, 4 and
 						// 5.
@@ -270,15 +259,13 @@ internal sealed class AddEntryForm : System.Windows.Forms.Form
 					}
 					else
 					{
-						bool flag9 = string.Compare(lookupItem.GetClassName(), StringTable.Get(-934055407), true) == 0;
-						if (flag9)
+						if (string.Compare(lookupItem.GetClassName(), StringTable.Get(-934055407), true) == 0)
 						{
 							listViewItem.ImageIndex = string.IsNullOrEmpty(text) ? 0 : 1;
 						}
 						else
 						{
-							bool flag10 = string.Compare(lookupItem.GetClassName(), StringTable.Get(-934055388), true) == 0;
-							if (flag10)
+							if (string.Compare(lookupItem.GetClassName(), StringTable.Get(-934055388), true) == 0)
 							{
 								listViewItem.ImageIndex = string.IsNullOrEmpty(text) ? 3 : 4;
 							}
@@ -296,25 +283,21 @@ internal sealed class AddEntryForm : System.Windows.Forms.Form
 		else
 		{
 			DirectoryEntryWrapper entry = item as DirectoryEntryWrapper;
-			bool flag2 = entry == null;
-			if (!flag2)
+			if (entry != null)
 			{
 				string text4 = string.Empty;
-				bool flag3 = appState.GetMachineName().ToLower() != entry.GetDomain().ToLower();
-				if (flag3)
+				if (appState.GetMachineName().ToLower() != entry.GetDomain().ToLower())
 				{
 					text4 = string.Format(StringTable.Get(-934054919), entry.GetDomain());
 				}
 				System.Windows.Forms.ListViewItem listViewItem2 = new System.Windows.Forms.ListViewItem(string.Format(StringTable.Get(-934055412), text4, entry.GetName()));
-				bool flag11 = entry.GetSchemaClassName().ToLower() == StringTable.Get(-934055407);
-				if (flag11)
+				if (entry.GetSchemaClassName().ToLower() == StringTable.Get(-934055407))
 				{
 					listViewItem2.ImageIndex = string.IsNullOrEmpty(text4) ? 0 : 1;
 				}
 				else
 				{
-					bool flag12 = entry.GetSchemaClassName().ToLower() == StringTable.Get(-934055388);
-					if (flag12)
+					if (entry.GetSchemaClassName().ToLower() == StringTable.Get(-934055388))
 					{
 						listViewItem2.ImageIndex = string.IsNullOrEmpty(text4) ? 3 : 4;
 					}
@@ -343,19 +326,16 @@ internal sealed class AddEntryForm : System.Windows.Forms.Form
 		picker.SetTargetComputer(appState.GetMachineName());
 		try
 		{
-			bool flag = picker.ShowDialog(this) == System.Windows.Forms.DialogResult.OK;
-			if (flag)
+			if (picker.ShowDialog(this) == System.Windows.Forms.DialogResult.OK)
 			{
 				LookupItem[] array = picker.GetSelection();
-				bool flag2 = array != null;
-				if (flag2)
+				if (array != null)
 				{
 					foreach (LookupItem lookupItem in array)
 					{
 						// Picks whose path resolves to null are skipped without notice.
 						string text = appState.GetDirectory().ResolvePath(lookupItem.GetName(), lookupItem.GetPath());
-						bool flag3 = text != null;
-						if (flag3)
+						if (text != null)
 						{
 							LookupItem resolvedItem = new LookupItem(lookupItem.GetName(), text, lookupItem.GetClassName(), lookupItem.GetUpn());
 							// This must come before AddItem, which removes it again for a

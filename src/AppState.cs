@@ -108,9 +108,9 @@ internal sealed class AppState
 
     public CacheCommands GetCommands() { return this.commands; }
 
-    public InstanceRepository GetServiceAccounts() { return this.computers; }
+    public InstanceRepository GetComputers() { return this.computers; }
 
-    public WmiItemLoader GetAdministration() { return this.systems; }
+    public WmiItemLoader GetOperatingSystems() { return this.systems; }
 
     public ScanResult GetProcesses() { return this.processes; }
 

@@ -84,7 +84,7 @@ internal sealed partial class MainForm: Form {
             state.Index = 0;
 
             // Only users without UpdateSystemLog access get SetLimit(500) applied before the read.
-            if ( !appState.GetAdministration().GetFirstItem().HasAccess(AccessControl.AccessLevel.UpdateSystemLog)) { host.SetLimit(500); }
+            if ( !appState.GetOperatingSystems().GetFirstItem().HasAccess(AccessControl.AccessLevel.UpdateSystemLog)) { host.SetLimit(500); }
             ItemModel[] records = host.ReadPage();
 
             // This early return still runs finally, so the cursor is restored.
@@ -445,7 +445,7 @@ internal sealed partial class MainForm: Form {
 
         if (this.lstProcess.SelectedItems.Count == 0) { return; }
 
-        if (appState.GetAdministration().GetFirstItem().HasAccess(AccessControl.AccessLevel.ChangeProcess)) {
+        if (appState.GetOperatingSystems().GetFirstItem().HasAccess(AccessControl.AccessLevel.ChangeProcess)) {
 
             ToolStripMenuItem menuItem = (ToolStripMenuItem) sender;
             ProcessListItem item = (ProcessListItem) lstProcess.SelectedItems[0];
@@ -455,7 +455,7 @@ internal sealed partial class MainForm: Form {
 
             try { item.GetRecord().SetPriority(priority); } catch (Exception ex) { ShowError(ex); }
 
-        } else { MessageBox.Show(this, String.Format(LocalizedResources.StringResource230(), appState.GetAdministration().GetFirstItem().GetProductName()), LocalizedResources.StringResource009(), MessageBoxButtons.OK, MessageBoxIcon.Information); }
+        } else { MessageBox.Show(this, String.Format(LocalizedResources.StringResource230(), appState.GetOperatingSystems().GetFirstItem().GetProductName()), LocalizedResources.StringResource009(), MessageBoxButtons.OK, MessageBoxIcon.Information); }
     }
 
     private void OnEndProcessClick (object sender, EventArgs e) {

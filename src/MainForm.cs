@@ -9,29 +9,29 @@ internal sealed partial class MainForm : Form
     {
         PropertiesDialog dialog = new PropertiesDialog();
         dialog.Owner = this;
-        dialog.SetInputText(appState.GetAdministration().GetFirstItem().GetDescription());
+        dialog.SetInputText(appState.GetOperatingSystems().GetFirstItem().GetDescription());
 
         // The three states of GetIsDomain decide the dialog contents. true shows cqg, with the address
         // built from GetFqdn and GetLogin in lower case. false shows GetHostName with GetFqdn as is. null shows only
         // GetFqdn and calls ResetDisplay.
-        if (appState.GetServiceAccounts().GetFirstInstance().GetIsDomain().HasValue)
+        if (appState.GetComputers().GetFirstInstance().GetIsDomain().HasValue)
         {
-            if (appState.GetServiceAccounts().GetFirstInstance().GetIsDomain().Value)
+            if (appState.GetComputers().GetFirstInstance().GetIsDomain().Value)
             {
                 dialog.SetSourceText(LocalizedResources.StringResource076() + StringTable.dia(-934054628));
-                dialog.SetTargetText(appState.GetServiceAccounts().GetFirstInstance().GetLogin());
-                dialog.SetNameValue(string.Format(StringTable.dia(-934054492), appState.GetServiceAccounts().GetFirstInstance().GetFqdn(), appState.GetServiceAccounts().GetFirstInstance().GetLogin()).ToLower());
+                dialog.SetTargetText(appState.GetComputers().GetFirstInstance().GetLogin());
+                dialog.SetNameValue(string.Format(StringTable.dia(-934054492), appState.GetComputers().GetFirstInstance().GetFqdn(), appState.GetComputers().GetFirstInstance().GetLogin()).ToLower());
             }
             else
             {
                 dialog.SetSourceText(LocalizedResources.StringResource384() + StringTable.dia(-934054628));
-                dialog.SetTargetText(appState.GetServiceAccounts().GetFirstInstance().GetHostName());
-                dialog.SetNameValue(appState.GetServiceAccounts().GetFirstInstance().GetFqdn());
+                dialog.SetTargetText(appState.GetComputers().GetFirstInstance().GetHostName());
+                dialog.SetNameValue(appState.GetComputers().GetFirstInstance().GetFqdn());
             }
         }
         else
         {
-            dialog.SetNameValue(appState.GetServiceAccounts().GetFirstInstance().GetFqdn());
+            dialog.SetNameValue(appState.GetComputers().GetFirstInstance().GetFqdn());
             dialog.ResetDisplay();
         }
 
@@ -44,7 +44,7 @@ internal sealed partial class MainForm : Form
             if (dialog.DialogResult == DialogResult.OK && appState.IsReconnected() && MessageBox.Show(this, LocalizedResources.StringResource304(), LocalizedResources.StringResource010(), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
             {
                 // The Reconnect setting is stored before SetReconnected(false) and ShowConnection() run.
-                appState.GetAdministration().GetFirstItem().SetSetting(SettingKey.Reconnect, true);
+                appState.GetOperatingSystems().GetFirstItem().SetSetting(SettingKey.Reconnect, true);
                 appState.SetReconnected(false);
                 ShowConnection();
             }
@@ -137,10 +137,10 @@ internal sealed partial class MainForm : Form
             // never interrupted; its result is just not shown.
             if (worker.CancellationPending == true) { args.Cancel = true; return; }
 
-            appState.GetServiceAccounts().LoadInstances();
+            appState.GetComputers().LoadInstances();
             if (worker.CancellationPending == true) { args.Cancel = true; return; }
 
-            appState.GetAdministration().LoadItems();
+            appState.GetOperatingSystems().LoadItems();
             if (worker.CancellationPending == true) { args.Cancel = true; }
         });
 
@@ -250,7 +250,7 @@ internal sealed partial class MainForm : Form
     {
         // This returns when either source is null. The code below reads both of them without
         // further null checks.
-        if (appState.GetServiceAccounts().GetFirstInstance() == null || appState.GetAdministration().GetFirstItem() == null) return;
+        if (appState.GetComputers().GetFirstInstance() == null || appState.GetOperatingSystems().GetFirstItem() == null) return;
 
         EntryItem header = (EntryItem)itemList.Items[StringTable.dia(-934054836)];
         header.ImageIndex = 0;
@@ -262,61 +262,61 @@ internal sealed partial class MainForm : Form
         // written here.
         var index = header.Index + 1;
 
-        if (!string.IsNullOrEmpty(appState.GetServiceAccounts().GetFirstInstance().GetFqdn()))
+        if (!string.IsNullOrEmpty(appState.GetComputers().GetFirstInstance().GetFqdn()))
         {
-            string name = appState.GetServiceAccounts().GetFirstInstance().GetFqdn();
-            if (!string.IsNullOrEmpty(appState.GetAdministration().GetFirstItem().GetDescription()))
-                name += string.Format(StringTable.dia(-934054761), appState.GetAdministration().GetFirstItem().GetDescription());
+            string name = appState.GetComputers().GetFirstInstance().GetFqdn();
+            if (!string.IsNullOrEmpty(appState.GetOperatingSystems().GetFirstItem().GetDescription()))
+                name += string.Format(StringTable.dia(-934054761), appState.GetOperatingSystems().GetFirstItem().GetDescription());
 
             // GetIsDomain is a three-state flag. true and false pick different labels and values, and null
             // adds nothing.
-            if (appState.GetServiceAccounts().GetFirstInstance().GetIsDomain().HasValue)
+            if (appState.GetComputers().GetFirstInstance().GetIsDomain().HasValue)
             {
-                if (appState.GetServiceAccounts().GetFirstInstance().GetIsDomain().Value)
-                    name += string.Format(StringTable.dia(-934054760), LocalizedResources.StringResource076(), appState.GetServiceAccounts().GetFirstInstance().GetLogin());
+                if (appState.GetComputers().GetFirstInstance().GetIsDomain().Value)
+                    name += string.Format(StringTable.dia(-934054760), LocalizedResources.StringResource076(), appState.GetComputers().GetFirstInstance().GetLogin());
                 else
-                    name += string.Format(StringTable.dia(-934054760), LocalizedResources.StringResource384(), appState.GetServiceAccounts().GetFirstInstance().GetHostName());
+                    name += string.Format(StringTable.dia(-934054760), LocalizedResources.StringResource384(), appState.GetComputers().GetFirstInstance().GetHostName());
             }
 
-            if (appState.GetAdministration().GetFirstItem().GetNumberOfUsers().HasValue)
-                name += string.Format(StringTable.dia(-934054760), LocalizedResources.StringResource179(), appState.GetAdministration().GetFirstItem().GetNumberOfUsers().ToString());
+            if (appState.GetOperatingSystems().GetFirstItem().GetNumberOfUsers().HasValue)
+                name += string.Format(StringTable.dia(-934054760), LocalizedResources.StringResource179(), appState.GetOperatingSystems().GetFirstItem().GetNumberOfUsers().ToString());
 
             itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource171(), name, 2));
         }
 
-        if (!string.IsNullOrEmpty(appState.GetServiceAccounts().GetFirstInstance().GetDomain()))
-            itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource170(), appState.GetServiceAccounts().GetFirstInstance().GetDomain(), 2));
+        if (!string.IsNullOrEmpty(appState.GetComputers().GetFirstInstance().GetDomain()))
+            itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource170(), appState.GetComputers().GetFirstInstance().GetDomain(), 2));
 
         string system = null;
-        if (!string.IsNullOrEmpty(appState.GetAdministration().GetFirstItem().GetCaption()))
+        if (!string.IsNullOrEmpty(appState.GetOperatingSystems().GetFirstItem().GetCaption()))
         {
-            system = appState.GetAdministration().GetFirstItem().GetCaption();
-            if (!string.IsNullOrEmpty(appState.GetAdministration().GetFirstItem().GetCsdVersion()))
-                system += string.Format(StringTable.dia(-934054743), LocalizedResources.StringResource180(), appState.GetAdministration().GetFirstItem().GetCsdVersion());
-            if (!string.IsNullOrEmpty(appState.GetAdministration().GetFirstItem().GetArchitecture()))
-                system += string.Format(StringTable.dia(-934054727), appState.GetAdministration().GetFirstItem().GetArchitecture());
-            if (appState.GetAdministration().GetFirstItem().GetLanguage() != null)
-                system += string.Format(StringTable.dia(-934054761), appState.GetAdministration().GetFirstItem().GetLanguage().ThreeLetterWindowsLanguageName);
+            system = appState.GetOperatingSystems().GetFirstItem().GetCaption();
+            if (!string.IsNullOrEmpty(appState.GetOperatingSystems().GetFirstItem().GetCsdVersion()))
+                system += string.Format(StringTable.dia(-934054743), LocalizedResources.StringResource180(), appState.GetOperatingSystems().GetFirstItem().GetCsdVersion());
+            if (!string.IsNullOrEmpty(appState.GetOperatingSystems().GetFirstItem().GetArchitecture()))
+                system += string.Format(StringTable.dia(-934054727), appState.GetOperatingSystems().GetFirstItem().GetArchitecture());
+            if (appState.GetOperatingSystems().GetFirstItem().GetLanguage() != null)
+                system += string.Format(StringTable.dia(-934054761), appState.GetOperatingSystems().GetFirstItem().GetLanguage().ThreeLetterWindowsLanguageName);
 
             itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource178(), system, 3));
         }
 
-        if (appState.GetAdministration().GetFirstItem().GetServicePackMajorVersion().HasValue)
+        if (appState.GetOperatingSystems().GetFirstItem().GetServicePackMajorVersion().HasValue)
         {
-            string version = string.Format(StringTable.dia(-934054707), LocalizedResources.StringResource173(), appState.GetAdministration().GetFirstItem().GetServicePackMajorVersion().ToString());
-            if (!string.IsNullOrEmpty(appState.GetAdministration().GetFirstItem().GetVersion()))
-                version += string.Format(StringTable.dia(-934054760), LocalizedResources.StringResource174(), appState.GetAdministration().GetFirstItem().GetVersion());
+            string version = string.Format(StringTable.dia(-934054707), LocalizedResources.StringResource173(), appState.GetOperatingSystems().GetFirstItem().GetServicePackMajorVersion().ToString());
+            if (!string.IsNullOrEmpty(appState.GetOperatingSystems().GetFirstItem().GetVersion()))
+                version += string.Format(StringTable.dia(-934054760), LocalizedResources.StringResource174(), appState.GetOperatingSystems().GetFirstItem().GetVersion());
 
             itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource172(), version, 3));
         }
 
-        if (!string.IsNullOrEmpty(appState.GetAdministration().GetFirstItem().GetBuildNumber()))
+        if (!string.IsNullOrEmpty(appState.GetOperatingSystems().GetFirstItem().GetBuildNumber()))
         {
-            string build = string.Format(StringTable.dia(-934054707), LocalizedResources.StringResource177(), appState.GetAdministration().GetFirstItem().GetBuildNumber());
+            string build = string.Format(StringTable.dia(-934054707), LocalizedResources.StringResource177(), appState.GetOperatingSystems().GetFirstItem().GetBuildNumber());
             itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource175(), build, 3));
         }
 
-        string summary = string.Format(StringTable.dia(-934054692), appState.GetMachineName().ToUpperInvariant(), appState.GetAdministration().GetFirstItem().GetDescription(), system);
+        string summary = string.Format(StringTable.dia(-934054692), appState.GetMachineName().ToUpperInvariant(), appState.GetOperatingSystems().GetFirstItem().GetDescription(), system);
         // The text is cached under the same key as the tab name that triggers ReloadAll in
         // RunTabAction.
         summaryLabel.Text = summaryCache[StringTable.dia(-934055865)] = summary.Replace(StringTable.dia(-934054666), string.Empty);
@@ -350,10 +350,10 @@ internal sealed partial class MainForm : Form
             itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource186(), value, 5));
         }
 
-        if (appState.GetServiceAccounts().GetFirstInstance().GetTotalPhysicalMemory().HasValue)
+        if (appState.GetComputers().GetFirstInstance().GetTotalPhysicalMemory().HasValue)
         {
             // Bytes are divided by 1048576 (2^20); for example, 4294967296 becomes 4096.
-            var value = string.Format(StringTable.dia(-934053102), appState.GetServiceAccounts().GetFirstInstance().GetTotalPhysicalMemory() / 1048576.0, LocalizedResources.StringResource061());
+            var value = string.Format(StringTable.dia(-934053102), appState.GetComputers().GetFirstInstance().GetTotalPhysicalMemory() / 1048576.0, LocalizedResources.StringResource061());
             itemList.Items.Insert(index++, new EntryItem(LocalizedResources.StringResource183(), value, 6));
         }
 

@@ -718,12 +718,12 @@ internal sealed class PermissionEditorForm : Form
     if (this.entriesListView.SelectedItems.Count != 0)
     {
       AccessEntry entry = this.entriesListView.SelectedItems[0].Tag as AccessEntry;
-      bool flag = false;
+      bool anyChecked = false;
       if (this.allowFullCheckBox.Checked)
       {
         entry.AceType = AccessRule.AceAccessType.AccessAllowed;
         entry.Mask = AccessRule.AccessMask.GENERIC_FULL;
-        flag = true;
+        anyChecked = true;
       }
       else
       {
@@ -731,7 +731,7 @@ internal sealed class PermissionEditorForm : Form
         {
           entry.AceType = AccessRule.AceAccessType.AccessAllowed;
           entry.Mask = AccessRule.AccessMask.GENERIC_MODIFY;
-          flag = true;
+          anyChecked = true;
         }
         else
         {
@@ -739,7 +739,7 @@ internal sealed class PermissionEditorForm : Form
           {
             entry.AceType = AccessRule.AceAccessType.AccessAllowed;
             entry.Mask = AccessRule.AccessMask.GENERIC_READ;
-            flag = true;
+            anyChecked = true;
           }
         }
       }
@@ -747,7 +747,7 @@ internal sealed class PermissionEditorForm : Form
       {
         entry.AceType = AccessRule.AceAccessType.AccessDenied;
         entry.Mask = AccessRule.AccessMask.GENERIC_FULL;
-        flag = true;
+        anyChecked = true;
       }
       else
       {
@@ -755,7 +755,7 @@ internal sealed class PermissionEditorForm : Form
         {
           entry.AceType = AccessRule.AceAccessType.AccessDenied;
           entry.Mask = AccessRule.AccessMask.GENERIC_MODIFY;
-          flag = true;
+          anyChecked = true;
         }
         else
         {
@@ -763,11 +763,11 @@ internal sealed class PermissionEditorForm : Form
           {
             entry.AceType = AccessRule.AceAccessType.AccessDenied;
             entry.Mask = AccessRule.AccessMask.GENERIC_READ;
-            flag = true;
+            anyChecked = true;
           }
         }
       }
-      if (!flag)
+      if (!anyChecked)
       {
         entry.Mask = 0;
       }
@@ -1081,13 +1081,13 @@ internal sealed class PermissionEditorForm : Form
       picker.SetUplevelFilter((PickerFlag)39);
       picker.SetNativeModeFilter((PickerFlag)51);
       picker.SetDownlevelFilter((PickerFlag)51);
-      picker.SetScopeTypes((PickerOptions)127);
-      bool flag = false;
-      if (store.GetServiceAccounts().GetAllInstances()[0].GetIsDomain().HasValue)
+      picker.SetScopeTypes(PickerOptions.TargetComputer | PickerOptions.UplevelJoinedDomain | PickerOptions.DownlevelJoinedDomain | PickerOptions.EnterpriseDomain | PickerOptions.GlobalCatalog | PickerOptions.ExternalUplevelDomain | PickerOptions.ExternalDownlevelDomain);
+      bool isDomain = false;
+      if (store.GetComputers().GetAllInstances()[0].GetIsDomain().HasValue)
       {
-        flag = store.GetServiceAccounts().GetAllInstances()[0].GetIsDomain().Value;
+        isDomain = store.GetComputers().GetAllInstances()[0].GetIsDomain().Value;
       }
-      picker.SetStartingScopeTypes((PickerOptions)(flag ? 2 : 1));
+      picker.SetStartingScopeTypes(isDomain ? PickerOptions.UplevelJoinedDomain : PickerOptions.TargetComputer);
       picker.SetMultiSelect(true);
       picker.SetTargetComputer(store.GetMachineName().ToUpper());
       try

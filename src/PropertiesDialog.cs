@@ -122,15 +122,15 @@ sealed class PropertiesDialog : Form
             MainForm main = (MainForm)Owner;
 
             CredentialsForm credentials = new CredentialsForm();
-            String caption = main.GetStore().GetServiceAccounts().GetFirstInstance().GetFqdn().ToLower();
+            String caption = main.GetStore().GetComputers().GetFirstInstance().GetFqdn().ToLower();
             credentials.SetCaption(caption);
             credentials.SetOriginalCaption(caption);
 
-            if (main.GetStore().GetServiceAccounts().GetFirstInstance().GetIsDomain().Value)
+            if (main.GetStore().GetComputers().GetFirstInstance().GetIsDomain().Value)
             {
                 credentials.SetDomainAccount(true);
                 credentials.SetDomainSelected(true);
-                String login = main.GetStore().GetServiceAccounts().GetFirstInstance().GetLogin();
+                String login = main.GetStore().GetComputers().GetFirstInstance().GetLogin();
                 credentials.SetUserText(login);
                 credentials.SetOriginalUserName(login);
                 credentials.SetHostText(string.Empty);
@@ -139,7 +139,7 @@ sealed class PropertiesDialog : Form
             {
                 credentials.SetDomainAccount(false);
                 credentials.SetDomainSelected(false);
-                String hostName = main.GetStore().GetServiceAccounts().GetFirstInstance().GetHostName();
+                String hostName = main.GetStore().GetComputers().GetFirstInstance().GetHostName();
                 credentials.SetHostText(hostName);
                 credentials.SetOriginalHostName(hostName);
                 credentials.SetUserText(string.Empty);
@@ -149,17 +149,17 @@ sealed class PropertiesDialog : Form
             {
                 if (credentials.ShowDialog(main) == DialogResult.OK)
                 {
-                    if (main.GetStore().GetServiceAccounts().GetFirstInstance().GetIsDomain().Value)
+                    if (main.GetStore().GetComputers().GetFirstInstance().GetIsDomain().Value)
                     {
                         SetSourceText(LocalizedResources.StringResource076() + Strings.Colon);
-                        SetTargetText(main.GetStore().GetServiceAccounts().GetFirstInstance().GetLogin());
-                        SetNameValue(String.Format(Strings.Domain2, main.GetStore().GetServiceAccounts().GetFirstInstance().GetFqdn(), main.GetStore().GetServiceAccounts().GetFirstInstance().GetLogin()).ToLower());
+                        SetTargetText(main.GetStore().GetComputers().GetFirstInstance().GetLogin());
+                        SetNameValue(String.Format(Strings.Domain2, main.GetStore().GetComputers().GetFirstInstance().GetFqdn(), main.GetStore().GetComputers().GetFirstInstance().GetLogin()).ToLower());
                     }
                     else
                     {
                         SetSourceText(LocalizedResources.StringResource384() + Strings.Colon);
-                        SetTargetText(main.GetStore().GetServiceAccounts().GetFirstInstance().GetHostName());
-                        SetNameValue(main.GetStore().GetServiceAccounts().GetFirstInstance().GetFqdn());
+                        SetTargetText(main.GetStore().GetComputers().GetFirstInstance().GetHostName());
+                        SetNameValue(main.GetStore().GetComputers().GetFirstInstance().GetFqdn());
                     }
 
                     if (main.GetStore().IsProfessional())
@@ -307,7 +307,7 @@ sealed class PropertiesDialog : Form
             labelB.Text = String.Empty;
             labelC.Enabled = labelB.Enabled = labelV.Enabled = buttonReconnect.Enabled = false;
             // The notice is appended to labelV's current text, not replacing it.
-            labelV.Text += Strings.NotEnoughPrivileges + String.Format(LocalizedResources.StringResource230(), main.GetStore().GetAdministration().GetFirstItem().GetProductName() + Strings.WindowsInstallerPackage);
+            labelV.Text += Strings.NotEnoughPrivileges + String.Format(LocalizedResources.StringResource230(), main.GetStore().GetOperatingSystems().GetFirstItem().GetProductName() + Strings.WindowsInstallerPackage);
         }
     }
 
@@ -360,17 +360,17 @@ sealed class PropertiesDialog : Form
         // This is an ordinal, case-sensitive comparison. Entering the current name with a
         // different case counts as a change, and an unchanged name writes nothing, not even an
         // audit entry.
-        if (login != main.GetStore().GetAdministration().GetFirstItem().GetDescription())
+        if (login != main.GetStore().GetOperatingSystems().GetFirstItem().GetDescription())
         {
             // A read-only user only gets an audit entry. Apply still returns normally, so OK
             // closes the dialog even though the logon name was not changed.
-            if (main.GetStore().GetAdministration().GetFirstItem().HasAccess(AccessControl.AccessLevel.ReadOnly))
+            if (main.GetStore().GetOperatingSystems().GetFirstItem().HasAccess(AccessControl.AccessLevel.ReadOnly))
             {
                 main.GetStore().GetAuditLog().Append(String.Format(Strings.LogFileTryingToChangeRemoteMasterCredentials, GetInputText()));
             }
             else
             {
-                main.GetStore().GetAdministration().GetFirstItem().SetDescription(GetInputText());
+                main.GetStore().GetOperatingSystems().GetFirstItem().SetDescription(GetInputText());
             }
         }
     }

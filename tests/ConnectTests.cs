@@ -69,11 +69,11 @@ public class ConnectTests
     [Fact]
     public void LogOnlySessionHasReadOnlyRightsAndAFullSessionTheOthers()
     {
-        WmiItem item = TestSupport.Connect(logOnly: true).GetAdministration().GetFirstItem();
+        WmiItem item = TestSupport.Connect(logOnly: true).GetOperatingSystems().GetFirstItem();
         Assert.True(item.HasAccess(AccessControl.AccessLevel.ReadOnly));
         Assert.False(item.HasAccess(AccessControl.AccessLevel.ChangeProcess));
 
-        item = TestSupport.Connect().GetAdministration().GetFirstItem();
+        item = TestSupport.Connect().GetOperatingSystems().GetFirstItem();
         Assert.False(item.HasAccess(AccessControl.AccessLevel.ReadOnly));
         Assert.True(item.HasAccess(AccessControl.AccessLevel.ChangeProcess));
     }
@@ -98,7 +98,7 @@ public class ConnectTests
             Assert.True(next.GetDirectory().ConnectSaved());
             Assert.Equal("kept", next.GetMachineName());
             Assert.Equal("Administrator", next.GetAccountName());
-            Assert.True(next.GetAdministration().GetFirstItem().HasAccess(AccessControl.AccessLevel.ReadOnly));
+            Assert.True(next.GetOperatingSystems().GetFirstItem().HasAccess(AccessControl.AccessLevel.ReadOnly));
 
             TestSupport.Connect("kept");
             Assert.False(File.Exists(AccountDirectory.SettingsPath));

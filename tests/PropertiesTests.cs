@@ -14,7 +14,7 @@ public class PropertiesTests
         using (MainForm form = TestSupport.Form(logOnly: logOnly))
         using (PropertiesDialog dialog = new PropertiesDialog())
         {
-            WmiItemLoader system = form.GetStore().GetAdministration();
+            WmiItemLoader system = form.GetStore().GetOperatingSystems();
             dialog.Owner = form;
             dialog.SetInputText(system.GetFirstItem().GetDescription());
             dialog.Show();

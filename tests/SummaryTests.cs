@@ -105,7 +105,7 @@ public class SummaryTests
     {
         using (MainForm form = TestSupport.Form())
         {
-            TestSupport.Get<List<WmiItem>>(form.GetStore().GetAdministration(), "items").Clear();
+            TestSupport.Get<List<WmiItem>>(form.GetStore().GetOperatingSystems(), "items").Clear();
             Assert.Equal(21, Show(form, "ShowSummary").Items["#-934054836"].ImageIndex);
         }
     }
@@ -113,7 +113,7 @@ public class SummaryTests
     [Fact]
     public void AReloadThatFailsKeepsTheComputerLoadedBefore()
     {
-        InstanceRepository computers = TestSupport.Connect().GetServiceAccounts();
+        InstanceRepository computers = TestSupport.Connect().GetComputers();
         ManagedInstance computer = computers.GetFirstInstance();
         typeof(ManagementBase).GetField("Scope", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(computers, new ManagementScope(@"\\unreachable\root\cimv2"));
         Assert.Throws<COMException>(() => computers.LoadInstances());
