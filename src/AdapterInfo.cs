@@ -101,7 +101,7 @@ internal sealed class AdapterInfo : WmiObjectBase
 	{
 		return base.GetString(StringTable.dia(-934069823));
 	}
-	public string StateText()
+	public string AccountName()
 	{
 		return base.GetString(StringTable.dia(-934070233));
 	}
@@ -125,7 +125,7 @@ internal sealed class AdapterInfo : WmiObjectBase
 	/// Matching is exact and case-sensitive. Empty, unmatched and failed reads all give Unknown,
 	/// and any exception from the read is swallowed.
 	/// </summary>
-	public ServiceState State()
+	public ServiceState ErrorControl()
 	{
 		try
 		{
@@ -244,7 +244,7 @@ internal sealed class AdapterInfo : WmiObjectBase
 		}
 		return StartMode.Unknown;
 	}
-	public ExpectedState ErrorControl()
+	public ExpectedState State()
 	{
 		try
 		{
@@ -339,12 +339,12 @@ internal sealed class AdapterInfo : WmiObjectBase
 		return ServiceKind.Unknown;
 	}
 	/// <summary>
-	/// This compares the upper-cased StateText value, and ToUpper() uses the current culture. Null
+	/// This compares the upper-cased AccountName value, and ToUpper() uses the current culture. Null
 	/// or any unmatched text maps to User.
 	/// </summary>
-	public ConfigMode CurrentStatus()
+	public ConfigMode AccountMode()
 	{
-		string a = this.StateText();
+		string a = this.AccountName();
 		if (a != null)
 		{
 			a = a.ToUpper();
@@ -494,7 +494,7 @@ internal sealed class AdapterInfo : WmiObjectBase
 			ConfigMode? accountMode = e.bcv;
 			// For User, bcx and bcy are sent only when non-empty. The key that Started() reads is
 			// always forced to false.
-			if (accountMode.GetValueOrDefault() == ConfigMode.User && accountMode != null)
+			if (accountMode == ConfigMode.User)
 			{
 				if (!string.IsNullOrEmpty(e.bcx))
 				{

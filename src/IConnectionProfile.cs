@@ -5,9 +5,9 @@ internal interface IConnectionProfile
 {
     string GetHostName();
     string GetUserName();
-    void SetUserName(string p0);
+    void SetUserName(string value);
     string GetDomainName();
-    void SetDomainName(string p0);
+    void SetDomainName(string value);
     string GetPassword();
     string GetConfirmPassword();
     string GetAuthority();
@@ -19,16 +19,16 @@ internal interface IConnectionProfile
     string[] GetTags();
     AccountKind GetSecurityOptions();
     bool? GetAllowAnonymous();
-    void SetAllowAnonymous(bool? p0);
+    void SetAllowAnonymous(bool? value);
     bool? GetEnableCompression();
     bool? GetEnableEncryption();
     bool? GetRequireSignature();
-    void SetRequireSignature(bool? p0);
+    void SetRequireSignature(bool? value);
     string GetDescription();
     string GetLabel();
-    void SetLabel(string p0);
+    void SetLabel(string value);
     void Reset();
-    void SetComment(string p0);
+    void SetComment(string value);
     void Clear();
     void Save();
 }

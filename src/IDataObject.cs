@@ -26,11 +26,11 @@ internal interface IDataObject
     /// </summary>
     [PreserveSig] int GetData(ref FORMATETC format, ref STGMEDIUM medium);
     void GetDataHere(ref FORMATETC format, ref STGMEDIUM medium);
-    [PreserveSig] int QueryGetData(System.IntPtr p0);
-    [PreserveSig] int GetCanonicalFormatEtc(System.IntPtr p0, System.IntPtr p1);
-    [PreserveSig] int SetData(System.IntPtr p0, System.IntPtr p1, int p2);
-    [PreserveSig] int EnumFormatEtc(uint p0, System.IntPtr p1);
-    [PreserveSig] int DAdvise(System.IntPtr p0, uint p1, System.IntPtr p2, ref uint p3);
-    [PreserveSig] int DUnadvise(uint p0);
-    [PreserveSig] int EnumDAdvise(System.IntPtr p0);
+    [PreserveSig] int QueryGetData(System.IntPtr format);
+    [PreserveSig] int GetCanonicalFormatEtc(System.IntPtr formatIn, System.IntPtr formatOut);
+    [PreserveSig] int SetData(System.IntPtr format, System.IntPtr medium, int release);
+    [PreserveSig] int EnumFormatEtc(uint direction, System.IntPtr enumerator);
+    [PreserveSig] int DAdvise(System.IntPtr format, uint flags, System.IntPtr sink, ref uint connection);
+    [PreserveSig] int DUnadvise(uint connection);
+    [PreserveSig] int EnumDAdvise(System.IntPtr enumerator);
 }

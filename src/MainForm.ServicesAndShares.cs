@@ -175,7 +175,7 @@ internal sealed partial class MainForm : Form
             serviceList.Items.Clear();
             foreach (AdapterInfo service in appState.GetServices().Items())
             {
-                ListViewItem row = new ListViewItem(new[] { service.Name() ?? string.Empty, service.DisplayName() ?? string.Empty, service.ErrorControl().ToString(), service.StartupType().ToString() });
+                ListViewItem row = new ListViewItem(new[] { service.Name() ?? string.Empty, service.DisplayName() ?? string.Empty, service.State().ToString(), service.StartupType().ToString() });
                 row.Tag = service;
                 serviceList.Items.Add(row);
             }

@@ -11,7 +11,7 @@ internal sealed partial class MainForm : Form
         dialog.Owner = this;
         dialog.SetInputText(appState.GetOperatingSystems().GetFirstItem().GetDescription());
 
-        // The three states of GetIsDomain decide the dialog contents. true shows cqg, with the address
+        // The three states of GetIsDomain decide the dialog contents. true shows GetLogin, with the address
         // built from GetFqdn and GetLogin in lower case. false shows GetHostName with GetFqdn as is. null shows only
         // GetFqdn and calls ResetDisplay.
         if (appState.GetComputers().GetFirstInstance().GetIsDomain().HasValue)

@@ -29,7 +29,7 @@ internal class WmiObjectBase
 		{
 			// The unboxing cast needs the stored type to be exactly ulong; any other numeric type
 			// throws and yields null.
-			result = (ulong?)((this.WmiObject[propertyName] == null) ? null : new ulong?((ulong)this.WmiObject[propertyName]));
+			result = (ulong?)this.WmiObject[propertyName];
 		}
 		catch (Exception)
 		{
@@ -43,7 +43,7 @@ internal class WmiObjectBase
 		uint? result;
 		try
 		{
-			result = (uint?)((this.WmiObject[propertyName] == null) ? null : new uint?((uint)this.WmiObject[propertyName]));
+			result = (uint?)this.WmiObject[propertyName];
 		}
 		catch (Exception)
 		{
@@ -71,7 +71,7 @@ internal class WmiObjectBase
 		ushort? result;
 		try
 		{
-			result = (ushort?)((this.WmiObject[propertyName] == null) ? null : new ushort?((ushort)this.WmiObject[propertyName]));
+			result = (ushort?)this.WmiObject[propertyName];
 		}
 		catch (Exception)
 		{
@@ -85,7 +85,7 @@ internal class WmiObjectBase
 		byte? result;
 		try
 		{
-			result = ((this.WmiObject[propertyName] == null) ? null : new byte?((byte)this.WmiObject[propertyName]));
+			result = (byte?)this.WmiObject[propertyName];
 		}
 		catch (Exception)
 		{
@@ -99,7 +99,7 @@ internal class WmiObjectBase
 		short? result;
 		try
 		{
-			result = (short?)((this.WmiObject[propertyName] == null) ? null : new short?((short)this.WmiObject[propertyName]));
+			result = (short?)this.WmiObject[propertyName];
 		}
 		catch (Exception)
 		{
@@ -120,7 +120,7 @@ internal class WmiObjectBase
 				// Reads the first fourteen characters as yyyyMMddHHmmss, so
 				// "20240131235959.000000+060" gives 31 Jan 23:59:59; the fraction and offset are
 				// dropped, and a short or malformed value yields null.
-				result = new DateTime?(new DateTime(int.Parse(value.Substring(0, 4)), int.Parse(value.Substring(4, 2)), int.Parse(value.Substring(6, 2)), int.Parse(value.Substring(8, 2)), int.Parse(value.Substring(10, 2)), int.Parse(value.Substring(12, 2))));
+				result = new DateTime(int.Parse(value.Substring(0, 4)), int.Parse(value.Substring(4, 2)), int.Parse(value.Substring(6, 2)), int.Parse(value.Substring(8, 2)), int.Parse(value.Substring(10, 2)), int.Parse(value.Substring(12, 2)));
 			}
 		}
 		catch (Exception)
@@ -142,7 +142,7 @@ internal class WmiObjectBase
 				// The value counts 100-nanosecond ticks, so 10000 ticks make one millisecond;
 				// 50000000 becomes five seconds.
 				milliseconds /= 10000.0;
-				result = new TimeSpan?(TimeSpan.FromMilliseconds(milliseconds));
+				result = TimeSpan.FromMilliseconds(milliseconds);
 			}
 		}
 		catch (Exception)
@@ -168,17 +168,17 @@ internal class WmiObjectBase
 		return null;
 	}
 
-	protected void SetString(string propertyName, string str)
+	protected void SetString(string propertyName, string value)
 	{
 		try
 		{
-			if (str == null)
+			if (value == null)
 			{
 				// Thrown only to reach the empty catch, so a null string leaves the property
 				// unchanged without an error.
 				throw new ArgumentNullException();
 			}
-			this.WmiObject[propertyName] = str;
+			this.WmiObject[propertyName] = value;
 			this.WmiObject.Put();
 		}
 		catch (Exception)
@@ -191,7 +191,7 @@ internal class WmiObjectBase
 		bool? result;
 		try
 		{
-			result = (bool?)((this.WmiObject[propertyName] == null) ? null : new bool?((bool)this.WmiObject[propertyName]));
+			result = (bool?)this.WmiObject[propertyName];
 		}
 		catch (Exception)
 		{
@@ -200,11 +200,11 @@ internal class WmiObjectBase
 		return result;
 	}
 
-	protected void SetBool(string propertyName, bool b)
+	protected void SetBool(string propertyName, bool value)
 	{
 		try
 		{
-			this.WmiObject[propertyName] = b;
+			this.WmiObject[propertyName] = value;
 			this.WmiObject.Put();
 		}
 		catch (Exception)
@@ -260,53 +260,53 @@ internal class WmiObjectBase
 		return null;
 	}
 
-	protected bool? InvokeBoolMethod(RegistryHive hive, string str, string strType)
+	protected bool? GetRegistryBool(RegistryHive hive, string keyPath, string valueName)
 	{
-		RegistryKey key = this.GetScopeAccessor().OpenKey(hive, str);
+		RegistryKey key = this.GetScopeAccessor().OpenKey(hive, keyPath);
 		if (key == null)
 		{
 			return null;
 		}
 		// The default byte 2 matches neither case, so a missing value gives null rather than
 		// false.
-		switch (((byte[])key.GetValue(strType, RegistryValueKind.Binary, new byte[]
+		switch (((byte[])key.GetValue(valueName, RegistryValueKind.Binary, new byte[]
 		{
 			2
 		}))[0])
 		{
 		case 0:
-			return new bool?(false);
+			return false;
 		case 1:
-			return new bool?(true);
+			return true;
 		}
 		return null;
 	}
 
-	protected uint? InvokeUInt32Method(RegistryHive hive, string str, string strType)
+	protected uint? GetRegistryUInt32(RegistryHive hive, string keyPath, string valueName)
 	{
-		RegistryKey key = this.GetScopeAccessor().OpenKey(hive, str);
+		RegistryKey key = this.GetScopeAccessor().OpenKey(hive, keyPath);
 		if (key == null)
 		{
 			return null;
 		}
 		// The default -1 is an int, not a uint, so a missing value fails the type test below and
 		// gives null.
-		object obj = key.GetValue(strType, RegistryValueKind.DWord, -1);
+		object obj = key.GetValue(valueName, RegistryValueKind.DWord, -1);
 		if (!(obj is uint))
 		{
 			return null;
 		}
-		return new uint?((uint)obj);
+		return (uint)obj;
 	}
 
-	protected string[] InvokeStringArrayMethod(RegistryHive hive, string str, string strType)
+	protected string[] GetRegistryStringArray(RegistryHive hive, string keyPath, string valueName)
 	{
-		RegistryKey key = this.GetScopeAccessor().OpenKey(hive, str);
+		RegistryKey key = this.GetScopeAccessor().OpenKey(hive, keyPath);
 		if (key == null)
 		{
 			return null;
 		}
-		return (string[])key.GetValue(strType, RegistryValueKind.MultiString, null);
+		return (string[])key.GetValue(valueName, RegistryValueKind.MultiString, null);
 	}
 
 	protected ManagementObject WmiObject;

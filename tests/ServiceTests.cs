@@ -56,16 +56,16 @@ public class ServiceTests
     [Fact]
     public void TheStateStartModeStatusAndAccountReadTheMachineTexts()
     {
-        AssertReads("#-934068495", service => service.ErrorControl(), ExpectedState.Unknown,
+        AssertReads("#-934068495", service => service.State(), ExpectedState.Unknown,
             "#-934068987", ExpectedState.Stopped, "#-934068969", ExpectedState.StartPending, "#-934068957", ExpectedState.StopPending,
             "#-934068930", ExpectedState.Running, "#-934068928", ExpectedState.ContinuePending, "#-934068901", ExpectedState.PausePending,
             "#-934068873", ExpectedState.Paused);
         AssertReads("#-934069763", service => service.StartupType(), StartMode.Unknown,
             "#-934068546", StartMode.Boot, "#-934068539", StartMode.System, "#-934068522", StartMode.Automatic,
             "#-934068515", StartMode.Manual, "#-934068498", StartMode.Disabled);
-        AssertReads("#-934069778", service => service.State(), ServiceState.Unknown,
+        AssertReads("#-934069778", service => service.ErrorControl(), ServiceState.Unknown,
             "#-934068247", ServiceState.Ignore, "#-934068230", ServiceState.Normal, "#-934068721", ServiceState.Severe, "#-934068720", ServiceState.Critical);
-        AssertReads("#-934070233", service => service.CurrentStatus(), ConfigMode.User,
+        AssertReads("#-934070233", service => service.AccountMode(), ConfigMode.User,
             "#-934068776", ConfigMode.LocalSystem, "#-934068746", ConfigMode.NetworkService, "#-934069228", ConfigMode.LocalService);
     }
 
