@@ -1,3 +1,4 @@
+using System.Security.AccessControl;
 using Microsoft.Win32;
 
 internal sealed class RegistryKey {
@@ -11,12 +12,12 @@ internal sealed class RegistryKey {
     }
     public bool Exists() {
         try {
-            return CheckAccess(AccessRight.QueryValue);
+            return CheckAccess(RegistryRights.QueryValues);
         } catch (System.Exception) {
             return false;
         }
     }
-    public bool CheckAccess(AccessRight access) {
+    public bool CheckAccess(RegistryRights access) {
         try {
             System.Management.ManagementBaseObject inParams = registry.GetMethodParameters(StringTable.dia(-934077366));
             inParams[StringTable.dia(-934077352)] = (uint)hive;

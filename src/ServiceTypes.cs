@@ -43,14 +43,6 @@ internal sealed class ScopeAccessor
 }
 
 /// <summary>
-/// Registry access rights, as the registry provider's CheckAccess takes them.
-/// </summary>
-internal enum AccessRight : uint
-{
-    QueryValue = 1
-}
-
-/// <summary>
 /// The settings ChangeConfiguration sends; a setting left null or empty is not sent.
 /// </summary>
 internal sealed class ConfigurationSettings
